@@ -1,0 +1,100 @@
+namespace Framework.UI.Admin
+{
+    using FrameWork.Versions.Base.CLR;
+
+    /// <summary>
+    /// Defines the <see cref="Mds1Config" />.
+    /// </summary>
+    internal class Mds1Config : ProductConfig
+    {
+        /// <inheritdoc/>
+        public override string Name => "MDS";
+
+        /// <inheritdoc/>
+        public override ProductType ProductType => ProductType.MDS1;
+
+        /// <inheritdoc/>
+        public override string VerboseName => "MDS1";
+
+        /// <inheritdoc/>
+        public override string GenericName => "MDS";
+
+        /// <inheritdoc/>
+        public override bool UsesTimecodePanel => false;
+
+        /// <inheritdoc/>
+        public override bool UsesExportMedia => false;
+
+        /// <inheritdoc/>
+        public override bool UsesImportMedia => false;
+
+        /// <inheritdoc/>
+        public override bool UsesSocialMedia => false;
+
+        /// <inheritdoc/>
+        public override bool RequiresLatestSessionType => false;
+
+        /// <inheritdoc/>
+        public override bool UsesAnimationStoreCreator => false;
+
+        /// <inheritdoc/>
+        public override bool Supports4kp60 => false;
+
+        /// <inheritdoc/>
+        public override bool Supports4kp30 => false;
+
+        /// <inheritdoc/>
+        public override bool Supports1440_60p => false;
+
+        /// <inheritdoc/>
+        public override bool Supports1080_60p => true;
+
+        /// <inheritdoc/>
+        public override bool Supports1080_30p => true;
+
+        /// <inheritdoc/>
+        public override bool Supports1080_24p => true;
+
+        /// <inheritdoc/>
+        public override bool Supports720_30p => true;
+
+        /// <inheritdoc/>
+        public override bool Supports720_24p => true;
+
+        /// <inheritdoc/>
+        public override bool SupportsProgressiveSd => false;
+
+        /// <inheritdoc/>
+        public override bool SupportsInterlacedSd => false;
+
+        /// <inheritdoc/>
+        public override bool SupportsNtscJ => false;
+
+        /// <inheritdoc/>
+        public override string ProductID => "80";
+
+        /// <inheritdoc/>
+        public override string UpdateVersion => "??";
+
+        /// <inheritdoc/>
+        public override string UpdateLevel => "??";
+
+        /// <inheritdoc/>
+        public override int MinimumResX => 1600;
+
+        /// <inheritdoc/>
+        public override int MinimumResY => 1050;
+
+        /// <inheritdoc/>
+        public override bool SupportsKvm => false;
+
+        /// <inheritdoc/>
+        public override string LauncherScriptPath => string.Empty;
+
+        /// <inheritdoc/>
+        public override string AppSplashPath => string.Empty;
+
+        /// <inheritdoc/>
+        public override string BrandingPath => string.Empty;
+    }
+}

@@ -1,0 +1,10 @@
+namespace Components.UI.VideoControls.Interfaces
+{
+    public enum DelegateAction
+    {
+        Select,
+        Add,
+        Remove,
+        ToggleAdd
+    }
+}

@@ -1,0 +1,61 @@
+namespace Components.UI.VideoControls.Interfaces
+{
+    public enum eLayerPrefix
+    {
+        /// <summary>
+        /// Groups of five, each a layer followed by dsk1 to dsk4. So vN is 5×N (v3 = 15), previz is
+        /// 45, and NADA is 50.
+        /// </summary>
+        main,
+        main_dsk1,
+        main_dsk2,
+        main_dsk3,
+        main_dsk4,
+        v1,
+        v1_dsk1,
+        v1_dsk2,
+        v1_dsk3,
+        v1_dsk4,
+        v2,
+        v2_dsk1,
+        v2_dsk2,
+        v2_dsk3,
+        v2_dsk4,
+        v3,
+        v3_dsk1,
+        v3_dsk2,
+        v3_dsk3,
+        v3_dsk4,
+        v4,
+        v4_dsk1,
+        v4_dsk2,
+        v4_dsk3,
+        v4_dsk4,
+        v5,
+        v5_dsk1,
+        v5_dsk2,
+        v5_dsk3,
+        v5_dsk4,
+        v6,
+        v6_dsk1,
+        v6_dsk2,
+        v6_dsk3,
+        v6_dsk4,
+        v7,
+        v7_dsk1,
+        v7_dsk2,
+        v7_dsk3,
+        v7_dsk4,
+        v8,
+        v8_dsk1,
+        v8_dsk2,
+        v8_dsk3,
+        v8_dsk4,
+        previz,
+        previz_dsk1,
+        previz_dsk2,
+        previz_dsk3,
+        previz_dsk4,
+        NADA
+    }
+}
