@@ -40,6 +40,7 @@ namespace PrisaDex.NdiSourceManager
         {
             this.Port = 554;
             this.SelectedStreamIndex = 0;
+            this.SelectedStream = new LorvolinPtzStream(0);
         }
 
         public LorvolinPtzCameraModel(string cameraName, string memo, string ip, string username, string password, int port, int streamIndex)

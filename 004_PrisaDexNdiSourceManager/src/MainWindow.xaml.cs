@@ -216,7 +216,7 @@ namespace PrisaDex.NdiSourceManager
             updated.Close();
 
             // update the list (control templates auto update)
-            if (updated.DialogResult != true)
+            if (updated.DialogResult == true)
             {
                 // Remove and insert keep the position and make the list raise change notices.
                 int index = this.ndiSourceManager.CameraList.IndexOf(model);

@@ -1,0 +1,50 @@
+// Stand-in for the framework's dialog model (outside code): shows a model's dialog and hands the model back.
+namespace Framework.UI
+{
+    using System.Windows;
+
+    public class DialogModel
+    {
+        // Held as object so the type loads where WPF is absent (tests under Mono).
+        private object _window;
+
+        public bool? DialogResult { get; set; }
+
+        /// <summary>Shows the model in a modal window (its view comes from the DataTemplate for its type).</summary>
+        public static DialogModel OpenDialog(DialogModel model, Window owner)
+        {
+            Window window = new Window { Content = model, Owner = owner, SizeToContent = SizeToContent.WidthAndHeight, ResizeMode = ResizeMode.NoResize };
+            window.WindowStartupLocation = owner != null ? WindowStartupLocation.CenterOwner : WindowStartupLocation.CenterScreen;
+            model._window = window;
+            window.ShowDialog();
+            model._window = null;
+            return model;
+        }
+
+        /// <summary>The window showing this model while OpenDialog runs.</summary>
+        public Window TemplatedDialog
+        {
+            get { return this._window as Window; }
+        }
+
+        public void Ok()
+        {
+            this.DialogResult = true;
+            this.Close();
+        }
+
+        public virtual object Clone()
+        {
+            return this.MemberwiseClone();
+        }
+
+        public void Close()
+        {
+            Window window = this._window as Window;
+            if (window != null)
+            {
+                window.Close();
+            }
+        }
+    }
+}
