@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using FrameWork.UI;
-using FrameWork.UI.Configs;
 using FrameWork.Versions.Base.CLR;
 using Microsoft.Win32;
 
@@ -51,9 +49,7 @@ namespace Framework.UI.Admin
         {
           using (RegistryKey verKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\ZennoNia\\Version\\", RegistryKeyPermissionCheck.ReadWriteSubTree))
           {
-            if (verKey == null) return null;
-
-            m_ProductName = verKey.GetValue("product", null) as string;
+            m_ProductName = verKey?.GetValue("product", null) as string;
             if (!string.IsNullOrEmpty(m_ProductName))
             {
               // Registry names are mapped to a generic family by substring, so any "VMC1…" value

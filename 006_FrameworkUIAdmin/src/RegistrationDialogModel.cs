@@ -275,6 +275,7 @@ namespace Framework.UI.Admin
                         {
                             this._Registration.NukeRegistration();
                             this.OpenMsgBox("Hardware Not Detected", "ZennoNia Hardware Not Detected. Please contact ZennoNia customer support. http://www.vendor.example/contact-us.html");
+                            return;
                         }
                     }
                     else

@@ -127,9 +127,9 @@ namespace Framework.UI.Admin
               int.TryParse(ItemInfo[DRVDATE].Substring(0, (dateStringLength < 8 ? dateStringLength : 8)), out Date);
               Utilities.FrameworkDebugOutput("date parsed: " + Date.ToString(), "DrvCheck");
               string[] Vers = ItemInfo[DRVVERS].Split(new char[] { '.' });
-              string VersionString = Vers[Vers.Length - 2] + Vers[Vers.Length - 1];
+              string VersionString = Vers.Length > 1 ? Vers[Vers.Length - 2] + Vers[Vers.Length - 1] : string.Empty;
               Utilities.FrameworkDebugOutput("version string: " + VersionString, "DrvCheck");
-              if (Vers.Length > 0)
+              if (Vers.Length > 1)
               {
                 int.TryParse(VersionString, out Version);
               }

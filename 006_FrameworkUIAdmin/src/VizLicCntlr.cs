@@ -159,7 +159,7 @@ namespace Framework.UI.Admin
           }
 
           //no containers can be leased
-          if (container == null && leasedLicenses.Any())
+          if (container == null)
           {
             var dialogResult = ShowDialog(
               debugMode,
@@ -198,7 +198,7 @@ namespace Framework.UI.Admin
           if(productConfig.WibuAppIds.Contains(alt))
             continue;
           
-          license_Info = leased.GetLicenseInfo(container, leased.License);
+          license_Info = leased.GetLicenseInfo(container, alt);
           d = license_Info.ExDate - DateTime.UtcNow;
           expiring = d.TotalDays <= 30 && (!license_Info.IsLicensePermanent);
 

@@ -40,8 +40,8 @@ namespace Framework.UI.Admin
     {
       var wsBinding = new WSHttpBinding(SecurityMode.None);
       wsBinding.Security.Transport.ClientCredentialType = HttpClientCredentialType.None;
-      wsBinding.SendTimeout.Add(new TimeSpan(0,1,0));
-	  wsBinding.ReceiveTimeout.Add(new TimeSpan(0,1,0));
+      wsBinding.SendTimeout = wsBinding.SendTimeout.Add(new TimeSpan(0,1,0));
+	  wsBinding.ReceiveTimeout = wsBinding.ReceiveTimeout.Add(new TimeSpan(0,1,0));
       var ep = new EndpointAddress(endPointAddress);
       _client = new TricasterServicesClient(wsBinding, ep);
       _client.RegisterCompleted += _client_RegisterCompleted;

@@ -8,30 +8,19 @@ using System.Windows.Interop;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using Components.UI.AutomationLiveParameterControls;
 using Components.UI.Config;
 using Components.UI.Controls;
-using Components.UI.CG;
-using Components.UI.CG.Models;
 using Components.UI.DDR.Interfaces;
 using Components.UI.DDR.Models;
-using Components.UI.DDR.Services;
-using Components.UI.DDR.Utils;
-using Components.UI.FileBrowsers;
 using Components.UI.Macros;
-using Components.UI.PTZ;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher;
-using Components.UI.Switcher.ViewModels;
-using Components.UI.Switcher.Views.areas;
 using Components.UI.VideoControls;
 using Components.UI.VideoControls.PresetDock;
 using Components.UI.WindowedControls;
 using Framework.UI.Localization;
 using Framework.UI.Video;
-using Processing.FileReader.API;
 using System.Windows.Controls.Primitives;
-using Components.UI.DDR.ChecklistRenameScreen;
 
 #pragma warning disable 1591
 #pragma warning disable 1573

@@ -37,7 +37,7 @@ namespace Components.UI.DDR
             // The label is the month number followed by the month name in parentheses, both from
             // the current culture.
             monthLabel = startMonth + " (" + now.ToString("MMMM)");
-            currentDirectory = Path.Combine(LogDirectory, startYear + "\\" + monthLabel + "\\");
+            currentDirectory = Path.Combine(LogDirectory, startYear, monthLabel) + Path.DirectorySeparatorChar;
 
             if (!Directory.Exists(currentDirectory))
             {
@@ -61,7 +61,7 @@ namespace Components.UI.DDR
                     zip = new ZipFile(zipPath);
                 }
                 // Find current log files that aren't in the zip
-                var toBeZipped = Directory.EnumerateFiles(currentDirectory, "*.log");
+                var toBeZipped = Directory.GetFiles(currentDirectory, "*.log");
                 foreach (string f in toBeZipped)
                 {
                     string zippedFilePath = f;
@@ -79,13 +79,10 @@ namespace Components.UI.DDR
                         File.Move(f, zippedFilePath);
                     }
 
-                    // Add our new log to the zip and only check one file since we should use the same rename scheme 
+                    // Add our new log to the zip
                     if (File.Exists(zippedFilePath))
                     {
                         zip.AddFile(zippedFilePath, "");
-                        // The loop stops after the first file added, and the delete loop then
-                        // removes all logs, including any not added.
-                        break;
                     }
                 }
 

@@ -85,7 +85,7 @@ namespace Components.UI.DDR
          m_networkStream = m_tcpClient.GetStream();
          if (m_networkStream == null || m_networkStream.CanRead == false || m_networkStream.CanWrite == false)
          {
-            m_tcpClient.Close();
+            DestroyTcpClientConnection();
             return;
          }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 namespace Components.UI.DDR
@@ -26,16 +27,16 @@ namespace Components.UI.DDR
          Path = attr != null ? attr.Value : string.Empty;
 
          attr = xmlNode.Attributes["start_time"];
-         StartTime = attr != null ? Double.Parse(attr.Value) : 0;
+         StartTime = attr != null ? Double.Parse(attr.Value, CultureInfo.InvariantCulture) : 0;
 
          attr = xmlNode.Attributes["in_time"];
-         InTime = attr != null ? Double.Parse(attr.Value) : -1;
+         InTime = attr != null ? Double.Parse(attr.Value, CultureInfo.InvariantCulture) : -1;
 
          attr = xmlNode.Attributes["out_time"];
-         OutTime = attr != null ? Double.Parse(attr.Value) : -1;
+         OutTime = attr != null ? Double.Parse(attr.Value, CultureInfo.InvariantCulture) : -1;
 
          attr = xmlNode.Attributes["speed"];
-         Speed = attr != null ? Double.Parse(attr.Value) : -1;
+         Speed = attr != null ? Double.Parse(attr.Value, CultureInfo.InvariantCulture) : -1;
 
 
          XmlNodeList keyframeNodeList = xmlNode.SelectNodes("keyframe");
@@ -46,16 +47,16 @@ namespace Components.UI.DDR
                PtzValue ptz = new PtzValue();
 
                attr = keyframe.Attributes["pan"];
-               ptz.Pan = attr != null ? Double.Parse(attr.Value) : 0;
+               ptz.Pan = attr != null ? Double.Parse(attr.Value, CultureInfo.InvariantCulture) : 0;
 
                attr = keyframe.Attributes["tilt"];
-               ptz.Tilt = attr != null ? Double.Parse(attr.Value) : 0;
+               ptz.Tilt = attr != null ? Double.Parse(attr.Value, CultureInfo.InvariantCulture) : 0;
 
                attr = keyframe.Attributes["zoom"];
-               ptz.Zoom = attr != null ? Double.Parse(attr.Value) : 0;
+               ptz.Zoom = attr != null ? Double.Parse(attr.Value, CultureInfo.InvariantCulture) : 0;
 
                attr = keyframe.Attributes["timecode"];
-               ptz.Timecode = attr != null ? Double.Parse(attr.Value) : 0;
+               ptz.Timecode = attr != null ? Double.Parse(attr.Value, CultureInfo.InvariantCulture) : 0;
 
                attr = keyframe.Attributes["time"];
                ptz.RealTimecode = attr != null ? attr.Value : string.Empty;

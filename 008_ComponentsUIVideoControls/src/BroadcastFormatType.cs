@@ -9,6 +9,7 @@ namespace Components.UI.VideoControls
         NTSCJ = 2,
         NTSCO = 3,
         PAL = 4,
-        Custom = 8
+        Custom = 8,
+        YV12 = 16
     }
 }

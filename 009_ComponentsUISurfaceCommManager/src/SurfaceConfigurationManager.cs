@@ -271,9 +271,8 @@ namespace Components.UI.SurfaceCommManager
                 if (switcher_IP.HasValue)
                     RemoteSurfAddr = switcher_IP.Value;
 
-                // The stored port is read but never used; the port always resets to 5958 here.
                 var switcher_Port = (System.Nullable<int>)surfaceKey.GetValue("cs_switcher_port");
-                RemoteSurfPort = 5958;
+                RemoteSurfPort = switcher_Port.HasValue && switcher_Port.Value != 0 ? switcher_Port.Value : 5958;
                 RemoteSurfPortStr = RemoteSurfPort.ToString();
 
                 // Get registry keys
@@ -358,15 +357,15 @@ namespace Components.UI.SurfaceCommManager
 
 			// Get registry key names
 			var registryKeyNames = surfaceKey.GetSubKeyNames();
-			// After this loop, index holds the last numeric subkey name that was parsed, so new
-			// keys are numbered after it. If there are no subkeys it stays -1 and the first new
-			// key is "0000". A name that fails to parse sets index to 0.
+			// After this loop, index holds the highest numeric subkey name, so new keys are
+			// numbered after it. If there are no subkeys it stays -1 and the first new key is "0000".
 			Int32 index = -1;
 			foreach (var registryKeyName in registryKeyNames)
 			{
-				if (Int32.TryParse(registryKeyName, out index))
+				if (Int32.TryParse(registryKeyName, out Int32 parsed))
 				{
-					if (index >= 0 && index <= 9999)
+					index = Math.Max(index, parsed);
+					if (parsed >= 0 && parsed <= 9999)
 					{
 						Microsoft.Win32.RegistryKey surfSubKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(RegistryPath + "\\" + registryKeyName, true);
 						var macAddress = (System.Nullable<long>)surfSubKey?.GetValue("MacAddress");

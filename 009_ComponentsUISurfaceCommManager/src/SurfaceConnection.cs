@@ -187,9 +187,7 @@ namespace Components.UI.SurfaceCommManager
                         // A reply of "~010..." gives "010", which is version 1.0.
                         string verStr = surface_response.Substring(indexOfVersionResponse + 1, 3); // <0x7E>010<00>007A1C F2050001 01F201
                         int versionNum = int.MaxValue;
-                        // On a parse failure TryParse sets versionNum to 0, which is below any
-                        // bundle version, so an update is always offered.
-                        int.TryParse(verStr, out versionNum);
+                        if (!int.TryParse(verStr, out versionNum)) versionNum = int.MaxValue;
                         double versionDbl = versionNum / 10d;
 
                         if (versionNum < versionInt)
@@ -205,9 +203,7 @@ namespace Components.UI.SurfaceCommManager
 
                     // Grab hw channel info
                     int richIndex = _HeartBeat.IndexOf("CH");
-                    // The check only makes sure one character follows "CH", yet Substring takes
-                    // two, so a heartbeat ending right after "CH" plus one digit throws.
-                    if (richIndex >= 0 && _HeartBeat.Length > (richIndex + 2))
+                    if (richIndex >= 0 && _HeartBeat.Length > (richIndex + 3))
                     {
                         string chStr = _HeartBeat.Substring(richIndex + 2, 2);
                         int hwChannel = -1;

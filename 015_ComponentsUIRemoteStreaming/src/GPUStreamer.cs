@@ -7,7 +7,6 @@ using System.Xml.Linq;
 using FrameWork.Communication3.CLR;
 using FrameWork.Win32Utilities;
 using Framework.UI.Localization;
-using Framework.UI.Video.HardwareCodecs.Host;
 using Framework.UI.Video.HardwareCodecs.Switcher;
 using Components.UI.RemoteStreaming.ViewModels;
 using Components.UI.RemoteStreaming.Plugins;
@@ -111,15 +110,11 @@ namespace Components.UI.RemoteStreaming
             }
         }
 
-        string _error = String.Empty;
-
         List<Tuple<Muxer, StreamConnectionPreset>> _PendingMuxers = new List<Tuple<Muxer, StreamConnectionPreset>>();
 
         #region GPULive
         public bool StartStreaming(StreamController controller)
         {
-            _error = String.Empty;
-
             Error = String.Empty;
 
             string strMessage = string.Empty;
@@ -332,7 +327,7 @@ namespace Components.UI.RemoteStreaming
                 message.Send("UI|streaming:response");
             }
 
-            if (psRecords.Count + psStreams.Count > 0)
+            if (psRecords.Count + psStreams.Count > 1)
             {
                 strMessage = LocalizedString.GetStringResource("StartingStreamsWithPresets") + " \"" + sPresetNames + "\"";
             }
@@ -689,7 +684,7 @@ namespace Components.UI.RemoteStreaming
                     {
                         Utilities.FrameworkDebugOutput("Call PostStopAPIExec for " + preset.Name, "STREAM" + controller.Index);
                         // The argument tells the preset whether the stop followed an error.
-                        preset.PostStopAPIExec(!String.IsNullOrEmpty(_error));
+                        preset.PostStopAPIExec(!String.IsNullOrEmpty(Error));
                     }
                 }
             }
@@ -706,8 +701,6 @@ namespace Components.UI.RemoteStreaming
 
         public bool StartSingleStream(StreamConnectionPreset preset, StreamController controller, bool restart = false)
         {
-            _error = String.Empty;
-
             Error = String.Empty;
 
             string message = String.Empty;
@@ -879,23 +872,21 @@ namespace Components.UI.RemoteStreaming
                 {
                     try
                     {
-                        // This reads Outputs[controller.Index] before the loop below can add it,
-                        // so it requires that the output already exists.
+                        while (_switcherRecord.Outputs.Count <= controller.Index)
+                        {
+                            RecordOutput output = _switcherRecord.AddDefaultItemToList("Outputs") as RecordOutput;
+
+                            if (output != null)
+                            {
+                                output.VideoOutputIndex = 0;
+                                output.AudioOutputIndex = 0;
+                            }
+                        }
+
                         RecordOutput record_input = _switcherRecord.Outputs[controller.Index];
 
                         if (!_controller.IsStreaming)
                         {
-                            while (_switcherRecord.Outputs.Count <= controller.Index)
-                            {
-                                RecordOutput output = _switcherRecord.AddDefaultItemToList("Outputs") as RecordOutput;
-
-                                if (output != null)
-                                {
-                                    output.VideoOutputIndex = 0;
-                                    output.AudioOutputIndex = 0;
-                                }
-                            }
-
                             record_input.AudioCodecSettings.NumChannels = controller.SelectedProfile.AudioChannels;
                             record_input.AudioCodecSettings.Bitrate = controller.SelectedProfile.AudioBitrate * 1000;
                             record_input.AudioCodecSettings.SampleRate = controller.SelectedProfile.SampleRate;
@@ -1303,7 +1294,7 @@ namespace Components.UI.RemoteStreaming
             if (preset.Plugin != null && !(preset.Plugin is RecordFile))
             {
                 Utilities.FrameworkDebugOutput("Call PostStopAPIExec for " + preset.Name, "STREAM" + controller.Index);
-                preset.PostStopAPIExec(!String.IsNullOrEmpty(_error));
+                preset.PostStopAPIExec(!String.IsNullOrEmpty(Error));
             }
 
             foreach (string newFile in newlyRecordedFiles)
@@ -1390,11 +1381,9 @@ namespace Components.UI.RemoteStreaming
 
                 bResult = false;
 
-                // _error is cleared at every start, and nothing shown here sets it, so this
-                // notification depends on it being set elsewhere.
-                if (!string.IsNullOrEmpty(_error))
+                if (!string.IsNullOrEmpty(Error))
                 {
-                    NotificationSystem.Instance.AddMessage(_error, PriorityLevel.Critical);
+                    NotificationSystem.Instance.AddMessage(Error, PriorityLevel.Critical);
                 }
             }
 

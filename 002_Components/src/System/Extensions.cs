@@ -252,6 +252,7 @@ namespace System
             List<T> storageList = new List<T>(items);
             if (collection != null && items != null)
             {
+                if (startIndex < 0 || startIndex > collection.Count) startIndex = collection.Count;
                 for (int i = storageList.Count - 1; i >= 0; i--)
                 {
                     T j = storageList[i];

@@ -185,7 +185,7 @@ namespace Components.UI.VideoControls.AppDesktop
             var desktopY = appDesktopWindow.Top;
 
             // Uses this instance's bounds, not appDesktopWindow's, when the two differ.
-            if (!PartOfAppIsWithinWindow(cords))
+            if (!PartOfAppIsWithinWindow(cords, appDesktopWindow))
             {
                 /* found that we were moving the app bc the input screen was different so, only move the screens if we're forcing the app to launch on a certain screen,
                  * note we're not sending the screen's bounds to PartOfAppIsWithinWindow as there would be no point, we're forcing app to behave like this to follow SOP, check out LAS-2314 + 2313*/

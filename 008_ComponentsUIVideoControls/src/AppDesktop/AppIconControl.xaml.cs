@@ -187,10 +187,10 @@ namespace Components.UI.VideoControls.AppDesktop
             /* #+1871, #+1877, #+1901 */
             ParentModel.ResetLaunchTryCount();
 
-            ParentModel.LaunchNormalizeOrMinimize(GetWindow(this), false);
+            ParentModel.LaunchNormalizeOrMinimize(Window.GetWindow(this), false);
             if (string.IsNullOrEmpty(ParentModel.ShortcutPrefix)) return;
 
-            var wsId = ProcessOrchestrator.Workspace(GetWindow(this));
+            var wsId = ProcessOrchestrator.Workspace(Window.GetWindow(this));
             // A negative workspace id means no workspace, so no open shortcut is sent.
             if (wsId >= 0)
                 Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(ParentModel.ShortcutPrefix + "_open", wsId);

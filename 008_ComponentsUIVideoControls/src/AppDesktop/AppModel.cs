@@ -30,7 +30,6 @@ using Framework.UI.Video;
 using Framework.UI.Video.ExternalApp;
 using FrameWork.Data.ExternalApp.settings.Types;
 using FrameWork.Win32Utilities;
-using FrameWork.Win32Utilities.Shortcuts;
 using Microsoft.Win32;
 using Brushes = System.Windows.Media.Brushes;
 using Icon = System.Drawing.Icon;
@@ -3285,7 +3284,7 @@ namespace Components.UI.VideoControls.AppDesktop
                     // Each app's saved minimized flag for this desktop's origin decides it. A
                     // saved 0 schedules a delayed move; a missing or other value marks it as not
                     // to be moved.
-                    var coords = SessionHandler.GetSessionHandler().GetXmlElement($"{process.Key.ToLower().Replace('\\', '-')}_app")?.Attribute("minimized_" + appDesktop.Left + "_" + appDesktop.Top);
+                    var coords = SessionHandler.GetSessionHandler().GetXmlElement($"{process.Value.FC4Name.ToLower().Replace('\\', '-')}_app")?.Attribute("minimized_" + appDesktop.Left + "_" + appDesktop.Top);
                     if (coords == null)
                     {
                         process.Value.AppIsNotExpectedToBeMoved = true;
@@ -3346,7 +3345,7 @@ namespace Components.UI.VideoControls.AppDesktop
             AppDesktopWindow.InstanceCount++;
 
             NATIVE_UTIL.SetWindowPos(
-                Process.GetCurrentProcess().Handle,
+                Process.GetCurrentProcess().MainWindowHandle,
                 (IntPtr)1,
                 0,
                 0,

@@ -79,7 +79,7 @@ namespace Components.UI.VideoControls.AppDesktop
             _updatesWebClient?.CancelAsync();
             foreach (var proc in GetProcesses().Select(x => x.Value).Where(proc => proc.IsRunning))
             {
-                AppDesktopWindow.CoordsSavedOnExit.Add(proc.FC4Name, proc.GetWindowCoords(0));
+                AppDesktopWindow.CoordsSavedOnExit[proc.FC4Name] = proc.GetWindowCoords();
             }
             KillAllProcesses();
         }
@@ -567,7 +567,7 @@ namespace Components.UI.VideoControls.AppDesktop
             var handler = SessionHandler.GetSessionHandler();
             foreach (var kvp in GetProcesses())
             {
-                handler.SetXmlElement(new XElement(kvp.Key.ToLower().Replace('\\','-') + "_app"), false);
+                handler.SetXmlElement(new XElement(kvp.Value.FC4Name.ToLower().Replace('\\','-') + "_app"), false);
             }
             handler.SaveSession();
         }

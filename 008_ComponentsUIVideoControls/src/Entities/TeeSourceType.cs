@@ -42,7 +42,9 @@ namespace Components.UI.VideoControls.Entities
         ext_output_audio_effects,
 
         // stringers
-        black
+        black,
+
+        Monitor
 
     }
 }

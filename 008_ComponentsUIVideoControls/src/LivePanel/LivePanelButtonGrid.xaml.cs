@@ -297,7 +297,7 @@ namespace Components.UI.VideoControls.LivePanel
             {
                 // A preset change needs a full rebind; the early return skips the span handling
                 // below.
-                if (e.PropertyName.Equals("SelectedPresetIndex"))
+                if (e.PropertyName.Equals("ActivePreset"))
                 {
                     SetupData();
 

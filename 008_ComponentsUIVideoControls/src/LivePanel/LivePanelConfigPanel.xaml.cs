@@ -7,7 +7,6 @@ using System.Windows.Data;
 using Components.UI.Controls;
 using Components.UI.Macros;
 using Components.UI.WindowedControls;
-using Components.UI.FileBrowsers;
 using Components.UI.Styles;
 using System.Windows.Input;
 
@@ -830,12 +829,12 @@ namespace Components.UI.VideoControls.LivePanel
 
                 // Button size boxes (columanspan and rowspan)
 
-                binding = new Binding("ColumnSpan") { Source = liveBtnData };
-                ButtonWidthComboBox.SetBinding(Selector.SelectedValuePathProperty, binding);
+                binding = new Binding("ColumnSpan") { Source = liveBtnData, Mode = BindingMode.OneWay };
+                ButtonWidthComboBox.SetBinding(ComboBox.TextProperty, binding);
                 ButtonWidthComboBox.SelectedIndex = ControlsHelper.ExtractNumbersAsInt(liveBtnData.ColumnSpan) - 1;
 
-                binding = new Binding("RowSpan") { Source = liveBtnData };
-                ButtonHeightComboBox.SetBinding(Selector.SelectedValuePathProperty, binding);
+                binding = new Binding("RowSpan") { Source = liveBtnData, Mode = BindingMode.OneWay };
+                ButtonHeightComboBox.SetBinding(ComboBox.TextProperty, binding);
                 ButtonHeightComboBox.SelectedIndex = ControlsHelper.ExtractNumbersAsInt(liveBtnData.RowSpan) - 1;
 
 

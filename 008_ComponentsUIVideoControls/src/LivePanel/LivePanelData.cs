@@ -10,7 +10,6 @@ using System.Timers;
 using System.Windows.Threading;
 using System.Windows;
 using System.Windows.Media;
-using Framework.Logging;
 using System.IO;
 using System.Windows.Media.Imaging;
 using Components.UI.Controls;
@@ -1116,9 +1115,7 @@ namespace Components.UI.VideoControls.LivePanel
         /// </summary>
         public void TriggerMacroOn()
         {
-            // The checked state is set the opposite way from the event name: ON stores false and
-            // OFF stores true.
-            CurrentCheckedState = false;
+            CurrentCheckedState = true;
             // Throws if no macro object exists, which is the case for a button whose ON and OFF
             // states were only ever "[none]".
             TheeLivePanelBtnMacros.TriggerOnEvent();
@@ -1129,7 +1126,7 @@ namespace Components.UI.VideoControls.LivePanel
         /// </summary>
         public void TriggerMacroOff()
         {
-            CurrentCheckedState = true;
+            CurrentCheckedState = false;
             TheeLivePanelBtnMacros.TriggerOffEvent();
         }
 

@@ -11,7 +11,6 @@ using Components.UI.RemoteStreaming.ViewModels;
 using Components.UI.RemoteStreaming.Items;
 using Components.UI.Config;
 using Components.UI.VideoControls;
-using NewTek.NDI;
 using FrameWork.Versions.CLR;
 using FrameWork.Versions.Base.CLR;
 
@@ -164,7 +163,7 @@ namespace Components.UI.RemoteStreaming.Plugins
       {
         newFilename = CleanupFilename(newFilename);
 
-        return Path.GetFullPath($"file://{destination}/{$"{newFilename}"}.{extension}");
+        return @"file://" + Path.GetFullPath($"{destination}/{$"{newFilename}"}.{extension}");
       }
 
       return @"file://" + unformattedPath;
@@ -186,17 +185,16 @@ namespace Components.UI.RemoteStreaming.Plugins
 
     private string CleanupFilename(string name)
     {
-      // Both indexes are moved one place left, so the removal also takes the character just before
-      // the first '%'. For example, "ab %x%" becomes "ab".
-      var firstIndex = name.IndexOf('%') - 1;
-      var lastIndex = name.LastIndexOf('%') - 1;
+      // Everything from the first '%' to the last one is removed. For example, "ab %x%" becomes "ab".
+      var firstIndex = name.IndexOf('%');
+      var lastIndex = name.LastIndexOf('%');
 
       if (firstIndex < 0)
       {
         return name;
       }
 
-      var text = name.Remove(firstIndex, (lastIndex - firstIndex) + 2);
+      var text = name.Remove(firstIndex, (lastIndex - firstIndex) + 1);
       return text.Trim();
     }
 

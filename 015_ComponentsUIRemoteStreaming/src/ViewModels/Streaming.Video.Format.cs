@@ -7,7 +7,6 @@ using Framework.UI.Commands;
 using Framework.UI.Localization;
 using Components.UI.VideoControls;
 using Components.UI.Services;
-using NewTek.NDI;
 using FrameWork.Versions.CLR;
 using Bitrate = Components.UI.VideoControls.Bitrate;
 using AudioBitrates = Components.UI.VideoControls.AudioBitrates;
@@ -375,7 +374,7 @@ namespace Components.UI.RemoteStreaming.ViewModels
             new XAttribute("audio_rate", this.SelectedAudioBitrate.Value),
             new XAttribute("audio_channels", this.SelectedAudioChannelFormat.NumberOfChannels),
             new XAttribute("samplerate", this.SelectedAudioSampleRate.SampleRate),
-            new XAttribute("keyframes", this.SelectedKeyframeRate)
+            new XAttribute("keyframes", this.SelectedKeyframeRate.Keyframes)
           )
         );
       }
@@ -390,10 +389,10 @@ namespace Components.UI.RemoteStreaming.ViewModels
 
       bool value = false;
 
-      // Only an object whose exact type is VideoFormat goes to the typed comparison here; any
-      // other object, including another StreamingVideoFormat, goes to base.Equals.
-      if (obj.GetType() == typeof(VideoFormat))
-        value = this.Equals((VideoFormat)obj);
+      // Only an object whose exact type is StreamingVideoFormat goes to the typed comparison here;
+      // any other object goes to base.Equals.
+      if (obj.GetType() == typeof(StreamingVideoFormat))
+        value = this.Equals((StreamingVideoFormat)obj);
       else
         value = base.Equals(obj);
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
 using Components.UI.VideoControls;
@@ -37,5 +38,10 @@ namespace Components.UI.RemoteStreaming.ViewModels
     /// Gets the UQHD video resolution.
     /// </summary>
     public static readonly VideoResolution UQHD = new VideoResolution(3840, 2160, false, true, true);
+
+    public VideoResolutionCollection(IList<VideoResolution> list)
+      : base(list)
+    {
+    }
   }
 }

@@ -45,7 +45,7 @@ namespace Components.UI.VideoControls.AppDesktop.Help
         /// </sumamry>
         public static readonly DependencyProperty IsBlueProductProperty =
               DependencyProperty.Register("IsBlueProduct", typeof(bool), typeof(HelpControl),
-               new PropertyMetadata(null));
+               new PropertyMetadata(false));
         // -----------------------------------------------
         // IsOrangeProduct
         // -----------------------------------------------
@@ -54,7 +54,7 @@ namespace Components.UI.VideoControls.AppDesktop.Help
         /// </sumamry>
         public static readonly DependencyProperty IsOrangeProductProperty =
               DependencyProperty.Register("IsOrangeProduct", typeof(bool), typeof(HelpControl),
-               new PropertyMetadata(null));
+               new PropertyMetadata(false));
         // -----------------------------------------------
         // ForwardOpacity
         // -----------------------------------------------
@@ -63,7 +63,7 @@ namespace Components.UI.VideoControls.AppDesktop.Help
         /// </sumamry>
         public static readonly DependencyProperty ForwardOpacityProperty =
               DependencyProperty.Register("ForwardOpacity", typeof(double), typeof(HelpControl),
-               new PropertyMetadata(null));
+               new PropertyMetadata(1.0));
 
         public double ForwardOpacity
         {
@@ -84,7 +84,7 @@ namespace Components.UI.VideoControls.AppDesktop.Help
         /// </sumamry>
         public static readonly DependencyProperty BackwardOpacityProperty =
               DependencyProperty.Register("BackwardOpacity", typeof(double), typeof(HelpControl),
-               new PropertyMetadata(null));
+               new PropertyMetadata(1.0));
 
         public double BackwardOpacity
         {

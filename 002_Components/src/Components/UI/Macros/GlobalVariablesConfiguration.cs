@@ -240,7 +240,7 @@ namespace Components.UI.Macros
         private void OnVisibilityChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // Requests to reset table data and ties request frequency to View visibility which is updated on View hide
-            if (Visibility == Visibility.Collapsed)
+            if (Visibility != Visibility.Visible)
             {
                 // GlobalVariablesConfigurationWindow is this window itself, and Close is cancelled
                 // by Window_Closing, so this only re-hides it.
@@ -255,6 +255,7 @@ namespace Components.UI.Macros
 
                 if (!m_am_subscribed)
                 {
+                    m_am_subscribed = true;
                     MacroVariables.GlobalVariablesChanged += OnGlobalVariablesChanged;
                 }
             }
@@ -430,13 +431,9 @@ namespace Components.UI.Macros
                     {
                         if (selectedCell.Item is DataRowView)
                         {
-                            var row = (selectedCell.Item as DataRowView).Row;
-
-                            var rowIdx = m_item_source.Rows.IndexOf(row);
-
-                            // Items is indexed by the table's row index, which assumes the view
-                            // order matches the row order.
-                            object rowItem = VariableDataGrid.Items[rowIdx];
+                            // The cell's own item, since the view order differs from the row order
+                            // once the grid is sorted.
+                            object rowItem = selectedCell.Item;
                             if (rowItem != null)
                             {
                                 if (!VariableDataGrid.SelectedItems.Contains(rowItem))
@@ -453,12 +450,12 @@ namespace Components.UI.Macros
             List<DataRow> rows = new List<DataRow>();
             foreach (var item in VariableDataGrid.SelectedItems)
             {
-                int index = VariableDataGrid.Items.IndexOf(item);
-                // Items outside the table's row range are skipped, such as the DataGrid's
-                // placeholder row for new entries.
-                if (index > -1 && index < m_item_source.Rows.Count)
+                // The row is taken from the item itself, not by its view index, which no longer
+                // matches the table's row index once the grid is sorted. The DataGrid's
+                // placeholder row for new entries is no DataRowView and is skipped.
+                if (item is DataRowView rowView)
                 {
-                    rows.Add(m_item_source.Rows[index]);
+                    rows.Add(rowView.Row);
                 }
             }
 

@@ -1,0 +1,13 @@
+namespace Components.UI.VideoControls.AppDesktop
+{
+    /// <summary>
+    /// The show commands of the Win32 ShowWindow call.
+    /// </summary>
+    public enum ShowWindowCommands
+    {
+        Hide = 0,
+        Normal = 1,
+        Minimized = 2,
+        Maximized = 3
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Components.UI.VideoControls
+{
+    /// <summary>
+    /// A transition selector's direction changed.
+    /// </summary>
+    public class TransitionDirectionChangedEventArgs : EventArgs
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Components.UI.RemoteStreaming.Items
+{
+  /// <summary>
+  /// An option a plug-in offers for its presets.
+  /// </summary>
+  public class SelectableItem
+  {
+    public string Name { get; set; }
+  }
+}

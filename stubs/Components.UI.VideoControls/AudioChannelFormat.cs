@@ -1,0 +1,12 @@
+// Stand-in for the video controls' audio channel layout option (outside work in Components.UI.VideoControls).
+namespace Components.UI.VideoControls
+{
+    public sealed class AudioChannelFormat
+    {
+        public int NumberOfChannels { get; set; }
+
+        public override bool Equals(object obj) { return obj is AudioChannelFormat other && other.NumberOfChannels == NumberOfChannels; }
+
+        public override int GetHashCode() { return NumberOfChannels; }
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for the video controls' list of audio channel layouts (outside work in Components.UI.VideoControls).
+using System.Collections.ObjectModel;
+
+namespace Components.UI.VideoControls
+{
+    public sealed class AudioChannelFormatCollection : ObservableCollection<AudioChannelFormat>
+    {
+        public AudioChannelFormatCollection()
+        {
+            Add(new AudioChannelFormat { NumberOfChannels = 2 });
+            Add(new AudioChannelFormat { NumberOfChannels = 1 });
+        }
+    }
+}

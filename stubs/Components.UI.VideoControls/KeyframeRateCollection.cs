@@ -1,0 +1,14 @@
+// Stand-in for the video controls' list of key-frame intervals (outside work in Components.UI.VideoControls).
+using System.Collections.ObjectModel;
+
+namespace Components.UI.VideoControls
+{
+    public sealed class KeyframeRateCollection : ObservableCollection<KeyframeRate>
+    {
+        public KeyframeRateCollection()
+        {
+            for (int seconds = 1; seconds <= 5; seconds++)
+                Add(new KeyframeRate { Keyframes = seconds });
+        }
+    }
+}

@@ -1,0 +1,26 @@
+// Stand-in for the video controls' frame rate value (outside work in Components.UI.VideoControls).
+namespace Components.UI.VideoControls
+{
+    public sealed class VideoFramerate
+    {
+        public int Numerator { get; }
+        public int Denominator { get; }
+
+        public VideoFramerate(int numerator, int denominator)
+        {
+            Numerator = numerator;
+            Denominator = denominator;
+        }
+
+        public override bool Equals(object obj)
+        {
+            var other = obj as VideoFramerate;
+            return other != null && other.Numerator == Numerator && other.Denominator == Denominator;
+        }
+
+        public override int GetHashCode()
+        {
+            return Numerator * 31 + Denominator;
+        }
+    }
+}

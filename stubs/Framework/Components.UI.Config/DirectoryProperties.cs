@@ -1,0 +1,46 @@
+// Stand-in for the config library's session folders (outside code): the folders come from the settings
+// file (/directories/<name>), or the user's video folder when none is set.
+using System;
+using System.IO;
+using FrameWork.Versions.CLR;
+
+namespace Components.UI.Config
+{
+    public static class DirectoryProperties
+    {
+        /// <summary>The kinds of shortcut directories and clip entries.</summary>
+        public enum ShortcutType
+        {
+            NONE,
+            Clip,
+            Still,
+            Audio,
+            Shortcut,
+            TransitionBoundFile,
+            DesktopAppsConfiguration,
+            ImportedPlaylists
+        }
+
+        /// <summary>The first folder of the kind.</summary>
+        public static string GetFirstDirectory(ShortcutType type)
+        {
+            return GetDirectories(type)[0];
+        }
+
+        /// <summary>The folders of the kind: the setting /directories/&lt;kind&gt; (folders separated by '|'), else
+        /// Configuration/&lt;kind&gt; beside the program.</summary>
+        public static System.Collections.Generic.List<string> GetDirectories(ShortcutType type)
+        {
+            string folders = Access.Setting("/directories/" + type);
+            return string.IsNullOrEmpty(folders)
+                ? new System.Collections.Generic.List<string> { Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Configuration", type.ToString()) }
+                : new System.Collections.Generic.List<string>(folders.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries));
+        }
+
+        public static string GetSavedStreamsDirectory()
+        {
+            string folder = Access.Setting("/directories/saved_streams");
+            return string.IsNullOrEmpty(folder) ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyVideos), "Streams") : folder;
+        }
+    }
+}

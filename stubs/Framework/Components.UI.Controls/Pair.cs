@@ -1,0 +1,8 @@
+// Stand-in for the controls library's mutable pair (outside code).
+
+namespace Components.UI.Controls
+{
+    public class Pair<TFirst, TSecond>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the services library's kinds of grab source (outside code).
+
+namespace Components.UI.Services.Interfaces.Entities
+{
+    public enum GrabSourceTypeEnum
+    {
+    }
+}

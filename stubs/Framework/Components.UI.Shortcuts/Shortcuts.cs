@@ -1,0 +1,141 @@
+// Stand-in for the shortcuts/macros library (outside code): a shortcut reaches the handlers attached to its
+// name in this process.
+using System;
+using System.Collections.Generic;
+
+namespace Components.UI.Shortcuts
+{
+    public class Shortcuts
+    {
+        private static readonly Shortcuts s_Instance = new Shortcuts();
+        private readonly Dictionary<string, EventHandler<ShortcutEventArgs>> m_Handlers = new Dictionary<string, EventHandler<ShortcutEventArgs>>(StringComparer.OrdinalIgnoreCase);
+
+        public static Shortcuts GetShortcuts()
+        {
+            return s_Instance;
+        }
+
+        public void AttachToShortcut(string name, EventHandler<ShortcutEventArgs> handler)
+        {
+            lock (m_Handlers)
+            {
+                EventHandler<ShortcutEventArgs> existing;
+                m_Handlers.TryGetValue(name, out existing);
+                m_Handlers[name] = existing + handler;
+            }
+        }
+
+        public void TriggerShortcut(string name)
+        {
+            TriggerShortcut(name, null);
+        }
+
+        /// <summary>Runs the shortcut: its handlers get the value.</summary>
+        public void TriggerShortcut(string name, object value)
+        {
+            var args = value as ShortcutEventArgs ?? new ShortcutEventArgs { Value = value };
+            args.ShortcutName = name;
+            Deliver(args);
+        }
+
+        /// <summary>Runs the shortcut as TriggerShortcut(name, value) does (the flag only tells whether a macro recorder may see it).</summary>
+        public void TriggerShortcut(string name, object value, bool record)
+        {
+            TriggerShortcut(name, value);
+        }
+
+        /// <summary>Runs the shortcut as TriggerShortcut(name, value) does; how it is queued and whether it is logged change nothing here.</summary>
+        public void TriggerShortcut(string name, object value, ShortcutProcessing processing, bool logged = true)
+        {
+            TriggerShortcut(name, value);
+        }
+
+        /// <summary>Keeps the state; with forceEvent its handlers are told even when the value did not change.</summary>
+        public void SetState(string name, object value, bool forceEvent)
+        {
+            SetState(name, value, null, forceEvent);
+        }
+
+        /// <summary>Registers a shortcut name made at run time; handlers attach to it as to any other.</summary>
+        public void AddDynamicShortcut(string name)
+        {
+            lock (m_Handlers)
+                if (!m_Handlers.ContainsKey(name))
+                    m_Handlers[name] = null;
+        }
+
+        public void SendShortcutToMacro(string name)
+        {
+            SendShortcutToMacro(name, null);
+        }
+
+        /// <summary>Reports the shortcut to the macro system (its handlers); a ShortcutEventArgs value carries named parameters.</summary>
+        public void SendShortcutToMacro(string name, object value)
+        {
+            var args = value as ShortcutEventArgs ?? new ShortcutEventArgs { Value = value };
+            args.ShortcutName = name;
+            Deliver(args);
+        }
+
+        private readonly Dictionary<string, object> m_States = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, EventHandler<FeedbackEventArgs>> m_StateHandlers = new Dictionary<string, EventHandler<FeedbackEventArgs>>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>Raised for every state set, for the web page of shortcut states.</summary>
+        public event EventHandler<FeedbackEventArgs> UpdateStateWebPage;
+
+        public void AttachToStateChange(string name, EventHandler<FeedbackEventArgs> handler)
+        {
+            lock (m_States)
+            {
+                EventHandler<FeedbackEventArgs> existing;
+                m_StateHandlers.TryGetValue(name ?? string.Empty, out existing);
+                m_StateHandlers[name ?? string.Empty] = existing + handler;
+            }
+        }
+
+        /// <summary>The state's value; null when it was never set.</summary>
+        public object GetState(string name)
+        {
+            lock (m_States)
+            {
+                object value;
+                return m_States.TryGetValue(name, out value) ? value : null;
+            }
+        }
+
+        /// <summary>Keeps the state and tells its handlers when it changed (always when force is set).</summary>
+        public void SetState(string name, object value, string senderName = null, bool force = false)
+        {
+            EventHandler<FeedbackEventArgs> handler;
+            lock (m_States)
+            {
+                object old;
+                if (m_States.TryGetValue(name, out old) && Equals(old, value) && !force)
+                    return;
+                m_States[name] = value;
+                m_StateHandlers.TryGetValue(name, out handler);
+            }
+            var args = new FeedbackEventArgs { ShortcutName = name, Value = value, SenderName = senderName };
+            handler?.Invoke(this, args);
+            UpdateStateWebPage?.Invoke(this, args);
+        }
+
+        /// <summary>The states set so far: &lt;shortcut_states&gt; with a &lt;state name value&gt; each.</summary>
+        public System.Xml.Linq.XElement GetShortcutStatesInfo()
+        {
+            var info = new System.Xml.Linq.XElement("shortcut_states");
+            lock (m_States)
+                foreach (var state in m_States)
+                    info.Add(new System.Xml.Linq.XElement("state", new System.Xml.Linq.XAttribute("name", state.Key), new System.Xml.Linq.XAttribute("value", state.Value ?? string.Empty)));
+            return info;
+        }
+
+        private void Deliver(ShortcutEventArgs args)
+        {
+            EventHandler<ShortcutEventArgs> handler;
+            lock (m_Handlers)
+                m_Handlers.TryGetValue(args.ShortcutName ?? string.Empty, out handler);
+            handler?.Invoke(this, args);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for the shortcuts library's compact surface DSK source delegate (outside code).
+using System.Collections.Generic;
+
+namespace Components.UI.Shortcuts
+{
+    public class TcsDskSrcDelegate : Delegate
+    {
+        public TcsDskSrcDelegate() : base("tcs_dsk_src", "tcs_dsk_src_delegate")
+        {
+            Init();
+        }
+
+        public override string[] Options => new[] { "dsk1", "dsk2" };
+        public override string[] ClientShortcuts => new string[0];
+
+    }
+}

@@ -1,0 +1,24 @@
+// Stand-in for the switcher library's column kinds (outside code).
+namespace Components.UI.Switcher.Interfaces.Constants
+{
+    public enum ColumnType
+    {
+        kColumnType_Input,
+        kColumnType_UmdFramebuffer,
+        kColumnType_FencedFramebuffer,
+        Input,
+        Network,
+        MediaPlayer,
+        HyperDeck,
+        MixEffect,
+        FrameBuffer,
+        Other,
+        VerticalConfiguration,
+        Image,
+        MaskLuminance,
+        VirtualDevice,
+        SIMPLE,
+        ME,
+        MACRO
+    }
+}

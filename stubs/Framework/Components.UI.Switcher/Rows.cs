@@ -1,0 +1,8 @@
+// Stand-in for the switcher library's switcher rows (outside code).
+
+namespace Components.UI.Switcher
+{
+    public enum Rows
+    {
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the switcher library's server of switcher events (outside code).
+
+namespace Components.UI.Switcher
+{
+    public class SwitcherEventsServer
+    {
+    }
+}

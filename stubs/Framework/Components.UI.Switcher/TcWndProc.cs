@@ -1,0 +1,8 @@
+// Stand-in for the switcher library's window message processing of the live window (outside code).
+
+namespace Components.UI.Switcher
+{
+    public class TcWndProc
+    {
+    }
+}

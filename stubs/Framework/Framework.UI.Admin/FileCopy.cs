@@ -1,0 +1,8 @@
+// Stand-in for the admin library's file copy helpers and media content reader (outside code).
+
+namespace Framework.UI.Admin
+{
+    public static class FileCopy
+    {
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the framework's trace logger (outside code).
+
+namespace Framework.UI.Logging
+{
+    public class Logger
+    {
+    }
+}

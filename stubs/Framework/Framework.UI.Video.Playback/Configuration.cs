@@ -1,0 +1,7 @@
+// Stand-in for the engine's playback configuration (outside code).
+namespace Framework.UI.Video.Playback
+{
+    public class Configuration : RootViewModel
+    {
+    }
+}

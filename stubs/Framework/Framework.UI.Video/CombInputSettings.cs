@@ -1,0 +1,38 @@
+// Stand-in for the engine's switcher input settings (outside code): plain state of this process.
+using System.Collections.Generic;
+using FrameWork.Data.Switcher.input_settings.Types;
+
+namespace Framework.UI.Video
+{
+    public class CombInputSettings : RootViewModel
+    {
+        public CombInputSettings(string path, string uiPath)
+        {
+            Path = path;
+            UiPath = uiPath;
+        }
+
+        public string Path { get; }
+        public string UiPath { get; }
+
+        /// <summary>The settings object whose ChangedAndSync accepts edits of these settings.</summary>
+        public RootViewModel Owner => this;
+
+        public SyncSettings SyncSetting { get; } = new SyncSettings();
+
+        /// <summary>The switcher's physical inputs, by input index.</summary>
+        public List<PhysicalInput> PhysicalInputs { get; } = new List<PhysicalInput>();
+
+        public class SyncSettings
+        {
+            public sync_settings_type.Types.clock_type Clock { get; set; }
+            public string NdiGenlockSourceName { get; set; } = string.Empty;
+        }
+
+        public class PhysicalInput
+        {
+            /// <summary>Index of the input this one backs up; -1 when it is no backup.</summary>
+            public int VideoFromSource { get; set; } = -1;
+        }
+    }
+}

@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using Components.UI.Macros;
+using Xunit;
+
+namespace Tests
+{
+    public class ComponentsMacrosTests
+    {
+        private class Notifier : BaseNotifier
+        {
+            public void Raise(string name) { NotifyPropertyChanged(name); }
+        }
+
+        [Fact]
+        public void MacroVariableNamesAreIdentifiers()
+        {
+            Assert.True(MacroVariables.IsVariableNameValid("Score_1"));
+            Assert.True(MacroVariables.IsVariableNameValid("_home"));
+            foreach (var bad in new[] { null, "", "1st", "two words", "{x}", "a-b" })
+                Assert.False(MacroVariables.IsVariableNameValid(bad));
+        }
+
+        [Fact]
+        public void GlobalsAreSavedAndLoadedBack()
+        {
+            string oldFile = MacroVariables.GlobalsFile;
+            string file = Path.Combine(Path.GetTempPath(), "globals-" + Guid.NewGuid() + ".xml");
+            int changes = 0;
+            EventHandler onChange = (s, e) => changes++;
+            MacroVariables.GlobalVariablesChanged += onChange;
+            try
+            {
+                MacroVariables.GlobalsFile = file;
+                MacroVariables.GlobalVars.Clear();
+                MacroVariables.GlobalVars["title"] = "Line 1\r\nLine <2>";
+                MacroVariables.GlobalVars["score"] = "3";
+                Assert.Equal(3, changes);
+                MacroVariables.SerializeGlobals();
+
+                MacroVariables.GlobalVars.Clear();
+                MacroVariables.LoadGlobals();
+                Assert.Equal(new Dictionary<string, string> { ["title"] = "Line 1\r\nLine <2>", ["score"] = "3" }, MacroVariables.GlobalVars);
+            }
+            finally
+            {
+                MacroVariables.GlobalVariablesChanged -= onChange;
+                MacroVariables.GlobalVars.Clear();
+                MacroVariables.GlobalsFile = oldFile;
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void RemoveNotificationHandlerDetachesEverySubscriber()
+        {
+            var notifier = new Notifier();
+            var seen = new List<string>();
+            ((INotifyPropertyChanged)notifier).PropertyChanged += (s, e) => seen.Add("a:" + e.PropertyName);
+            ((INotifyPropertyChanged)notifier).PropertyChanged += (s, e) => seen.Add("b:" + e.PropertyName);
+            notifier.Raise("X");
+            Assert.Equal(new[] { "a:X", "b:X" }, seen);
+
+            notifier.IgnoreRemoveHandlers = true;
+            notifier.RemoveNotificationHandler();
+            notifier.Raise("Y");
+            Assert.Equal(4, seen.Count);
+
+            notifier.IgnoreRemoveHandlers = false;
+            notifier.RemoveNotificationHandler();
+            notifier.Raise("Z");
+            Assert.Equal(4, seen.Count);
+        }
+
+        [Fact]
+        public void AddRangeAtIndexKeepsTheItemsOrder()
+        {
+            var list = new List<string> { "x", "y" };
+            list.AddRangeAtIndex(new[] { "a", "b" }, 1);
+            Assert.Equal(new[] { "x", "a", "b", "y" }, list);
+            list.AddRangeAtIndex(new[] { "c", "d" }, 99);
+            Assert.Equal(new[] { "x", "a", "b", "y", "c", "d" }, list);
+        }
+    }
+}
