@@ -19,6 +19,11 @@ namespace Components.UI.Switcher.Interfaces.Constants
         VirtualDevice,
         SIMPLE,
         ME,
-        MACRO
+        MACRO,
+        PtzInput,
+        srcDDR,
+        srcMeRow,
+        srcFb,
+        srcUserCategory
     }
 }

@@ -24,5 +24,23 @@ namespace Components.UI.Switcher
         public SourceUsage SourceUsage { get; set; }
         public string CustomLongName { get; set; }
         public string Title => CustomLongName;
+
+        /// <summary>The input settings of the column's physical input; null for other columns.</summary>
+        public Framework.UI.Video.IInput Input { get; set; }
+        public int? SwitcherInputNumber { get; set; }
+        public string SwitcherModuleId { get; set; }
+        public bool IsUserDdr { get; set; }
+        /// <summary>The physical inputs a DDR column plays through; null when none.</summary>
+        public int? DdrSourceA { get; set; }
+        public int? DdrSourceB { get; set; }
+        /// <summary>What a frame buffer column holds; null when empty.</summary>
+        public BufferItem BufferDataItem { get; set; }
+
+        /// <summary>What a frame buffer holds.</summary>
+        public class BufferItem
+        {
+            /// <summary>Whether the item has settings of its own (a title).</summary>
+            public bool HasConfigure { get; set; }
+        }
     }
 }

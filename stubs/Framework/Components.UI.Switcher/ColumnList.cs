@@ -1,11 +1,12 @@
 // Stand-in for the switcher library's column list (outside code): plain state of this process.
 using System.Collections.ObjectModel;
+using System.Collections.Generic;
 using System.Linq;
 using Framework.UI.Video;
 
 namespace Components.UI.Switcher
 {
-    public class ColumnList
+    public class ColumnList : System.Collections.Generic.IEnumerable<Column>
     {
         private static readonly ColumnList s_Instance = new ColumnList();
 
@@ -27,5 +28,21 @@ namespace Components.UI.Switcher
         {
             return Columns.FirstOrDefault(x => x.Id == id);
         }
+
+        /// <summary>The column whose id is the name, ignoring case; null when there is none.</summary>
+        public Column GetColumnByName(string name)
+        {
+            return Columns.FirstOrDefault(x => string.Equals(x.Id, name, System.StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>The column at the column index; null when there is none.</summary>
+        public Column GetColumn(int columnIndex)
+        {
+            return Columns.FirstOrDefault(x => x.ColumnIndex == columnIndex);
+        }
+
+        public IEnumerator<Column> GetEnumerator() { return Columns.GetEnumerator(); }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 }

@@ -29,10 +29,34 @@ namespace Framework.UI.Video
             public string NdiGenlockSourceName { get; set; } = string.Empty;
         }
 
-        public class PhysicalInput
+        public class PhysicalInput : IInput
         {
+            public ImageTransform Transform { get; } = new ImageTransform();
+            public bool PremultipliedAlpha { get; set; }
+            public ObjectTrackingSettings ObjectTracking { get; } = new ObjectTrackingSettings();
+            public SettingsGroup Crop { get; } = new SettingsGroup();
+
             /// <summary>Index of the input this one backs up; -1 when it is no backup.</summary>
             public int VideoFromSource { get; set; } = -1;
+        }
+
+        public class ImageTransform
+        {
+            public physical_input_type.Types.image_transform_type.Types.rotation_type Rotation { get; set; }
+        }
+
+        /// <summary>A group of an input's settings that the engine can put back to its defaults.</summary>
+        public class SettingsGroup
+        {
+            public void RestoreDefaults(bool sync)
+            {
+                // The values and their defaults live in the engine, which is not here.
+            }
+        }
+
+        public class ObjectTrackingSettings : SettingsGroup
+        {
+            public SettingsGroup Limit { get; } = new SettingsGroup();
         }
     }
 }
