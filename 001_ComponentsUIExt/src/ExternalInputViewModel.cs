@@ -1,14 +1,11 @@
 using Components.UI.Config;
-using FrameWork.Data.WebServer.dictionary;
 using FrameWork.Win32Utilities;
 using Framework.UI;
 using Framework.UI.Video;
 using Framework.UI.Video.External;
-using Framework.UI.Video.Mix;
 using Framework.UI.Video.Network;
 using Framework.UI.Video.Network.Output;
 using Framework.UI.Video.WebServer;
-using Framework.UI.Video.Wpf;
 using FrameWork.Versions.CLR;
 using static NewTek.NDIlib;
 using System;
@@ -283,7 +280,8 @@ namespace Components.UI.Ext
                             }
                             remoteIdx++;
 
-                            changesFound = true;
+                            // Only a source new in this pass changes the list.
+                            changesFound |= oNdiInSourceSettings != null;
                         }
                     }
                     // Any NDI entry the finder did not report in this pass is dropped. Entries of
@@ -295,6 +293,8 @@ namespace Components.UI.Ext
                             continue;
 
                         m_ExtInSourceList.Remove(src);
+                        changesFound = true;
+                        NDISourceOffline?.Invoke(this, new NDISourceOfflineArgs(src as NDISourceModel));
                     }
                     if (changesFound && NDISourceListUpdated != null)
                     {

@@ -390,10 +390,8 @@ namespace NDIViewer
 
             Left   = displaysLeftMost[0].CurrentDisplayMode.Left      / dpiScale;
             Top    = displaysTopMost[0].CurrentDisplayMode.Top        / dpiScale;
-            // Left and Top already hold DIP values at this point, but they are subtracted here
-            // from pixel coordinates before the division.
-            Width  = (displaysRightMost.Last().CurrentDisplayMode.Left + displaysRightMost.Last().CurrentDisplayMode.Width - Left) / dpiScale;
-            Height = (displaysBottomMost.Last().CurrentDisplayMode.Top + displaysBottomMost.Last().CurrentDisplayMode.Height - Top) / dpiScale;
+            Width  = (displaysRightMost.Last().CurrentDisplayMode.Left + displaysRightMost.Last().CurrentDisplayMode.Width - displaysLeftMost[0].CurrentDisplayMode.Left) / dpiScale;
+            Height = (displaysBottomMost.Last().CurrentDisplayMode.Top + displaysBottomMost.Last().CurrentDisplayMode.Height - displaysTopMost[0].CurrentDisplayMode.Top) / dpiScale;
 
             // Runs only when two displays are in the layout.
             if (displaysLeftMost.Count > 1)
@@ -440,15 +438,14 @@ namespace NDIViewer
 
                 var margin_calc = new Thickness(0.0);
 
-                margin_calc.Top = (displays[i].CurrentDisplayMode.Top - Top) / dpiScale;
+                margin_calc.Top = (displays[i].CurrentDisplayMode.Top - displaysTopMost[0].CurrentDisplayMode.Top) / dpiScale;
 
                 double leftSpacing = 0.0;
                 var idx = displaysLeftMost.IndexOf(displays[i]);
                 if (idx > 0)
                 {
-                    // The gap between this display and the one to its left, in pixels, is used as
-                    // the left margin without being divided by dpiScale.
-                    leftSpacing = displaysLeftMost[idx].CurrentDisplayMode.Left - (displaysLeftMost[idx - 1].CurrentDisplayMode.Left + displaysLeftMost[idx - 1].CurrentDisplayMode.Width);
+                    // The gap between this display and the one to its left.
+                    leftSpacing = (displaysLeftMost[idx].CurrentDisplayMode.Left - (displaysLeftMost[idx - 1].CurrentDisplayMode.Left + displaysLeftMost[idx - 1].CurrentDisplayMode.Width)) / dpiScale;
                 }
 
                 var width_calc  = displays[i].CurrentDisplayMode.Width  / dpiScale;
@@ -870,7 +867,7 @@ namespace NDIViewer
 
         private void OnBrowseMediaClicked(object sender, ComboActionEventArgs e)
         {
-            if (e.Action != ComboAction.Browse)
+            if (e.Action != ComboAction.AddMedia)
                 return;
 
             ExtSourcesMenu sourcesMenu = sender as ExtSourcesMenu;
@@ -1336,9 +1333,7 @@ namespace NDIViewer
             MouseEventArgs    mouseEventArg = null;
             bool                 rerouteMouseFocus = false;
             bool                 mouseInput = true;
-            // This is only the millisecond part of the current time, from 0 to 999, and not a
-            // monotonic tick count.
-            int                  timeFromTick = new TimeSpan(DateTime.Now.Ticks).Milliseconds;
+            int                  timeFromTick = Environment.TickCount;
 
             switch (msg)
             {

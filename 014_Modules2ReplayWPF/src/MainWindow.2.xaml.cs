@@ -19,10 +19,11 @@ using Components.UI.VideoControls;
 using Framework.UI.Converters;
 using Framework.UI.Video;
 using Modules2.Replay.WPF;
+using Modules2.Replay.WPF.Controls;
 
 namespace Modules2.Replay.WPF
 {
-	public partial class MainWindow : Window, INotifyPropertyChanged, ControlsHelper.IHasSwitcherHwnd
+	public partial class MainWindow
 	{
 
 

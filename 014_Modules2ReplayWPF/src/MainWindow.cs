@@ -18,10 +18,7 @@ using System.Windows.Interop;
 using Components.UI.Macros;
 
 using Framework.UI;
-using Framework.UI.Admin.Models;
 using Framework.UI.Graphics;
-using Framework.UI.Publishing.Composition;
-using Framework.UI.Publishing.Providers;
 using Framework.UI.Video;
 using Framework.Versions;
 
@@ -30,23 +27,17 @@ using Components.UI.Shortcuts;
 using Components.UI.Styles;
 using Components.UI.VideoControls;
 
-using FrameWork.Data.Remote;
 using FrameWork.Win32Utilities.CLR;
 
-using Framework.Communication;
-using FrameWork.Communication.CLR;
-
-using Framework.Publishing;
-using Framework.Publishing.Models;
-
 using FrameWork.Display.CLR;
+using Modules2.Replay.WPF.Controls;
 
 namespace Modules2.Replay.WPF
 {
 	/// <summary>
 	/// Interaction logic for MainWindow.xaml
 	/// </summary>
-	public partial class MainWindow : Window, INotifyPropertyChanged, ControlsHelper.IHasSwitcherHwnd
+	public partial class MainWindow
 	{
 		/// <summary>
 		/// Set the current active mode and send a shortcut for programmable controllers to react
@@ -518,8 +509,8 @@ namespace Modules2.Replay.WPF
 			if ( OutputModel.Mode.ePlaylist != GetCurrentOutputActiveMode() )
 				m_main_model.Output( m_main_model.ActiveOutput ).ActiveMode = OutputModel.Mode.ePlaylist;
 
-			SwitcherConfig switcherConfig = theController.GetSwitcherConfig();
-			AudioMixer audioMixer = theController.GetAudioMixer();
+			SwitcherConfig switcherConfig = m_controller_main.GetSwitcherConfig();
+			AudioMixer audioMixer = m_controller_main.GetAudioMixer();
 			if ( switcherConfig != null && audioMixer != null )
 			{
 				// While rendering, the active output is duplicated on all outputs for both video
@@ -826,9 +817,9 @@ namespace Modules2.Replay.WPF
 					if ( !String.IsNullOrEmpty( menuItem.Tag as string ) )
 					{
 						double level = FixedConvert.ToDouble( menuItem.Tag as string );
-						// A disabled clip is shown by checking every preset below -60, which is
+						// A disabled clip is shown by checking every preset below -59.8, which is
 						// the mute entry.
-						if ( foundEnableSetting == false && level < -60 )
+						if ( foundEnableSetting == false && level < -59.8 )
 						{
 							menuItem.IsChecked = true;
 						}

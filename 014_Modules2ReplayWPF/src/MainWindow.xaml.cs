@@ -4,9 +4,6 @@ namespace Modules2.Replay.WPF
 
     using Framework.UI.Video;
     using Framework.UI.Video.WebServer;
-    using FrameWork.Data.CLR;
-    using FrameWork.Display.CLR.x64;
-    using FrameWork.Versions.CLR.x64;
     using Framework.Versions;
     using Microsoft.Win32;
     using System;
@@ -21,10 +18,9 @@ namespace Modules2.Replay.WPF
     using DocumentFormat.OpenXml.Packaging;
     using DocumentFormat.OpenXml.Spreadsheet;
     using Components.UI.Config;
+    using Components.UI.Controls;
     using Components.UI.Controls.ControlsHelper;
     using Components.UI.Ext;
-    using Components.UI.FileBrowsers;
-    using Components.UI.Publishing;
     using Components.UI.Macros;
     using Components.UI.Shortcuts;
     using Components.UI.Styles;
@@ -33,11 +29,8 @@ namespace Modules2.Replay.WPF
     using Framework.UI.Admin;
     using Framework.UI.Localization;
     using Framework.UI.Graphics;
-    using FrameWork.Win32Utilities.CLR.x64;
     using System.IO;
     using System.Xml.Linq;
-    using Components.UI.Ext.Intersite.NDI;
-    using Savanna.NDI;
     using System.Windows.Markup;
     using System.Collections.Generic;
     using System.Runtime.CompilerServices;
@@ -114,7 +107,7 @@ namespace Modules2.Replay.WPF
 
                 // Exit code 0 is treated as a successful eject. Any other code reports that the
                 // device is still in use.
-                if (ejectDriveProcess.ExitCode == 0)
+                if (ejectDriveProcess != null && ejectDriveProcess.ExitCode == 0)
                 {
                     NotificationSystem.Instance.AddMessage("Your external device can now be safely removed from the system.", PriorityLevel.INFO);
                 }
@@ -499,7 +492,7 @@ namespace Modules2.Replay.WPF
             {
                 // Create writes a new package at this path. Disposing the document saves the parts
                 // added inside the block.
-                using (SpreadsheetDocument spreadsheetDocument = SpreadsheetDocument.Create(fileName, SpreadsheetDocumentType.Workbook))
+                using (SpreadsheetDocument spreadsheetDocument = SpreadsheetDocument.Create(fileName, DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook))
                 {
                     WorkbookPart workbookpart = spreadsheetDocument.AddWorkbookPart();
                     workbookpart.Workbook = new Workbook();
@@ -931,7 +924,6 @@ namespace Modules2.Replay.WPF
                     }
                     while (!m_main_model.TimecodeConfiguration.Owner.ChangedAndSync(cb));
                 }
-            }
             // Each call adds one config per input to the existing list without clearing it first.
             for (int i = 0; i < m_main_model.TimecodeConfiguration.Inputs.Count; i++)
             {
@@ -940,6 +932,7 @@ namespace Modules2.Replay.WPF
                     m_TimecodeInputConfigList = new List<TimecodeInputConfig>();
                 }
                 this.m_TimecodeInputConfigList.Add(new TimecodeInputConfig(i, m_main_model.TimecodeConfiguration.Inputs[i], m_ProductionClockModel));
+            }
             }
         }
         private void MessageBox(string key)

@@ -1,12 +1,11 @@
 using Components.UI.Config;
 using FrameWork.Display.CLR;
 using Framework.UI.Video;
-using Processing.Ndi.Interop;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Extensions;
+using static System.Extensions;
 using System.Globalization;
 using System.Linq;
 using System.Numerics;
@@ -20,6 +19,8 @@ using System.Windows.Threading;
 using System.Xml.Linq;
 using System.Runtime.ExceptionServices;
 using Components.UI.Shortcuts;
+using Components.UI.DDR;
+using Modules2.Replay.WPF.Controls;
 
 namespace Modules2.Replay.WPF
 {
@@ -81,7 +82,7 @@ namespace Modules2.Replay.WPF
         /// PtzValue is mutated in place by the callers of GetCurrentValue, so these two objects are
         /// the live state for each output.
         /// </summary>
-        readonly Dictionary<int, PtzValue> m_CurrentValue = new Dictionary<int, PtzValue>{ { 0, new PtzValue(0,0,0,"0",0) }, { 1, new PtzValue(0, 0, 0, "0", 0) } };
+        readonly Dictionary<int, PtzValue> m_CurrentValue = new Dictionary<int, PtzValue>{ { 0, new PtzValue { RealTimecode = "0" } }, { 1, new PtzValue { RealTimecode = "0" } } };
         readonly ConcurrentQueue<PtzValue> m_AutoKfQueue = new ConcurrentQueue<PtzValue>();
 
         private PtzValue m_InitPtzValue;
@@ -334,7 +335,7 @@ namespace Modules2.Replay.WPF
                 _prevDy = 0;
                 Instance.m_IsInPtz = true;
 
-                Instance.m_InitPtzValue = new PtzValue(GetCurrentValue(CurrentOutputIndex));
+                Instance.m_InitPtzValue = GetCurrentValue(CurrentOutputIndex).Copy();
 
                 XY = GetCursorPosition();
                 Instance.m_InitVector = new Vector2((float)XY.X, (float)XY.Y);
@@ -460,6 +461,7 @@ namespace Modules2.Replay.WPF
 
                 Point topLeftGrid = Instance.m_CurrentPreview.HudGrid.TransformToAncestor(Application.Current.MainWindow)
                                                              .Transform(new Point(0, 0));
+                topLeftGrid = Application.Current.MainWindow.PointToScreen(topLeftGrid);
                 Rect gridRect = new Rect(topLeftGrid.X * dpiScalar, topLeftGrid.Y * dpiScalar, Instance.m_CurrentPreview.HudGrid.ActualWidth * dpiScalar, Instance.m_CurrentPreview.HudGrid.ActualHeight * dpiScalar);
 
                 if (outside && !gridRect.Contains(mouseLocation))
@@ -626,6 +628,7 @@ namespace Modules2.Replay.WPF
         public static void CenterPtz()
         {
             var values = GetCurrentValue(CurrentOutputIndex);
+            values.Pan = 0; values.Tilt = 0; values.Zoom = 0;
             Instance.m_PtzServer?.Send("playback:command", false, string.Format("<ntk_ptz_pan_tilt_zoom output_idx=\"{0}\" pan=\"{1}\" tilt=\"{2}\" zoom=\"{3}\"/>", CurrentOutputIndex, 0, 0, 0));
         }
 
@@ -651,7 +654,7 @@ namespace Modules2.Replay.WPF
         {
             Instance.m_Tc[outputIndex] = tc;
             var ptzValues = GetCurrentValue(outputIndex);
-            ptzValues.UITimecode = Instance.m_Tc[outputIndex];
+            ptzValues.Timecode = Instance.m_Tc[outputIndex];
         }
 
         public static double GetTC(int outputIndex)
@@ -693,7 +696,7 @@ namespace Modules2.Replay.WPF
             {
                 if ((DateTime.UtcNow - Instance.m_PtzSampleTime).TotalMilliseconds >= 100)
                 {
-                    Instance.m_AutoKfQueue.Enqueue(new PtzValue(values));
+                    Instance.m_AutoKfQueue.Enqueue(values.Copy());
                     Instance.m_PtzSampleTime = DateTime.UtcNow;
                     if (!Instance.m_DispatcherTimer.IsEnabled) Instance.m_DispatcherTimer.Start();
                 }
@@ -809,10 +812,19 @@ namespace Modules2.Replay.WPF
                     Shortcuts.GetShortcuts().TriggerShortcut("keyframe_previous");
                 }
 
+                m_ControllerState["y"] = refresh;
+                m_ControllerState["x"] = videowall;
+                m_ControllerState["b"] = panic;
+                m_ControllerState["a"] = transition;
+                m_ControllerState["rs"] = e_stop;
+                m_ControllerState["ls"] = drive;
+                m_ControllerState["shuttle"] = shuttle;
+                m_ControllerState["pan"] = pan;
+                m_ControllerState["tilt"] = tilt;
+                m_ControllerState["zoom"] = zoom;
+
                 // When the sticks return to centre, one final zero-delta update is sent so the
-                // last position is sent and keyframed. The early return then skips saving button
-                // states, so a button released while the sticks are idle stays recorded as
-                // pressed.
+                // last position is sent and keyframed.
                 if (XDelta == 0 && YDelta == 0 && ZDelta == 0)
                 {
                     if (!m_ControllerStopped)
@@ -842,16 +854,6 @@ namespace Modules2.Replay.WPF
 
                 m_ControllerStopped = false;
 
-                m_ControllerState["y"] = refresh;
-                m_ControllerState["x"] = videowall;
-                m_ControllerState["b"] = panic;
-                m_ControllerState["a"] = transition;
-                m_ControllerState["rs"] = e_stop;
-                m_ControllerState["ls"] = drive;
-                m_ControllerState["shuttle"] = shuttle;
-                m_ControllerState["pan"] = pan;
-                m_ControllerState["tilt"] = tilt;
-                m_ControllerState["zoom"] = zoom;
 
 
             }

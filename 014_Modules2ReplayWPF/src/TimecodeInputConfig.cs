@@ -3,7 +3,6 @@ using System.ComponentModel;
 
 using Components.UI.Config;
 using FrameWork.Data.Timecode.Input;
-using Framework.UI.Video.Timecode;
 
 namespace Modules2.Replay.WPF
 {

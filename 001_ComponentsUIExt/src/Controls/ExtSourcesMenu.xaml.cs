@@ -109,7 +109,7 @@ namespace Components.UI.Ext.Controls
 
                                                     if (subSubItemInfo == null)
                                                     {
-                                                        return;
+                                                        continue;
                                                     }
 
                                                     if (subSubItemInfo.DisplayItemLabel == displayItemLabel && subSubItemInfo.GetType() != typeof(MediaFileModel))
@@ -407,7 +407,7 @@ namespace Components.UI.Ext.Controls
                                 // An item of type None whose label is the localized "None" gets no
                                 // submenu entry. Instead the group entry itself becomes clickable,
                                 // and MenuItem_Click selects the group's first item.
-                                if (orlModel.Type != VideoSource.None || !String.Equals(orlModel.DisplayItemLabel, LocalizedString.GetStringResource("None")))
+                                if (orlModel.Type != ExternalSourceModel.TypeEnum.Disconnect || !String.Equals(orlModel.DisplayItemLabel, LocalizedString.GetStringResource("None")))
                                 {
                                     bool found = false;
                                     foreach (var x in groupMenu.Items)

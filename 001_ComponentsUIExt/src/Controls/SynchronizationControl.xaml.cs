@@ -72,9 +72,8 @@ namespace Components.UI.Ext.Controls
 		#region Internal Methods
 
 		/// <summary>
-		/// Display names in ClockOption order. UpdateSyncSettings compares the selection against
-		/// fixed English text, so these only map to a clock when the resource returns that same
-		/// text.
+		/// Display names in ClockOption order. UpdateSyncSettings maps the selection back to its
+		/// clock through these names.
 		/// </summary>
 		public readonly string[] CLOCK_NAMES = new string[]{
 					LocalizedString.GetStringResource("InternalVideoClock"),
@@ -282,7 +281,7 @@ namespace Components.UI.Ext.Controls
 			}
 			else
 			{
-				if (Utilities.HasNewTekHardware())
+				if (Utilities.HasZennoNiaHardware())
 				{
 					ClockTypeStr = LocalizedString.GetStringResource("InternalVideoClock");
                 }
@@ -368,7 +367,7 @@ namespace Components.UI.Ext.Controls
 			// video and SDI clocks are both dropped.
 			for (int i = 0; i < (int)ClockOption.count; i++)
 			{
-				if (!Utilities.HasNewTekHardware())
+				if (!Utilities.HasZennoNiaHardware())
 				{
 					if (_UsingThirdPartyHardware)
 					{
@@ -430,7 +429,7 @@ namespace Components.UI.Ext.Controls
 				{
 					if (_SwitcherInputSettings != null && !string.IsNullOrEmpty(ClockTypeStr) && _ExtOutputSettings != null)
 					{
-						if (ClockTypeStr.Equals("Internal Video Clock"))
+						if (ClockTypeStr.Equals(CLOCK_NAMES[(int)ClockOption.clock_type_internal_video_clock]))
 						{
 							_SwitcherInputSettings.SyncSetting.Clock = sync_settings_type.Types.clock_type.internal_video_clock;
 							ShowCenterClockFrequency = true;
@@ -438,7 +437,7 @@ namespace Components.UI.Ext.Controls
 							HideGenlockGrid = true;
 							_ExtOutputSettings.GenlockType.GenlockEnabled = false;
 						}
-						else if (ClockTypeStr.Equals("Internal System Clock"))
+						else if (ClockTypeStr.Equals(CLOCK_NAMES[(int)ClockOption.clock_type_internal_system_clock]))
 						{
 							_SwitcherInputSettings.SyncSetting.Clock = sync_settings_type.Types.clock_type.internal_system_clock;
 							ShowCenterClockFrequency = true;
@@ -446,7 +445,7 @@ namespace Components.UI.Ext.Controls
 							HideGenlockGrid = true;
 							_ExtOutputSettings.GenlockType.GenlockEnabled = false;
 						}
-						else if (ClockTypeStr.Equals("Internal GPU Clock"))
+						else if (ClockTypeStr.Equals(CLOCK_NAMES[(int)ClockOption.clock_type_internal_GPU_clock]))
 						{
 							_SwitcherInputSettings.SyncSetting.Clock = sync_settings_type.Types.clock_type.internal_gpu_clock;
 							ShowCenterClockFrequency = true;
@@ -454,24 +453,24 @@ namespace Components.UI.Ext.Controls
 							HideGenlockGrid = true;
 							_ExtOutputSettings.GenlockType.GenlockEnabled = false;
 						}
-						else if (ClockTypeStr.Equals("Genlock To External Video Clock (SDI)"))
+						else if (ClockTypeStr.Equals(CLOCK_NAMES[(int)ClockOption.clock_type_external_video_clock]))
 						{
 							_SwitcherInputSettings.SyncSetting.Clock = sync_settings_type.Types.clock_type.external_video_clock;
 							// The center clock frequency is shown for SDI genlock only on NewTek
 							// hardware; external genlock is turned on only with third-party
 							// hardware.
-							ShowCenterClockFrequency = Utilities.HasNewTekHardware() ? true : false;
+							ShowCenterClockFrequency = Utilities.HasZennoNiaHardware() ? true : false;
 							ShowExternalGenlockSettings = true;
 							HideGenlockGrid = false;
 							_ExtOutputSettings.GenlockType.GenlockEnabled = _UsingThirdPartyHardware ? true : false;
 						}
-						else if (ClockTypeStr.Equals("Genlock To External NDI Source"))
+						else if (ClockTypeStr.Equals(CLOCK_NAMES[(int)ClockOption.clock_type_external_NDI_genlock]))
 						{
 							_SwitcherInputSettings.SyncSetting.Clock = sync_settings_type.Types.clock_type.external_ndi_genlock;
 							// Pushes the chosen NDI source name along with the clock type, so
 							// switching to NDI reapplies the last selection.
 							UpdateNDIGenlockSetting();
-							ShowCenterClockFrequency = Utilities.HasNewTekHardware() ? true : false;
+							ShowCenterClockFrequency = Utilities.HasZennoNiaHardware() ? true : false;
 							ShowExternalGenlockSettings = false;
 							HideGenlockGrid = false;
 							_ExtOutputSettings.GenlockType.GenlockEnabled = false;

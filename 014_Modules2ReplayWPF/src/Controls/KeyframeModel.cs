@@ -77,7 +77,7 @@ namespace Modules2.Replay.WPF.Controls
 
 			// Hidden keyframes are also disabled on the keyframe itself and the preview is
 			// refreshed.
-			if (beyondInTime || loc < 0 || curLoc > totalTime || loc >= view.Width)
+			if (beyondInTime || loc < 0 || curLoc > 1 || loc >= view.Width)
 			{
 				this.Visible = false;
 				Keyframe.IsEnabled = false;
@@ -87,7 +87,7 @@ namespace Modules2.Replay.WPF.Controls
 			{
 				this.Visible = true;
 				Keyframe.IsEnabled = true;
-				if (double.IsNaN(loc) || double.IsNegativeInfinity(loc))
+				if (double.IsNaN(curLoc) || double.IsNegativeInfinity(curLoc))
 					loc = 0;
 				view.SetKf((int)loc, ENABLED_COLOR, 8);
 			}

@@ -158,12 +158,11 @@ namespace Modules2.Replay.WPF.Controls
          {
             foreach (KfViewDelta change in changes.Flush())
             {
-               // An out-of-range change stops processing of the whole flushed batch, not just that
-               // change.
+               // An out-of-range change is skipped; the rest of the flushed batch is still written.
                if (change.SrcRect.X >= this.Width || change.SrcRect.X < 0)
-                  return;
+                  continue;
                if (change.SrcRect.Height > this.Height)
-                  return;
+                  continue;
                try
                {
                   source?.WritePixels(change.SrcRect, change.Data, change.Stride, 0);

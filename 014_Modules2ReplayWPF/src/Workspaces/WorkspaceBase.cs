@@ -6,7 +6,6 @@ using System.Windows.Markup;
 using Modules2.Replay.WPF.Controls;
 using Framework.UI.Commands;
 using Framework.UI.Localization;
-using Framework.UI.Publishing;
 using Microsoft.VisualBasic;
 
 namespace Modules2.Replay.WPF.Workspaces
@@ -209,7 +208,7 @@ namespace Modules2.Replay.WPF.Workspaces
 			System.Windows.Controls.Primitives.Popup popup = null;
 			if (preview is InputVideoPreview)
 			{
-				popup = ParentWindow.InputConfigPopup;
+				popup = ParentWindow.m_InputConfigPopup;
 			}
 			preview.ConfigurationPopup = popup;
 		}

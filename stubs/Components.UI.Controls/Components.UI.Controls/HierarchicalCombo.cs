@@ -21,8 +21,8 @@ namespace Components.UI.Controls
 
         public event EventHandler SelectedItemChanged;
 
-        /// <summary>The top-level entries.</summary>
-        public ItemCollection Items => m_root.Items;
+        /// <summary>The selectable entries (depth first), indexed as SelectedIndex.</summary>
+        public MenuItem[] Items => Selectable().ToArray();
 
         /// <summary>Text shown instead of the selected item's header; null shows the item's own text.</summary>
         public string SuperimposedLable

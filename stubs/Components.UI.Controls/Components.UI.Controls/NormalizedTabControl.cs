@@ -10,5 +10,8 @@ namespace Components.UI.Controls
 
         /// <summary>Padding around each tab header.</summary>
         public System.Windows.Thickness ItemPadding { get; set; }
+
+        /// <summary>True while the control rearranges its tabs to show them all (never in this stand-in).</summary>
+        public bool IsNormalizing { get; private set; }
     }
 }

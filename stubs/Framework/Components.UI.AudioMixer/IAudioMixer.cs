@@ -1,5 +1,4 @@
-// Stand-in for the audio mixer library's interface of a mixer (outside code).
-
+// Stand-in for the audio mixer library's contract of a mixer that delegates drive (outside code).
 namespace Components.UI.AudioMixer
 {
     public interface IAudioMixer

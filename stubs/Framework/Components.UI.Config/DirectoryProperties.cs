@@ -37,6 +37,13 @@ namespace Components.UI.Config
                 : new System.Collections.Generic.List<string>(folders.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries));
         }
 
+        /// <summary>Where imported media of the kind goes: its first folder, ending with a separator.</summary>
+        public static string GetImportDirectory(ShortcutType type)
+        {
+            string folder = GetFirstDirectory(type);
+            return folder.EndsWith(Path.DirectorySeparatorChar.ToString()) ? folder : folder + Path.DirectorySeparatorChar;
+        }
+
         public static string GetSavedStreamsDirectory()
         {
             string folder = Access.Setting("/directories/saved_streams");

@@ -1,8 +1,67 @@
-// Stand-in for the config library's list of recently used paths (outside code).
+// Stand-in for the config library's list of recently used paths (outside code): plain state of this process.
+using System;
+using System.Collections.Generic;
 
 namespace Components.UI.Config
 {
     public class RecentPaths
     {
+        public enum PathType
+        {
+            Any,
+            Images,
+            Media
+        }
+
+        private RecentPath m_Selected;
+
+        public RecentPaths(string name, bool withBrowse, PathType type, int maxCount)
+        {
+            Name = name;
+            Type = type;
+            MaxCount = maxCount;
+            if (withBrowse)
+                LastPaths.Add(new RecentPath(null) { IsBrowse = true });
+        }
+
+        public string Name { get; }
+        public PathType Type { get; }
+        public int MaxCount { get; }
+        public List<RecentPath> LastPaths { get; } = new List<RecentPath>();
+
+        public event EventHandler LastPathsChanged;
+        public event EventHandler SelectedPathChanged;
+
+        public RecentPath SelectedPath
+        {
+            get { return m_Selected; }
+            set
+            {
+                m_Selected = value;
+                SelectedPathChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>Puts the path first (once), keeping at most MaxCount paths.</summary>
+        public void Add(string fullPath)
+        {
+            LastPaths.RemoveAll(p => p.FullPath == fullPath);
+            LastPaths.Insert(0, new RecentPath(fullPath));
+            while (LastPaths.FindAll(p => !p.IsBrowse && !p.IsSeparator).Count > MaxCount)
+                LastPaths.RemoveAt(LastPaths.FindLastIndex(p => !p.IsBrowse && !p.IsSeparator));
+            LastPathsChanged?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    public class RecentPath
+    {
+        public RecentPath(string fullPath)
+        {
+            FullPath = fullPath;
+        }
+
+        public string FullPath { get; }
+        public bool IsBrowse { get; set; }
+        public bool IsSeparator { get; set; }
     }
 }

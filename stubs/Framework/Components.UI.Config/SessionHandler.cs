@@ -120,5 +120,11 @@ namespace Components.UI.Config
                     document.Save(filePath);
             }
         }
-    }
+    
+        /// <summary>The session handler (the same as GetSessionHandler()).</summary>
+        public static SessionHandler m_SessionHandlerSingleton => GetSessionHandler();
+
+        /// <summary>Sets the attribute and saves the session.</summary>
+        public void SetAttribute(string name, string value) { SetAttribute(name, value, null, true); }
+}
 }

@@ -1,8 +1,13 @@
-// Stand-in for the controls library's desktop window manager helper (outside code).
-
+// Stand-in for the controls library's switch of desktop composition (outside code): plain state.
 namespace Components.UI.Controls
 {
     public class DwmManager
     {
+        public bool IsDwmEnabled { get; private set; }
+
+        public void SetDwm(bool enabled)
+        {
+            IsDwmEnabled = enabled;
+        }
     }
 }

@@ -1,8 +1,15 @@
 // Stand-in for the controls library's mutable pair (outside code).
-
 namespace Components.UI.Controls
 {
     public class Pair<TFirst, TSecond>
     {
+        public Pair(TFirst first, TSecond second)
+        {
+            First = first;
+            Second = second;
+        }
+
+        public TFirst First { get; set; }
+        public TSecond Second { get; set; }
     }
 }

@@ -1,8 +1,15 @@
-// Stand-in for the controls library's text slider value change (outside code).
+// Stand-in for the controls library's change of a text slider's value (outside code).
+using System;
 
 namespace Components.UI.Controls
 {
-    public class TextSliderValueChangedEventArgs : System.EventArgs
+    public class TextSliderValueChangedEventArgs : EventArgs
     {
+        public TextSliderValueChangedEventArgs(double value)
+        {
+            TextSliderValue = value;
+        }
+
+        public double TextSliderValue { get; }
     }
 }

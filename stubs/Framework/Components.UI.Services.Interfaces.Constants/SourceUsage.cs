@@ -6,6 +6,9 @@ namespace Components.UI.Services.Interfaces.Constants
     [Flags]
     public enum SourceUsage
     {
-        None = 0
+        None = 0,
+        RealSource = 1,
+        VideoSource = 2,
+        CrosspointSource = 4
     }
 }

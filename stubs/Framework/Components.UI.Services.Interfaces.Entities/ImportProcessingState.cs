@@ -1,8 +1,13 @@
-// Stand-in for the services library's states of an import (outside code).
-
+// Stand-in for the services library's states of a media import (outside code).
 namespace Components.UI.Services.Interfaces.Entities
 {
     public enum ImportProcessingState
     {
+        None,
+        Queued,
+        Processing,
+        Complete,
+        Failed,
+        Cancelled
     }
 }

@@ -1,7 +1,7 @@
-// Stand-in for the services library's source category (outside code).
+// Stand-in for the services library's category of sources (outside code).
 namespace Components.UI.Services.Interfaces.Entities
 {
-    public class SourceCategory
+    public class SourceCategory : ISourceCategory
     {
         public SourceCategory(string name, object tag)
         {
@@ -9,7 +9,13 @@ namespace Components.UI.Services.Interfaces.Entities
             Tag = tag;
         }
 
+        public SourceCategory(string name) : this(name, null)
+        {
+        }
+
         public string Name { get; }
-        public object Tag { get; }
+        public object Tag { get; set; }
+        /// <summary>The category's sources; empty until set.</summary>
+        public ISource[] Sources { get; set; } = new ISource[0];
     }
 }

@@ -9,6 +9,8 @@ namespace Components.UI.Shortcuts
     public abstract class Delegate
     {
         private readonly string m_Prefix;
+        /// <summary>The prefix of the delegate's own shortcuts.</summary>
+        protected readonly string m_delegatePrefix;
         private readonly string m_ShortcutSelect;
         private List<DelegateOption> m_Selected = new List<DelegateOption>();
 
@@ -20,6 +22,7 @@ namespace Components.UI.Shortcuts
         protected Delegate(string prefix, string shortcutSelect, bool rotary)
         {
             m_Prefix = prefix ?? string.Empty;
+            m_delegatePrefix = m_Prefix;
             m_ShortcutSelect = shortcutSelect;
             IsRotary = rotary;
         }

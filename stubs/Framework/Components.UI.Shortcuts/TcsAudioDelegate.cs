@@ -15,6 +15,9 @@ namespace Components.UI.Shortcuts
             Init();
         }
 
+        public object AudioMixer { get; set; }
+        public VUMeterToCS VUMeterToCntrlSurf { get; set; }
+
         public override string[] Options => TCSptions.ToArray();
         public override string[] ClientShortcuts => new string[0];
 

@@ -10,6 +10,14 @@ namespace Components.UI.Shortcuts
             Init();
         }
 
+        /// <summary>The T-bar position last applied to the transition without a mix effect.</summary>
+        public double TbarPosition { get; private set; }
+
+        public void ProcessTbarChangedWithoutMe(double position)
+        {
+            TbarPosition = position;
+        }
+
         public override string[] Options => new[] { "background", "dsk1", "dsk2", "dsk3", "dsk4", "ftb" };
         public override string[] ClientShortcuts => new string[0];
 

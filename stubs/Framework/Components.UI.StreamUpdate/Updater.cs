@@ -24,5 +24,15 @@ namespace Components.UI.StreamUpdate
             Process.Start(DownloadedInstaller);
             Application.Current?.Shutdown();
         }
-    }
+    
+        /// <summary>Where the streaming plugin's version information is read from.</summary>
+        public string PluginVersionURL { get; set; }
+        /// <summary>The address asked for version information last; null before GetVersionInfo.</summary>
+        public string RequestedVersionInfoURL { get; private set; }
+
+        public void GetVersionInfo()
+        {
+            RequestedVersionInfoURL = PluginVersionURL;
+        }
+}
 }

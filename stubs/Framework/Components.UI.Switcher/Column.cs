@@ -20,7 +20,7 @@ namespace Components.UI.Switcher
         public string Id { get; }
         public int ColumnIndex { get; }
         public ColumnType Type { get; }
-        public SourceCategory SourceCategory { get; }
+        public SourceCategory SourceCategory { get; set; }
         public SourceUsage SourceUsage { get; set; }
         public string CustomLongName { get; set; }
         public string Title => CustomLongName;
@@ -42,5 +42,26 @@ namespace Components.UI.Switcher
             /// <summary>Whether the item has settings of its own (a title).</summary>
             public bool HasConfigure { get; set; }
         }
-    }
+    
+        private string m_CustomShortName;
+
+        /// <summary>The short name shown on buttons; the id until one is set. Setting it raises ShortNameChanged.</summary>
+        public string CustomShortName
+        {
+            get { return m_CustomShortName ?? Id; }
+            set
+            {
+                m_CustomShortName = value;
+                ShortNameChanged?.Invoke(this, System.EventArgs.Empty);
+            }
+        }
+
+        public event System.EventHandler ShortNameChanged;
+
+        /// <summary>Whether the column shows a network (IP) source.</summary>
+        public bool IsIPSource { get; set; }
+
+        /// <summary>The kind of switcher the column belongs to.</summary>
+        public SwitcherType SwitcherType { get; set; }
+}
 }

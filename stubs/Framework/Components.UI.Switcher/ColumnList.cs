@@ -44,5 +44,61 @@ namespace Components.UI.Switcher
         public IEnumerator<Column> GetEnumerator() { return Columns.GetEnumerator(); }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
-    }
+    
+        /// <summary>The colors the switcher gives its inputs automatically.</summary>
+        public static AutoColorConfiguration AutoColorConfig { get; } = new AutoColorConfiguration();
+
+        /// <summary>Raised when the automatic colors changed.</summary>
+        public static event System.EventHandler AutoColorUpdated;
+
+        public static void OnAutoColorUpdated()
+        {
+            AutoColorUpdated?.Invoke(null, System.EventArgs.Empty);
+        }
+
+        /// <summary>The columns of the type.</summary>
+        public static IEnumerable<Column> GetColumnList(Components.UI.Switcher.Interfaces.Constants.ColumnType type)
+        {
+            return s_Instance.GetColumnByType(type);
+        }
+
+        public int Count => Columns.Count;
+
+        public Column this[int index] => Columns[index];
+
+        public int IndexOf(Column column) => Columns.IndexOf(column);
+
+        public IEnumerable<Column> GetColumnByType(Components.UI.Switcher.Interfaces.Constants.ColumnType type)
+        {
+            return Columns.Where(c => c != null && c.Type == type).ToList();
+        }
+
+        public int CountOfType(Components.UI.Switcher.Interfaces.Constants.ColumnType type)
+        {
+            return Columns.Count(c => c != null && c.Type == type);
+        }
+
+        /// <summary>The column with the column index; null when there is none.</summary>
+        public Column GetColumnByColumnIndex(int columnIndex)
+        {
+            return Columns.FirstOrDefault(c => c != null && c.ColumnIndex == columnIndex);
+        }
+
+        /// <summary>The tee source of the switcher input with the number (an input of the video tee).</summary>
+        public static TeeSource GetTeeSourceBySwitcherNumber(int switcherNumber)
+        {
+            return new TeeSource(TeeSourceKind.Input, switcherNumber);
+        }
+
+        /// <summary>The kinds of tee source the column list gives.</summary>
+        public enum TeeSourceKind
+        {
+            Input
+        }
+
+        public class AutoColorConfiguration
+        {
+            public List<object> InputConfigs { get; } = new List<object>();
+        }
+}
 }

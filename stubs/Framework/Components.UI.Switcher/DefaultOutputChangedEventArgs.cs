@@ -1,8 +1,15 @@
-// Stand-in for the switcher library's default output change (outside code).
+// Stand-in for the switcher library's change of the top bar's default output (outside code).
+using System;
 
 namespace Components.UI.Switcher
 {
-    public class DefaultOutputChangedEventArgs : System.EventArgs
+    public class DefaultOutputChangedEventArgs : EventArgs
     {
+        public DefaultOutputChangedEventArgs(object defaultOutput)
+        {
+            DefaultOutput = defaultOutput;
+        }
+
+        public object DefaultOutput { get; }
     }
 }

@@ -1,8 +1,16 @@
 // Stand-in for the switcher library's Lorvolin-branded top bar (outside code).
+using System;
 
 namespace Components.UI.Switcher
 {
     public class LorvolinTopBar : TopBar
     {
+        /// <summary>Raised when the bar's default output is changed.</summary>
+        public static event EventHandler<DefaultOutputChangedEventArgs> DefaultOutputChanged;
+
+        public void SetDefaultOutput(object output)
+        {
+            DefaultOutputChanged?.Invoke(this, new DefaultOutputChangedEventArgs(output));
+        }
     }
 }

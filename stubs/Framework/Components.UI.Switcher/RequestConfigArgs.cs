@@ -1,8 +1,15 @@
 // Stand-in for the switcher library's request to configure a column (outside code).
+using System;
 
 namespace Components.UI.Switcher
 {
-    public class RequestConfigArgs : System.EventArgs
+    public class RequestConfigArgs : EventArgs
     {
+        public RequestConfigArgs(Column column)
+        {
+            Column = column;
+        }
+
+        public Column Column { get; }
     }
 }

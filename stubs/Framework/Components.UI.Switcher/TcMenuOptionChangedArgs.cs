@@ -1,8 +1,15 @@
 // Stand-in for the switcher library's top bar menu option change (outside code).
+using System;
 
 namespace Components.UI.Switcher
 {
-    public class TcMenuOptionChangedArgs : System.EventArgs
+    public class TcMenuOptionChangedArgs : EventArgs
     {
+        public TcMenuOptionChangedArgs(TcMenuItem item)
+        {
+            Item = item;
+        }
+
+        public TcMenuItem Item { get; }
     }
 }

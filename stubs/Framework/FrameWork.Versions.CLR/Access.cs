@@ -30,5 +30,11 @@ namespace FrameWork.Versions.CLR
             FrameWork.Versions.Base.CLR.ProductType type;
             return Enum.TryParse(Setting("/product/type"), out type) ? type : FrameWork.Versions.Base.CLR.ProductType.frameworks_UNKNOWN;
         }
-    }
+    
+        /// <summary>The product's name (the setting /product/name).</summary>
+        public static string ProductName()
+        {
+            return Setting("/product/name");
+        }
+}
 }

@@ -30,5 +30,18 @@ namespace Framework.UI.Graphics
 
         /// <summary>The primary monitor's scaling in percent (100 at 96 dpi).</summary>
         public static int PrimaryDpi => Framework.UI.UnifiedDisplayManager.DisplayManager.GetPrimaryDisplay.CurrentDPI ?? 100;
-    }
+    
+        public string DisplayName { get; set; }
+        public string DeviceName { get; set; }
+
+        /// <summary>Keeps the new mode of the display; false when the display is not attached.</summary>
+        public bool SetResolutionAndFrequency(int width, int height, int frequency)
+        {
+            if (!IsAttached)
+                return false;
+            CurrentDisplayMode.Bounds = new System.Drawing.Rectangle(CurrentDisplayMode.Bounds.X, CurrentDisplayMode.Bounds.Y, width, height);
+            CurrentDisplayMode.Frequency = frequency;
+            return true;
+        }
+}
 }

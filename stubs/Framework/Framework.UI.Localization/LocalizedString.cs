@@ -7,5 +7,11 @@ namespace Framework.UI.Localization
         {
             return key;
         }
-    }
+    
+        /// <summary>Whether the table has the key (no table here: none has).</summary>
+        public static bool DoesStringResourceExist(string key)
+        {
+            return false;
+        }
+}
 }

@@ -7,7 +7,17 @@ namespace Framework.UI.Video.Network.Output
     {
         public List<OutputSettings> Outputs { get; } = new List<OutputSettings>();
 
-        public class OutputSettings
+        /// <summary>Adds a default item to the named list ("Outputs") and returns it.</summary>
+        public object AddDefaultItemToList(string listName, object item = null)
+        {
+            if (listName != "Outputs")
+                throw new System.ArgumentException("No list " + listName, nameof(listName));
+            var output = item as OutputSettings ?? new OutputSettings();
+            Outputs.Add(output);
+            return output;
+        }
+
+        public class OutputSettings : Output
         {
             public bool IsEnabled { get; set; }
             public int PortNum { get; set; }

@@ -13,5 +13,15 @@ namespace Framework.UI
             double value;
             return double.TryParse(text, NumberStyles.Float, Cult, out value) ? value : 0;
         }
-    }
+    
+        /// <summary>Parses the text (invariant culture) into value; false, value unchanged, when it is not a number.</summary>
+        public static bool ToDoubleTry(string text, ref double value)
+        {
+            double parsed;
+            if (!double.TryParse(text, System.Globalization.NumberStyles.Float, Cult, out parsed))
+                return false;
+            value = parsed;
+            return true;
+        }
+}
 }

@@ -83,5 +83,8 @@ namespace Framework.UI
             System.Net.IPAddress address;
             return System.Net.IPAddress.TryParse(host, out address) && port >= 0 && port <= 65535 ? new System.Net.IPEndPoint(address, port) : null;
         }
-    }
+    
+        /// <summary>Set once the application has shut down.</summary>
+        public static bool ApplicationExited { get; set; }
+}
 }

@@ -12,5 +12,8 @@ namespace Framework.UI
         {
             return System.Diagnostics.Process.Start(fileName, arguments ?? string.Empty);
         }
-    }
+    
+        /// <summary>Whether keys are read through the window (not a keyboard hook): while Windows is locked down.</summary>
+        public static bool ShouldKeyboardHookBeDisabled() { return ShouldWindowsBeLocked(); }
+}
 }

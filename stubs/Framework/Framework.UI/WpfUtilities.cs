@@ -21,6 +21,33 @@ namespace Framework.UI
             }
         }
 
+        /// <summary>The element's logical descendants of the type, depth first.</summary>
+        public static System.Collections.Generic.IEnumerable<T> FindLogicalChildren<T>(DependencyObject parent) where T : DependencyObject
+        {
+            if (parent == null)
+                yield break;
+            foreach (object child in LogicalTreeHelper.GetChildren(parent))
+            {
+                if (!(child is DependencyObject element))
+                    continue;
+                if (element is T found)
+                    yield return found;
+                foreach (var descendant in FindLogicalChildren<T>(element))
+                    yield return descendant;
+            }
+        }
+
+        /// <summary>The nearest visual ancestor of the type; null when there is none.</summary>
+        public static T FindVisualParent<T>(DependencyObject child) where T : DependencyObject
+        {
+            for (var parent = child == null ? null : System.Windows.Media.VisualTreeHelper.GetParent(child); parent != null; parent = System.Windows.Media.VisualTreeHelper.GetParent(parent))
+            {
+                if (parent is T found)
+                    return found;
+            }
+            return null;
+        }
+
         [System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "GetParent")]
         private static extern System.IntPtr NativeGetParent(System.IntPtr hWnd);
 
@@ -37,5 +64,14 @@ namespace Framework.UI
             element.Focus();
             Keyboard.Focus(element);
         }
-    }
+    
+        /// <summary>Cultures the interface may be shown in, added with AddCulture.</summary>
+        public static System.Collections.Generic.List<string> AddedCultures { get; } = new System.Collections.Generic.List<string>();
+
+        public static void AddCulture(string name)
+        {
+            if (!AddedCultures.Contains(name))
+                AddedCultures.Add(name);
+        }
+}
 }

@@ -2,7 +2,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Components.UI.Services.Helpers
+namespace Components.UI.Services.Interfaces.Services
 {
     public static class ServiceResolver
     {

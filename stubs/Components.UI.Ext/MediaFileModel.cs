@@ -1,0 +1,14 @@
+// Stand-in for the source list entry of a media file (outside work in Components.UI.Ext).
+namespace Components.UI.Ext
+{
+    public class MediaFileModel : ExternalSourceModel
+    {
+        public MediaFileModel(string path) : base(System.IO.Path.GetFileName(path), System.IO.Path.GetFileName(path))
+        {
+            Path = path;
+            InputSourceType = InputSourceType.MediaSource;
+        }
+
+        public string Path { get; }
+    }
+}

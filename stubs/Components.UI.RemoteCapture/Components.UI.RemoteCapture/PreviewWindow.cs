@@ -1,0 +1,25 @@
+// Stand-in for the remote-capture library's video preview control (outside code): the area the engine draws
+// an input's video into; its Tag names the switcher input ("Input1" is input 0).
+using System.Text.RegularExpressions;
+using System.Windows.Controls;
+
+namespace Components.UI.RemoteCapture
+{
+    public class PreviewWindow : UserControl
+    {
+        public PreviewWindow()
+        {
+            Content = PreviewArea = new Grid();
+        }
+
+        /// <summary>The element the engine's video window covers.</summary>
+        public Grid PreviewArea { get; }
+
+        /// <summary>The zero-based switcher input that the tag names by its one-based number; -1 when it names none.</summary>
+        public int GetSwitcherPreviewNum(string tag)
+        {
+            Match number = Regex.Match(tag ?? string.Empty, @"\d+");
+            return number.Success ? int.Parse(number.Value) - 1 : -1;
+        }
+    }
+}

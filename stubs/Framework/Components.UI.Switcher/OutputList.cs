@@ -1,0 +1,15 @@
+// Stand-in for the switcher library's list of outputs (outside code): plain state of this process.
+using System.Collections.ObjectModel;
+
+namespace Components.UI.Switcher
+{
+    public class OutputList : ObservableCollection<OutputList.Output>
+    {
+        public static OutputList Instance { get; } = new OutputList();
+
+        public class Output
+        {
+            public string DisplayName { get; set; }
+        }
+    }
+}

@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Components.UI.Ext;
+using Components.UI.Services;
+using Components.UI.Switcher;
+using Framework.UI.Video;
+using Framework.UI.Video.WebServer;
+using FrameWork.Versions.CLR;
+using NewTek;
+using Xunit;
+
+namespace Tests
+{
+    public class ExtSourcesTests
+    {
+        class App : IExtApp
+        {
+            public int NumInputs => 0; public int NumSwitcherInputs => 0; public int NumNetInOffsetIndex => 0;
+            public int NumNetInputMediaOffsetIndex => 0; public int NumOverlayInputs => 0;
+            public Framework.UI.Video.CombineVideo.Configuration CombineVideoConfiguration => null;
+            public List<ExternalInputSourceController> ExtInputVideoSourceControllerList => null;
+            public List<ExternalInputSourceController> ExtInputAudioSourceControllerList => null;
+            public List<ExternalOutputSourceController> ExtOutputAudioSourceControllerList => null;
+            public Framework.UI.Video.Switcher.InputPriority.InputPriority SwitcherInputPriority => null;
+            public Components.UI.VideoControls.TeeConfig TeeConfig => null;
+            public Components.UI.VideoControls.TeeSoundConfig TeeSoundConfig => null;
+            public Controllers Controllers => null;
+            public Framework.UI.Video.Playback.Configuration PlaybackSettings => null;
+            public Framework.UI.Video.Network.Output.Configuration NetworkOutputConfiguration { get; } = new Framework.UI.Video.Network.Output.Configuration();
+            public CombInputSettings SwitcherInputSettings => null;
+            public int GetNumTotalIOChannels() => 0;
+        }
+
+        static void WaitFor(Func<bool> done)
+        {
+            for (int i = 0; i < 100 && !done(); i++) Thread.Sleep(50);
+            Assert.True(done());
+        }
+
+        [Fact]
+        public void NdiSourcesAreListedPublishedAndReportedOffline()
+        {
+            var vm = new ExternalInputViewModel(new App());
+            int updates = 0;
+            var appeared = new List<string>();
+            var offline = new List<string>();
+            vm.NDISourceListUpdated += (s, e) => updates++;
+            vm.NDISourceAppearedEvent += (s, e) => appeared.Add(e.DeserializedSource);
+            vm.NDISourceOffline += (s, e) => offline.Add(e.Source.Label);
+            vm.DeserializedNDISources = new List<string> { "HOST (Cam 1)" };
+            try
+            {
+                vm.InitRemoteIdentifySources();
+                WaitFor(() => PageDictionary.GetPage("ndi_sources") == "<ndi_list />");
+                NDIlib.announce_source("HOST (Cam 1)", "127.0.0.1:5961");
+                NDIlib.announce_source("HOST (REC (Clip))", "127.0.0.1:5962");
+                vm.RefreshSourceList();
+                vm.RefreshSourceList();
+
+                var list = vm.ExtInSourceList.Cast<NDISourceModel>().ToList();
+                Assert.Equal(new[] { "HOST|-|Cam 1", "HOST|REC|Clip" }, list.Select(x => x.DisplayCategory + "|" + (x.SubDisplayCategory ?? "-") + "|" + x.DisplayItemLabel));
+                Assert.Equal(1, updates);
+                Assert.Equal(new[] { "HOST (Cam 1)" }, appeared);
+                WaitFor(() => PageDictionary.GetPage("ndi_sources").Contains("HOST (REC (Clip))"));
+                Assert.Contains("127.0.0.1:5961", PageDictionary.GetPage("ndi_sources"));
+
+                NDIlib.withdraw_source("HOST (Cam 1)");
+                vm.RefreshSourceList();
+                Assert.Equal(new[] { "HOST (Cam 1)" }, offline);
+                WaitFor(() => !PageDictionary.GetPage("ndi_sources").Contains("Cam 1"));
+                NDIlib.withdraw_source("HOST (REC (Clip))");
+                vm.RefreshSourceList();
+                Assert.Equal(3, updates);
+                Assert.Empty(vm.ExtInSourceList);
+                WaitFor(() => PageDictionary.GetPage("ndi_sources") == "<ndi_list />");
+            }
+            finally
+            {
+                NDIlib.withdraw_source("HOST (Cam 1)");
+                NDIlib.withdraw_source("HOST (REC (Clip))");
+                vm.DeserializedNDISources = null;
+                vm.Dispose();
+            }
+        }
+
+        [Fact]
+        public void InputsOnOneSourceBackUpTheLowestAndRegroupOnChange()
+        {
+            string settings = Path.GetTempFileName(), oldSettings = Access.SettingsFile;
+            File.WriteAllText(settings, "<settings><features><input_redundancy>true</input_redundancy></features></settings>");
+            Access.SettingsFile = settings;
+            var inputs = ColumnList.InputSettings.PhysicalInputs;
+            try
+            {
+                for (int i = 0; i < 8; i++) inputs.Add(new CombInputSettings.PhysicalInput { VideoFromSource = 3 });
+                var service = new IPSourceService(new RemoteSource.IdentifySources());
+                var notifier = service.SourceNotifier;
+                var cam = new NDISourceModel("HOST (Cam 1)", "127.0.0.1:5961");
+                var c = new[] { 2, 5, 7 }.Select(i => new ExternalInputSourceController(service, i)).ToArray();
+                foreach (var controller in c) controller.CurrentExternalSource = cam;
+
+                Assert.Equal(new[] { -1, -1, -1, -1, -1, 2, -1, 2 }, inputs.Select(x => x.VideoFromSource));
+                Assert.Equal(new[] { 2, 5, 7 }, notifier.GetSwitcherIndeciesBySource(cam));
+                Assert.Same(cam, notifier.GetSourceOnSwitcher(5));
+                Assert.Null(notifier.GetSourceOnSwitcher(3));
+
+                c[0].CurrentExternalSource = new NDISourceModel("HOST (Cam 2)", "127.0.0.1:5962");
+                Assert.Equal(new[] { -1, 5 }, new[] { inputs[5].VideoFromSource, inputs[7].VideoFromSource });
+                Assert.Equal(-1, inputs[2].VideoFromSource);
+            }
+            finally
+            {
+                inputs.Clear();
+                Access.SettingsFile = oldSettings;
+                File.Delete(settings);
+            }
+        }
+    }
+}
