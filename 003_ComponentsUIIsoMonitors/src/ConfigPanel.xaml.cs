@@ -11,7 +11,6 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Controls.Primitives;
 
-using Framework.UI.SmartDevice;
 using Framework.UI.NetMan;
 
 using Components.UI.Services.Interfaces.Services;
@@ -35,7 +34,6 @@ using Components.UI.Switcher.Interfaces.Models;
 using System.Diagnostics;
 using FrameWork.Versions.Base.CLR;
 using System.Text.RegularExpressions;
-using Components.UI.Services.Entities;
 using Components.UI.Switcher.Interfaces.Entities;
 using Components.UI.Switcher.Interfaces.Constants;
 using Framework.UI.Video.AutoColor;
@@ -44,7 +42,6 @@ using Framework.UI.Video.Network.Output;
 using Framework.UI.Video.Network;
 using System.Windows.Automation;
 using static Components.UI.Services.Helpers.SourceHelper;
-using Components.UI.Switcher.Lists;
 using Components.UI.Switcher.Entities;
 
 namespace Components.UI.IsoMonitors
@@ -310,12 +307,12 @@ namespace Components.UI.IsoMonitors
             {
                 switch (IsoType)
                 {
-                    case IsoType.Ddr:
+                    case IsoType.DDR:
                         // A DDR opens on the playlist tab only on the HLC product type. Everywhere
                         // else the playlist tab is collapsed.
                         TheTabControl.SelectedItem = IsHLC ? PlaylistTab : InputTab;
                         break;
-                    case IsoType.MeRow:
+                    case IsoType.MixeffEffect:
                         TheTabControl.SelectedItem = InputTab;
                         break;
                     case IsoType.FrameBuffer:
@@ -330,7 +327,7 @@ namespace Components.UI.IsoMonitors
                             TheTabControl.SelectedItem = InputTab;
                         }
                         break;
-                    case IsoType.Ext:
+                    case IsoType.Input:
                     default:
                         TheTabControl.SelectedItem = InputTab;
                         break;
@@ -722,7 +719,7 @@ namespace Components.UI.IsoMonitors
         private void ProcessIsoType()
         {
             // Source tab only for physical inputs
-            if (IsoType != IsoType.Ext)
+            if (IsoType != IsoType.Input)
             {
                 Source_Expander.Visibility = Visibility.Collapsed;
             }
@@ -732,7 +729,7 @@ namespace Components.UI.IsoMonitors
             }
             
             // Playlist tab only for playlist configuration
-            if (IsoType == IsoType.Ddr || IsoType == IsoType.SilentDdr)
+            if (IsoType == IsoType.DDR || IsoType == IsoType.SilentDdr)
             {
                 PlaylistTab.Visibility = IsHLC ? Visibility.Visible : Visibility.Collapsed;
             }
@@ -742,7 +739,7 @@ namespace Components.UI.IsoMonitors
             }
 
             // DDR delay only for DDR
-            if (IsoType == IsoType.Ddr)
+            if (IsoType == IsoType.DDR)
             {
                 DDRDelayExpander.Visibility = Visibility.Visible;
             }
@@ -753,11 +750,11 @@ namespace Components.UI.IsoMonitors
 
             // Live matte is hidden when the livematte flag is "false". It is also hidden on an ME
             // row unless the reentrancy flag is exactly "true", compared case-sensitively.
-            IsMeRow = IsoType == IsoType.MeRow;
+            IsMeRow = IsoType == IsoType.MixeffEffect;
             
             // LiveMatte tab only for non-ME rows or if reentrancy is enabled
             if (string.Equals(FrameWork.Versions.CLR.Access.Setting("/features/livematte"), "false", StringComparison.OrdinalIgnoreCase) ||
-                (IsoType == IsoType.MeRow && string.Compare(FrameWork.Versions.CLR.Access.Setting("/features/reentrancy"), "true") != 0))
+                (IsoType == IsoType.MixeffEffect && string.Compare(FrameWork.Versions.CLR.Access.Setting("/features/reentrancy"), "true") != 0))
             {
                 LiveMatte_Expander.Visibility = Visibility.Collapsed;
             }
@@ -767,7 +764,7 @@ namespace Components.UI.IsoMonitors
             }
 
             // Auto colour is offered only for external inputs and DDRs.
-            AutoColor_Expander.Visibility = (IsoType == IsoType.Ext || IsoType == IsoType.Ddr) ? Visibility.Visible : Visibility.Collapsed;
+            AutoColor_Expander.Visibility = (IsoType == IsoType.Input || IsoType == IsoType.DDR) ? Visibility.Visible : Visibility.Collapsed;
 
             if (IsoType == IsoType.Other)
             {
@@ -781,7 +778,7 @@ namespace Components.UI.IsoMonitors
                 var areTrackerElementsVisible = false;
 
                 // Don't show InputTracker for FB or MeRow
-                if (IsoType == IsoType.FrameBuffer || IsoType == IsoType.MeRow || !string.Equals(FrameWork.Versions.CLR.Access.Setting("/features/input_tracker"), "true", StringComparison.OrdinalIgnoreCase))
+                if (IsoType == IsoType.FrameBuffer || IsoType == IsoType.MixeffEffect || !string.Equals(FrameWork.Versions.CLR.Access.Setting("/features/input_tracker"), "true", StringComparison.OrdinalIgnoreCase))
                 {
                     TrackerChange_Expander.Visibility = Visibility.Collapsed;
                 }
@@ -792,7 +789,7 @@ namespace Components.UI.IsoMonitors
                 }
 
                 // Don't show HotSpots for FB or MeRow
-                if (IsoType == IsoType.FrameBuffer || IsoType == IsoType.MeRow || !string.Equals(FrameWork.Versions.CLR.Access.Setting("/features/livematte_hotspots"), "true", StringComparison.OrdinalIgnoreCase))
+                if (IsoType == IsoType.FrameBuffer || IsoType == IsoType.MixeffEffect || !string.Equals(FrameWork.Versions.CLR.Access.Setting("/features/livematte_hotspots"), "true", StringComparison.OrdinalIgnoreCase))
                 {
                     Hotspots_Expander.Visibility = Visibility.Collapsed;
                 }

@@ -16,13 +16,11 @@ using System.Collections.Concurrent;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using Components.UI.PTZ;
-using Components.UI.Shortcuts.Resources;
 using Components.UI.Styles;
 using Framework.UI.Localization;
 using SessionHandler = Components.UI.Config.SessionHandler;
 using Components.UI.Switcher;
 using Components.UI.VideoControls.Interfaces;
-using Framework.CanvasUI;
 using Framework.UI.Video.Switcher.DisplaySettings;
 using Image = System.Windows.Controls.Image;
 using MenuItem = System.Windows.Controls.MenuItem;
@@ -31,7 +29,6 @@ using System.Windows.Media;
 using Clr_x64_UI = Framework.UI.Video.Switcher.DisplaySettings;
 using Components.UI.VideoControls;
 using Components.UI.Controls;
-using Framework.UI.Styles;
 using Camera = Components.UI.PTZ.Models.Camera;
 using PtzConfig = Components.UI.PTZ.Models.Config;
 using ColumnType = Components.UI.Switcher.Interfaces.Constants.ColumnType;
@@ -346,14 +343,14 @@ namespace Components.UI.IsoMonitors
 
             // Input tiles that show a scope, or whose type is Other, do not count as input sources
             // for the input-only overlays below.
-            bool isInputSource = this.IsoMonitorData.IsoSource == IsoSource.Input &&
-                                 this.IsoMonitorData.ScopeType == ScopeType.NotScope &&
+            bool isInputSource = this.IsoMonitorData.IsoSource == IsoSource.Switcher &&
+                                 this.IsoMonitorData.ScopeType == ScopeType.None &&
                                  this.IsoMonitorData.IsoType != IsoType.Other;
             bool isPreviewSource = this.IsoMonitorData.IsoSource == IsoSource.Preview &&
-                                   this.IsoMonitorData.ScopeType == ScopeType.NotScope;
+                                   this.IsoMonitorData.ScopeType == ScopeType.None;
             bool isProgramSource = (this.IsoMonitorData.IsoSource == IsoSource.Program ||
                                     this.IsoMonitorData.IsoSource == IsoSource.ProgramClean) &&
-                                   this.IsoMonitorData.ScopeType == ScopeType.NotScope;
+                                   this.IsoMonitorData.ScopeType == ScopeType.None;
 
             if (string.Compare(Access.Setting("/features/input_tracker"), "true") != 0)
                 TrackingMarkers.Visibility = Visibility.Collapsed;
@@ -367,7 +364,7 @@ namespace Components.UI.IsoMonitors
 
             Checkerboard.IsEnabled = isInputSource;
 
-            bool isDdr = this.IsoMonitorData.IsoType == IsoType.Ddr || this.IsoMonitorData.IsoType == IsoType.SilentDdr;
+            bool isDdr = this.IsoMonitorData.IsoType == IsoType.DDR || this.IsoMonitorData.IsoType == IsoType.SilentDdr;
             FullScreenTimecodeItem.IsEnabled = isDdr && isInputSource;
             FullScreenTimecodeItem.IsChecked = FullScreenTimecodeItem.IsEnabled && this.IsoMonitorData.IsFullScreenTimecode;
 
@@ -438,7 +435,7 @@ namespace Components.UI.IsoMonitors
 
             // Visibility must be settled before selection, because SelectSourceMenuItem checks
             // items that EnableScopesMenus may have hidden.
-            EnableScopesMenus(this.IsoMonitorData.ScopeType != ScopeType.NotScope);
+            EnableScopesMenus(this.IsoMonitorData.ScopeType != ScopeType.None);
             ProcessVersioning();
             SelectSourceMenuItem();
 
@@ -550,6 +547,17 @@ namespace Components.UI.IsoMonitors
             e.Handled = true;
             this.IsOpen = false;
             return;
+        }
+
+        private void OnBrowseClicked(object sender, RoutedEventArgs e)
+        {
+            // The chosen still arrives in OnFileBrowserChanged, which adds it to the recent images
+            // and selects it.
+            this.IsOpen = false;
+            var fileBrowser = new XDFileBrowserController();
+            fileBrowser.FileBrowserChanged += OnFileBrowserChanged;
+            fileBrowser.ShowFileBrowser("Stills");
+            e.Handled = true;
         }
 
         protected void OnClockClicked(object sender, MouseButtonEventArgs e)
@@ -903,7 +911,7 @@ namespace Components.UI.IsoMonitors
                         if (mi.InternalName.Equals("crosspoint" + (IsoMonitorData.IsoSourceIndex + 1)))
                             SelectMenuItem(mi);
                     }
-                    else if (this.IsoMonitorData.IsoSource == IsoSource.Input)
+                    else if (this.IsoMonitorData.IsoSource == IsoSource.Switcher)
                     {
                         if (mi.InternalName.Equals(col.Id, StringComparison.OrdinalIgnoreCase))
                             SelectMenuItem(mi);
@@ -930,12 +938,12 @@ namespace Components.UI.IsoMonitors
                         if (mi.InternalName.Equals("program_clean", StringComparison.OrdinalIgnoreCase))
                             SelectMenuItem(mi);
                     }
-                    else if (this.IsoMonitorData.IsoSource == IsoSource.MePreview)
+                    else if (this.IsoMonitorData.IsoSource == IsoSource.MEPreview)
                     {
                         if (mi.InternalName.Equals("me_preview", StringComparison.OrdinalIgnoreCase))
                             SelectMenuItem(mi);
                     }
-                    else if (this.IsoMonitorData.IsoSource == IsoSource.MeFollow)
+                    else if (this.IsoMonitorData.IsoSource == IsoSource.MEFollow)
                     {
                         if (mi.InternalName.Equals("me_follow", StringComparison.OrdinalIgnoreCase))
                             SelectMenuItem(mi);
@@ -1112,7 +1120,7 @@ namespace Components.UI.IsoMonitors
 
 
             //Show/Hide Color Picker
-            SignalColorMenu.Visibility = (this.IsoMonitorData.ScopeType == ScopeType.ScopePreview) ? Visibility.Collapsed : signalColorVisibility;
+            SignalColorMenu.Visibility = (this.IsoMonitorData.ScopeType == ScopeType.PreviewScopes) ? Visibility.Collapsed : signalColorVisibility;
             // Scope source selection appears only for scope tiles with the bus-selection feature
             // on.
             ScopesSourceMenu.Visibility = scopesVisibility;

@@ -52,6 +52,7 @@ namespace Components.UI.Controls
                 var items = Selectable().ToList();
                 return m_selectedIndex >= 0 && m_selectedIndex < items.Count ? items[m_selectedIndex] : null;
             }
+            set { SelectedIndex = value == null ? -1 : Selectable().ToList().IndexOf(value); }
         }
 
         public void Clear()
@@ -107,5 +108,54 @@ namespace Components.UI.Controls
         {
             m_root.Header = m_superimposedLable ?? SelectedItem?.Header;
         }
-    }
+    
+        /// <summary>Whether an item's category is added to its tag (plain state here).</summary>
+        public bool AddCategoryToItemTag { get; set; } = true;
+
+        /// <summary>Number of selectable items.</summary>
+        public int ItemsCount => Selectable().Count();
+
+        /// <summary>An item whose tag is its name.</summary>
+        public MenuItem AddMenuItem(string name)
+        {
+            return AddMenuItem(name, (object)name);
+        }
+
+        /// <summary>An item showing a color swatch.</summary>
+        public MenuItem AddMenuItem(string name, MenuItem parent, ColorPack color, object tag)
+        {
+            var item = AddMenuItem(name, parent, tag);
+            if (color != null)
+                item.Icon = new System.Windows.Shapes.Rectangle { Width = 12, Height = 12, Fill = new System.Windows.Media.SolidColorBrush(color.Color) };
+            return item;
+        }
+
+        /// <summary>An item that can or cannot be selected, optionally with a color swatch.</summary>
+        public MenuItem AddMenuItem(string name, MenuItem parent, bool selectable, ColorPack color, object tag)
+        {
+            if (selectable)
+                return AddMenuItem(name, parent, color, tag);
+            var item = new MenuItem { Header = name, DataContext = tag };
+            parent.Items.Add(item);
+            return item;
+        }
+
+        /// <summary>An item under the category that does not change the selection (e.g. a check option).</summary>
+        public MenuItem AddNonSelectableMenuItem(string name, MenuItem parent)
+        {
+            var item = new MenuItem { Header = name };
+            parent.Items.Add(item);
+            return item;
+        }
+
+        public void AddSeperator(MenuItem parent)
+        {
+            parent.Items.Add(new Separator());
+        }
+
+        public void ClearCategory(MenuItem category)
+        {
+            category?.Items.Clear();
+        }
+}
 }

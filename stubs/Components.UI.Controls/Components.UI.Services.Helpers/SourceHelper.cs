@@ -44,5 +44,24 @@ namespace Components.UI.Services.Helpers
                     item.SetBinding(binding.Key, binding.Value);
             }
         }
-    }
+    
+        /// <summary>The output formats of the standard signal types, for SDI and HDMI, at the session's rate family.</summary>
+        public static System.Collections.Generic.IEnumerable<Components.UI.Switcher.ConnectionFormat> GetConnectionAllFormats(bool pal)
+        {
+            string rate = pal ? "50" : "60";
+            var signals = new[] { pal ? "576i" : "480i", "720p", "1080i", "1080p", "2160p" };
+            foreach (var connection in new[] { "sdi", "hdmi" })
+                foreach (var signal in signals)
+                    yield return new Components.UI.Switcher.ConnectionFormat
+                    {
+                        m_signal_type = signal,
+                        m_aspectratio = signal.StartsWith("4") || signal.StartsWith("5") ? "4:3" : "16:9",
+                        m_connection_type = connection,
+                        m_sample_rate = signal.EndsWith("i") ? (pal ? "25" : "30") : rate,
+                        m_Friendly_Name = signal + " " + connection.ToUpperInvariant(),
+                        m_isInterlaced = signal.EndsWith("i"),
+                        m_isSD = signal.StartsWith("4") || signal.StartsWith("5")
+                    };
+        }
+}
 }

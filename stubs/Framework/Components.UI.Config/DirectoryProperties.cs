@@ -37,6 +37,28 @@ namespace Components.UI.Config
                 : new System.Collections.Generic.List<string>(folders.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries));
         }
 
+        /// <summary>The shared folder of the kind (the setting /share_directories/&lt;kind&gt;, else Share/&lt;kind&gt; beside the program).</summary>
+        public static string GetShareDirectory(ShortcutType type)
+        {
+            string folder = Access.Setting("/share_directories/" + type);
+            return string.IsNullOrEmpty(folder) ? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Share", type.ToString()) + Path.DirectorySeparatorChar : folder;
+        }
+
+        /// <summary>The kind named in a configuration ("clip", "shortcut", ...); NONE for an unknown name.</summary>
+        public static ShortcutType GetShortcutType(string name)
+        {
+            ShortcutType type;
+            return Enum.TryParse(name, true, out type) ? type : ShortcutType.NONE;
+        }
+
+        /// <summary>Raised when the engine's configuration has set the folders.</summary>
+        public static event EventHandler DirectoriesSet;
+
+        public static void InvokeDirectoriesSet(object sender)
+        {
+            DirectoriesSet?.Invoke(sender, EventArgs.Empty);
+        }
+
         /// <summary>Where imported media of the kind goes: its first folder, ending with a separator.</summary>
         public static string GetImportDirectory(ShortcutType type)
         {

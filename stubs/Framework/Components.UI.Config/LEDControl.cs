@@ -19,5 +19,27 @@ namespace Components.UI.Config
         {
             IsShutDown = true;
         }
-    }
+    
+        /// <summary>User activity (a click or a move) keeps the LED displays awake; the time of the last one.</summary>
+        public DateTime LastUserActivity { get; private set; }
+
+        public void UserClick()
+        {
+            LastUserActivity = DateTime.Now;
+        }
+
+        public void MouseMove()
+        {
+            LastUserActivity = DateTime.Now;
+        }
+
+        /// <summary>The point (in the main window) the mouse moved to last.</summary>
+        public System.Windows.Point LastMousePosition { get; private set; }
+
+        public void MouseMove(System.Windows.Point position)
+        {
+            LastMousePosition = position;
+            LastUserActivity = DateTime.Now;
+        }
+}
 }

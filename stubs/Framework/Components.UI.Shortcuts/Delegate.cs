@@ -87,5 +87,8 @@ namespace Components.UI.Shortcuts
         {
             SelectionChanged?.Invoke(this, new DelegateSelectionChangedArgs(oldSelection, newSelection));
         }
-    }
+    
+        /// <summary>The prefixes of the selected options.</summary>
+        public IEnumerable<string> SelectedPrefixes => m_Selected.Select(o => o.Prefix).ToList();
+}
 }

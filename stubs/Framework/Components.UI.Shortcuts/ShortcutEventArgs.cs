@@ -60,5 +60,8 @@ namespace Components.UI.Shortcuts
         {
             Values[name] = value;
         }
-    }
+    
+        /// <summary>Who sent the shortcut; null when not given.</summary>
+        public string SenderName { get; set; }
+}
 }

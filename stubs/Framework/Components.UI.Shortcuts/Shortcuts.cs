@@ -137,5 +137,63 @@ namespace Components.UI.Shortcuts
                 m_Handlers.TryGetValue(args.ShortcutName ?? string.Empty, out handler);
             handler?.Invoke(this, args);
         }
-    }
+    
+        // Keyed "<modifiers>+<key>" (e.g. "Control+F1"), so this class loads without the input types.
+        private readonly Dictionary<string, string> m_KeyMap = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private readonly HashSet<string> m_KeysDown = new HashSet<string>();
+
+        /// <summary>The keyboard configuration file read last; null before InitShortcuts.</summary>
+        public string ShortcutsConfigFile { get; private set; }
+        public string ResponseServer { get; private set; }
+        public string CommandServer { get; private set; }
+        public bool IsShutDown { get; private set; }
+
+        /// <summary>
+        /// Reads the shortcut configuration file: each &lt;key key=".." modifiers=".." shortcut=".."/&gt; maps a
+        /// key to the shortcut it triggers.
+        /// </summary>
+        public void InitShortcuts(string responseServer, string commandServer, string configFile)
+        {
+            ResponseServer = responseServer;
+            CommandServer = commandServer;
+            ShortcutsConfigFile = configFile;
+            foreach (var key in System.Xml.Linq.XElement.Load(configFile).Descendants("key"))
+            {
+                string name = (string)key.Attribute("key");
+                if (!string.IsNullOrEmpty(name))
+                    m_KeyMap[((string)key.Attribute("modifiers") ?? "None") + "+" + name] = (string)key.Attribute("shortcut");
+            }
+        }
+
+        /// <summary>Triggers the shortcut mapped to the key; false when none is.</summary>
+        public bool ProcessKeyDown(System.Windows.Input.Key key, System.Windows.Input.ModifierKeys modifiers)
+        {
+            string name;
+            if (!m_KeyMap.TryGetValue(modifiers + "+" + key, out name) || string.IsNullOrEmpty(name))
+                return false;
+            if (m_KeysDown.Add(key.ToString()))
+                TriggerShortcut(name, true);
+            return true;
+        }
+
+        public bool ProcessKeyUp(System.Windows.Input.Key key, System.Windows.Input.ModifierKeys modifiers)
+        {
+            string name;
+            m_KeysDown.Remove(key.ToString());
+            return m_KeyMap.TryGetValue(modifiers + "+" + key, out name) && !string.IsNullOrEmpty(name);
+        }
+
+        public void ReleaseAllKeys()
+        {
+            m_KeysDown.Clear();
+        }
+
+        /// <summary>Stops handling shortcuts: handlers are dropped.</summary>
+        public void Shutdown()
+        {
+            lock (m_Handlers)
+                m_Handlers.Clear();
+            IsShutDown = true;
+        }
+}
 }

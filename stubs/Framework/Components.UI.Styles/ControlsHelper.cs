@@ -112,5 +112,19 @@ namespace Components.UI.Styles
                     yield return descendant;
             }
         }
-    }
+    
+        /// <summary>Runs the action on the nearest ancestor of the type, looking through templated parents too.</summary>
+        public static void FindSpecificParentOrTemplatedParentAndDoAction<T>(this FrameworkElement element, Action<T> action) where T : DependencyObject
+        {
+            for (DependencyObject current = element; current != null;)
+            {
+                if (current != element && current is T found)
+                {
+                    action(found);
+                    return;
+                }
+                current = (current as FrameworkElement)?.TemplatedParent ?? Parent(current);
+            }
+        }
+}
 }

@@ -3,17 +3,18 @@ namespace Components.UI.Switcher
 {
     public class Bus
     {
-        public Bus(string internalName, string displayName, Rows row, string shortcutName)
+        public Bus(string internalName, string displayName, Rows row, string switcherXmlName)
         {
             InternalName = internalName;
             DisplayName = displayName;
             Row = row;
-            ShortcutName = shortcutName;
+            SwitcherXmlName = switcherXmlName;
         }
 
         public string InternalName { get; }
         public string DisplayName { get; }
         public Rows Row { get; }
-        public string ShortcutName { get; }
+        /// <summary>The bus's name in the switcher's XML ("program_clean", ...).</summary>
+        public string SwitcherXmlName { get; }
     }
 }

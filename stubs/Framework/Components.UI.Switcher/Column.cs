@@ -63,5 +63,13 @@ namespace Components.UI.Switcher
 
         /// <summary>The kind of switcher the column belongs to.</summary>
         public SwitcherType SwitcherType { get; set; }
+
+        /// <summary>Whether the column's source is also sent as a network (NDI) output.</summary>
+        public bool IsNDIOutputEnabled { get; private set; }
+
+        public void EnableNDIOutput()
+        {
+            IsNDIOutputEnabled = true;
+        }
 }
 }

@@ -98,7 +98,7 @@ namespace Components.UI.Switcher
 
         public class AutoColorConfiguration
         {
-            public List<object> InputConfigs { get; } = new List<object>();
+            public List<Framework.UI.Video.AutoColor.InputAutoColorConfig> InputConfigs { get; } = new List<Framework.UI.Video.AutoColor.InputAutoColorConfig>();
         }
 }
 }

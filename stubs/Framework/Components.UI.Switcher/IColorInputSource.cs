@@ -6,5 +6,7 @@ namespace Components.UI.Switcher
         int Index { get; }
         /// <summary>The named input the color source shows on.</summary>
         string AvailableNamedInput { get; }
+        /// <summary>Raised when the color changes.</summary>
+        event System.EventHandler SourceChanged;
     }
 }

@@ -11,5 +11,12 @@ namespace Components.UI.Switcher
         {
             public string DisplayName { get; set; }
         }
-    }
+    
+        /// <summary>Adds empty outputs until the index exists.</summary>
+        public void GrowToIndex(int index)
+        {
+            while (Count <= index)
+                Add(new Output());
+        }
+}
 }

@@ -1,4 +1,6 @@
 // Stand-in for the switcher library's view model of one switcher (main or previz) (outside code): plain state.
+using System;
+
 namespace Components.UI.Switcher
 {
     public class SwitcherViewModel : ISwitcherViewModel
@@ -12,5 +14,51 @@ namespace Components.UI.Switcher
         public SwitcherPaneData TheSwitcherPaneData { get; } = new SwitcherPaneData();
         /// <summary>Whether the mix-effect ghost buttons are shown.</summary>
         public bool GhostButtonsEnabled { get; set; }
+        /// <summary>Whether a switcher view shows this model.</summary>
+        public bool ConnectedToSwitcherView { get; set; }
+
+        public event EventHandler<SwitcherPaneModeChangedEventArgs> SwitcherPaneModeChanged;
+        public event EventHandler<UndoRedoChangedEventArgs> UndoRedoChanged;
+
+        public void OnSwitcherPaneModeChanged(bool isExpressMode)
+        {
+            TheSwitcherPaneData.IsExpressMode = isExpressMode;
+            SwitcherPaneModeChanged?.Invoke(this, new SwitcherPaneModeChangedEventArgs(isExpressMode));
+        }
+
+        public void OnUndoRedoChanged(UndoRedoChangedEventArgs.UndoRedoAction action)
+        {
+            UndoRedoChanged?.Invoke(this, new UndoRedoChangedEventArgs(action));
+        }
+    }
+
+    /// <summary>A switcher pane changed between the full and the compact (express) layout.</summary>
+    public class SwitcherPaneModeChangedEventArgs : EventArgs
+    {
+        public SwitcherPaneModeChangedEventArgs(bool isExpressMode)
+        {
+            IsExpressMode = isExpressMode;
+        }
+
+        public bool IsExpressMode { get; }
+    }
+
+    /// <summary>What the switcher can undo and redo now.</summary>
+    public class UndoRedoChangedEventArgs : EventArgs
+    {
+        public enum UndoRedoAction
+        {
+            None,
+            Undo,
+            Redo,
+            Both
+        }
+
+        public UndoRedoChangedEventArgs(UndoRedoAction action)
+        {
+            URA = action;
+        }
+
+        public UndoRedoAction URA { get; }
     }
 }

@@ -30,7 +30,13 @@ namespace FrameWork.Data.Switcher
                         SOURCE_DDR_VIDEOPLAYER_EVICTABLE_WITH_AUDIO,
                         SOURCE_DDR_VIDEOPLAYER_UNEVICTABLE_WITH_AUDIO,
                         SOURCE_MEDIA_PLAYER,
-                        SOURCE_LIVEBLANK
+                        SOURCE_LIVEBLANK,
+                        SOURCE_DDR,
+                        SOURCE_EXTERNAL_INPUT,
+                        SOURCE_EXTERNAL_INPUT_2,
+                        SOURCE_RECORDER,
+                        SOURCE_SPORTS2_KEYER,
+                        SOURCE_SPORTS2_KEYER_2
                     }
                 }
             }

@@ -15,5 +15,8 @@ namespace FrameWork.Win32Utilities.CLR
 
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
         public static extern int GetWindowText(IntPtr hWnd, StringBuilder text, int maxCount);
-    }
+    
+        [DllImport("kernel32.dll", SetLastError = true)]
+        public static extern bool SetEvent(IntPtr hEvent);
+}
 }

@@ -46,5 +46,32 @@ namespace Framework.UI.Graphics
             var display = Framework.UI.UnifiedDisplayManager.DisplayManager.GetAllDisplays.FirstOrDefault(x => x.Screen.Bounds.Contains(point));
             return display == null ? null : new Display { CurrentDisplayMode = { Bounds = display.Screen.Bounds } };
         }
-    }
+    
+        /// <summary>Where a panel goes beside a target element.</summary>
+        public enum PanelPlacement
+        {
+            Left,
+            Right,
+            Top,
+            Bottom
+        }
+
+        public static Display GetDisplayFromPoint(System.Windows.Point point)
+        {
+            return GetDisplayFromPoint(new System.Drawing.Point((int)point.X, (int)point.Y));
+        }
+
+        /// <summary>The screen point at which the panel sits on the given side of the target.</summary>
+        public static System.Windows.Point GetPlacementPointForPanel(System.Windows.FrameworkElement target, System.Windows.FrameworkElement panel, PanelPlacement placement)
+        {
+            var origin = target.PointToScreen(new System.Windows.Point(0, 0));
+            switch (placement)
+            {
+                case PanelPlacement.Left: return new System.Windows.Point(origin.X - panel.ActualWidth, origin.Y);
+                case PanelPlacement.Right: return new System.Windows.Point(origin.X + target.ActualWidth, origin.Y);
+                case PanelPlacement.Top: return new System.Windows.Point(origin.X, origin.Y - panel.ActualHeight);
+                default: return new System.Windows.Point(origin.X, origin.Y + target.ActualHeight);
+            }
+        }
+}
 }

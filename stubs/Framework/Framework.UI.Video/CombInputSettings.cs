@@ -35,6 +35,8 @@ namespace Framework.UI.Video
             public bool PremultipliedAlpha { get; set; }
             public ObjectTrackingSettings ObjectTracking { get; } = new ObjectTrackingSettings();
             public SettingsGroup Crop { get; } = new SettingsGroup();
+            public UiSettingsGroup Procamp { get; } = new UiSettingsGroup();
+            public UiSettingsGroup Matte { get; } = new UiSettingsGroup();
 
             /// <summary>Index of the input this one backs up; -1 when it is no backup.</summary>
             public int VideoFromSource { get; set; } = -1;
@@ -43,6 +45,13 @@ namespace Framework.UI.Video
         public class ImageTransform
         {
             public physical_input_type.Types.image_transform_type.Types.rotation_type Rotation { get; set; }
+        }
+
+        /// <summary>A group of settings with its own panel in the interface (proc amp, matte).</summary>
+        public class UiSettingsGroup : SettingsGroup
+        {
+            /// <summary>Whether the group's panel is shown.</summary>
+            public bool IsUiEnabled { get; set; }
         }
 
         /// <summary>A group of an input's settings that the engine can put back to its defaults.</summary>

@@ -7,5 +7,7 @@ namespace Framework.UI.Video
         bool PremultipliedAlpha { get; set; }
         CombInputSettings.ObjectTrackingSettings ObjectTracking { get; }
         CombInputSettings.SettingsGroup Crop { get; }
+        CombInputSettings.UiSettingsGroup Procamp { get; }
+        CombInputSettings.UiSettingsGroup Matte { get; }
     }
 }

@@ -46,5 +46,12 @@ namespace Framework.UI
                 window.Close();
             }
         }
-    }
+    
+        /// <summary>Opens the dialog over the window with the handle (or the owner); the click-away mode and
+        /// placement are not used here.</summary>
+        public static DialogModel OpenDialog(DialogModel model, Window owner, ClickAwayMode clickAwayMode, object placement, bool modal, System.IntPtr ownerHandle)
+        {
+            return OpenDialog(model, owner);
+        }
+}
 }

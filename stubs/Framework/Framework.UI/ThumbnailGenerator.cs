@@ -24,5 +24,24 @@ namespace Framework.UI
                 }
             }
         }
-    }
+    
+        /// <summary>A thumbnail of an image file, at most size pixels wide; null when the file is no image it can read.</summary>
+        public static System.Windows.Media.ImageSource GenerateThumbnail_DontUseMe_Legacy(string path, int size)
+        {
+            try
+            {
+                var image = new System.Windows.Media.Imaging.BitmapImage();
+                image.BeginInit();
+                image.UriSource = new System.Uri(System.IO.Path.GetFullPath(path));
+                image.DecodePixelWidth = size;
+                image.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
+                image.EndInit();
+                return image;
+            }
+            catch (System.Exception)
+            {
+                return null;
+            }
+        }
+}
 }

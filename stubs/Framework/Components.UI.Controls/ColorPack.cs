@@ -1,0 +1,15 @@
+// Stand-in for the controls library's color of a color source, for menus (outside code).
+using System.Windows.Media;
+
+namespace Components.UI.Controls
+{
+    public class ColorPack
+    {
+        public ColorPack(Color color)
+        {
+            Color = color;
+        }
+
+        public Color Color { get; }
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for the engine's generated audio mixer constants (outside code).
+namespace FrameWork.Data.AudioMixer
+{
+    public static class constants
+    {
+        public enum InputStreamType
+        {
+            INPUT_NONE,
+            INPUT_EXTERNAL,
+            INPUT_TRICASTER
+        }
+    }
+}
