@@ -12,7 +12,7 @@ namespace Components.UI.AudioMixer
     /// The audio mixer: one input stream per external audio input, with solos that exclude each other and
     /// the stream whose configuration is shown.
     /// </summary>
-    public class AudioMixer4
+    public partial class AudioMixer4
     {
         /// <summary>
         /// Each input channel to the same output channel (bits 0, 9, 18 ... 63).
@@ -23,7 +23,7 @@ namespace Components.UI.AudioMixer
         {
             for (int i = 0; inputControllers != null && i < inputControllers.Count; i++)
             {
-                var input = new InputStream("Input" + (i + 1), true) { ConfigExternalInputSourceController = inputControllers[i] };
+                var input = new InputStream("Input" + (i + 1), true) { ConfigExternalInputSourceController = inputControllers[i], Index = i };
                 input.ClearAllSolosButThis = ClearAllSolosBut;
                 input.ConfigRequest += (s, e) => ConfigDataContext = e.AudioStream;
                 Inputs.Add(input);

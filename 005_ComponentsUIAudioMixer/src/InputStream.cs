@@ -9,7 +9,7 @@ namespace Components.UI.AudioMixer
     /// <summary>
     /// One input of the audio mixer: mute, solo, levels, routing, follow sources and display name.
     /// </summary>
-    public class InputStream : INotifyPropertyChanged
+    public partial class InputStream : INotifyPropertyChanged
     {
         /// <summary>
         /// Master and the three aux outputs.

@@ -15,7 +15,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using FrameWork.Communication3.CLR;
-using FrameWork.Data.CLR;
 using Framework.UI.Localization;
 using Framework.UI;
 
@@ -24,6 +23,7 @@ using Components.UI.VideoControls;
 using Components.UI.VideoControls.Interfaces;
 using Components.UI.VideoControls.Entities;
 using Components.UI.Controls;
+using Components.UI.Styles;
 using Components.UI.Services.Helpers;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Config;
@@ -496,6 +496,7 @@ namespace Modules.UI
             if (TeeManager != null)
             {
                 List<TeeSource> targets = new List<TeeSource>();
+                if (row.OutputIndex != null) targets.Add(new TeeSource(TeeSourceType.Monitor, row.OutputIndex.Value));
                 if (targets.Count > 0)
                 {
                     TeeSource src = new TeeSource(TeeSourceType.Monitor, 0);
@@ -1377,7 +1378,6 @@ namespace Modules.UI
                         }
                         break;
                     case "mix_minus":
-                        if (SupportsOutputAlpha)
                         {
                             Rows[output_index].MixMinusEnabled = bool.Parse(settings_value);
                             if (Rows[output_index].MixMinusMenuItem != null)
@@ -1475,7 +1475,7 @@ namespace Modules.UI
             // A follow target past the end of Rows gives no format. GetFormat then recurses into
             // the followed row, so that output's signal format is used. Without the range check, a
             // chain of follows could index past the array.
-            if (followOutput != null && (followOutput.Value < 0 || followOutput.Value > Rows.Length))
+            if (followOutput != null && (followOutput.Value < 0 || followOutput.Value >= Rows.Length))
                 return null;
             if (followOutput != null) return GetFormat(Rows[followOutput.Value]);
             if (row.SignalType == null) return null;

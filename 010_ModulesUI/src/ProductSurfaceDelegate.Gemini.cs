@@ -1,4 +1,5 @@
 using Components.UI.Controls;
+using Components.UI.Styles;
 using Components.UI.Shortcuts;
 using Framework.UI;
 using System;

@@ -3,6 +3,7 @@ using System.Linq;
 using System;
 using System.Windows;
 using Components.UI.Controls;
+using Components.UI.Styles;
 using Components.UI.Services.Services;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher;

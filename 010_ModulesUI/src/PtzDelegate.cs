@@ -39,6 +39,34 @@ namespace Modules.UI
         private GeminiJoystickModeDelegate _gjmd;
 
         /// <summary>
+        /// A PTZ delegate for the shortcut prefix ("ptz" for the default one, "ptzs" for the
+        /// surfaces); a Gemini joystick's delegate also has its index (1 or 2), part of every client
+        /// shortcut name, the surface whose modifier keys it follows and the joystick mode delegate.
+        /// Focus steps are sent by a background loop, at most once per update interval.
+        /// </summary>
+        public PtzDelegate(string prefix, int? ptzIndex = null, ControlSurface controlSurface = null, GeminiJoystickModeDelegate joystickModeDelegate = null)
+            : base(prefix + ptzIndex, PTZsShortcutSelect)
+        {
+            Prefix = prefix;
+            _pTzIndex = ptzIndex;
+            _CachedPtzAxisValues = new Dictionary<string, double>();
+            _cS = controlSurface;
+            if (_cS != null)
+                _cS.ModifierKeyChanged += _cS_ModifierKeyChanged;
+            _gjmd = joystickModeDelegate;
+            if (_gjmd != null)
+                _gjmd.SelectionChanged += gjmd_SelectionChanged;
+
+            _ThrottleResetEvent = new System.Threading.AutoResetEvent(false);
+            _ThrottleTimer = new System.Timers.Timer(MillisecondsBetweenUpdates);
+            _ThrottleTimer.Elapsed += ProcessTimer;
+            _ThrottleTimer.Start();
+            AppDomain.CurrentDomain.ProcessExit += OnTCHDExit;
+            new Thread(UpdateDeltasThreadProc) { IsBackground = true, Name = "PtzDeltas" + ptzIndex }.Start();
+            Init();
+        }
+
+        /// <summary>
         /// This reacts only when Shift is released, re-evaluating the iris blink with force on.
         /// </summary>
         private void _cS_ModifierKeyChanged(object sender, ModifierKeyChangedEventArgs e)
@@ -77,9 +105,11 @@ namespace Modules.UI
                 // The flag value for the iris option is 2 raised to its index in Options, so an
                 // option at index 3 gives 8. The stored delegate flags are compared to it to tell
                 // whether iris alone is selected.
-                int iVal = (int)Math.Pow(iVx, ((sender as Delegate)?.Options.ToList().IndexOf(GeminiJoystickDelegate.IRIS_PREFIX)).Value);
+                int irisIndex = ((sender as Delegate)?.Options.ToList().IndexOf(GeminiJoystickDelegate.IRIS_PREFIX)).Value;
+                int iVal = (int)Math.Pow(iVx, irisIndex);
 
-                if (iVal != -1)
+                // A missing iris option has index -1 (2 to the -1 truncates to 0, never -1).
+                if (irisIndex != -1)
                 {
                     // The state change is delayed and runs on a task continuation, not on the
                     // calling thread.

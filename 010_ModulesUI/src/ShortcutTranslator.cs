@@ -4,6 +4,7 @@ using System.Linq;
 
 using Components.UI.Shortcuts;
 using Components.UI.Controls;
+using Components.UI.Styles;
 
 namespace Modules.UI
 {

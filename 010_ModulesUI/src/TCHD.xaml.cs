@@ -19,72 +19,45 @@ using FrameWork.Communication3.CLR;
 using System.Xml;
 using System.Security;
 
-using SwitcherApp.Controls;
 
-using FrameWork.Data.Switcher.display_settings.Types;
 using FrameWork.Debug.CLR;
 using FrameWork.Display.CLR;
 using FrameWork.Versions.CLR;
-using Modules.UI.Common;
-using Utilities.ProtocolBuffers.CLR;
-using FrameWork.Protocol;
-using FrameWork.Protocol.Clr;
 using Components.UI.Switcher;
 using Components.UI.Controls;
 using Components.UI.Ext;
-using Components.UI.MonitorControls;
 using Components.UI.VideoControls;
 using Components.UI.Macros;
 using Components.UI.Config;
 using Components.UI.AudioMixer;
 using Framework.UI.Admin;
 using Framework.UI;
-using Framework.UI.Video.RecordAndStreaming.Publishing;
-using FrameWork.Data.RecordAndStreaming.publishing_configuration.Types;
-using Modules.UI.Models;
 using System.Management;
 using Framework.UI.Video;
-using Components.UI.CG;
 using Components.UI.RemoteStreaming;
-using Framework.UI.Security;
 using Microsoft.Win32;
 using FrameWork.Win32Utilities.CLR;
 using Framework.UI.Video.WebServer;
 using System.Runtime.CompilerServices;
-using Components.UI.Ext.ExternalSource.Audio;
-using Framework.UI.Logging;
-using Framework.UI.Versions;
 using Framework.UI.Graphics;
 using System.Xml;
 using System.Collections;
 using Components.UI.Styles;
 using System.Xml.Serialization;
 using System.Data;
-using Msg = FrameWork.Data.PopupMessaging.msg.DiscoveryDocument.Types;
 using Components.UI.WindowedControls;
-using FrameWork.Data.SourceSelector.TriCaster.DataPackage.Types;
 using FrameWork.Data;
-using Components.UI.LiveSetControls;
-using FrameWork.CheckNVENC.CLR;
-using Framework.Publishing;
-using Processing.Ndi.Interop.CLR;
-using Components.UI.Styles.VolumeSlider;
 using Framework.Versions;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Services.Interfaces.Services;
-using Tc.Rs.LiveSet.Services;
-using Tc.Rs.LiveSet.Service.Interfaces;
-using Tc.Rs.LiveSet.Database.Services;
 using Components.UI.Services;
-using Components.UI.FileBrowsers;
-using Framework.UI.Excel;
 
 namespace Modules.UI
 {
     /// <summary>
     /// The Live Control app window.
     /// </summary>
-    public partial class TCHDLive : Window, I_PreviewHandler, ITitleEditOwner, IMacroVarsDatalink, IShortcutProvider, ITCHDLiveService, IExtApp, ControlsHelper.IHasSwitcherHwnd, IDisposable
+    public partial class TCHDLive
     {
         #region 'outer ring' code 1) Hwnd and Windows Message processing; 2) core methods and eventhandlers 3) 'deeper' methods 4) Switcher functionality
 
@@ -237,7 +210,7 @@ namespace Modules.UI
             lock (_ShortcutStatesFc4Lock)
             {
                 if (_shortcutStateConfiguration == null)
-                    _shortcutStateConfiguration = new ShortcutStateConfiguration("ShortcutState.configuration");
+                    _shortcutStateConfiguration = new Components.UI.Shortcuts.ShortcutStateConfiguration("ShortcutState.configuration");
 
                 using (RootViewModel.ChangeBlock change = new RootViewModel.ChangeBlock(_shortcutStateConfiguration))
                 {
@@ -478,7 +451,7 @@ namespace Modules.UI
                         {
                             // The number after "ddr" is 1-based, e.g. "ddr2" gives tee index 1. An
                             // id with no number after "ddr" is skipped and gets no controller.
-                            string s = Components.UI.Controls.ControlsHelper.RemoveStrFromBeginning(inp.Id.ToLower(), "ddr");
+                            string s = ControlsHelper.RemoveStrFromBeginning(inp.Id.ToLower(), "ddr");
                             int i = 0;
 
                             if (int.TryParse(s, out i))
@@ -553,11 +526,11 @@ namespace Modules.UI
             // m_Columns instead.
             int verticalConfigColumnsCount = Components.UI.Switcher.Switcher.TheColumnList.CountOfType(Components.UI.Switcher.Interfaces.Constants.ColumnType.VerticalConfiguration);
 
-            var audioManager = new SDIAudioManager(m_Columns.CountOfType(Components.UI.Switcher.Interfaces.Constants.ColumnType.VerticalConfiguration));
+            var audioManager = new SDIAudioManager(m_ColumnList.CountOfType(Components.UI.Switcher.Interfaces.Constants.ColumnType.VerticalConfiguration));
 
             audioManager.AudioMixer = AudioMixer;
 
-            foreach (var input in m_AudioMixer.AudioMixerConfig.ActivePreset.Inputs)
+            foreach (var input in AudioMixer.AudioMixerConfig.ActivePreset.Inputs)
             {
                 input.InputChanged += (sender, args) =>
                 {
@@ -592,7 +565,7 @@ namespace Modules.UI
                 }
             }
 
-            foreach (var output in m_AudioMixer.AudioMixerConfig.ActivePreset.Outputs)
+            foreach (var output in AudioMixer.AudioMixerConfig.ActivePreset.Outputs)
             {
                 output.OutputChanged += (sender, args) =>
                 {
@@ -615,14 +588,14 @@ namespace Modules.UI
                                 // The preview row is mapped to a logical id, which is checked
                                 // first against outputs and then against inputs. A slider updates
                                 // only when the matching item has the same index as the change.
-                                string outputId = m_AudioMixer.GetLogicalOutput(video.VideoSource.AudioRowNum);
+                                string outputId = AudioMixer.GetLogicalOutput(video.VideoSource.AudioRowNum);
 
-                                var o = m_AudioMixer.AudioMixerConfig.ActivePreset.Outputs.Where(outp => outp.Id == outputId).FirstOrDefault();
+                                var o = AudioMixer.AudioMixerConfig.ActivePreset.Outputs.Where(outp => outp.Id == outputId).FirstOrDefault();
                                 if (o != null && o.Index == args.Index)
                                     video.VideoSource.WindowSettings.UpdateAudioSliderDbVisual(o.FaderLevelDb);
                                 else
                                 {
-                                    var i = m_AudioMixer.AudioMixerConfig.ActivePreset.Inputs.Where(inp => inp.Id == outputId).FirstOrDefault();
+                                    var i = AudioMixer.AudioMixerConfig.ActivePreset.Inputs.Where(inp => inp.Id == outputId).FirstOrDefault();
                                     if (i != null && i.Index == args.Index)
                                         video.VideoSource.WindowSettings.UpdateAudioSliderDbVisual(i.FaderLevelDb);
                                 }
@@ -633,29 +606,7 @@ namespace Modules.UI
             }
 
             foreach (var video in m_PreviewRECTS)
-            {
-                // Slider support depends on the input count. Single-source sliders index Inputs
-                // directly by AudioRowNum, so the row must be within range.
-                video.UpdateSupportsAudioSlider(m_AudioMixer.AudioMixerConfig.ActivePreset.Inputs.Count());
-                if (video.VideoSource.WindowSettings.SupportsAudioSlider == Framework.UI.Video.Switcher.DisplaySettings.WindowSettings.AudioSliderType.SingleAudioSource)
-                {
-                    video.VideoSource.WindowSettings.UpdateAudioSliderDbVisual(m_AudioMixer.AudioMixerConfig.ActivePreset.Inputs[video.VideoSource.AudioRowNum].FaderLevelDb);
-                }
-                else if (video.VideoSource.WindowSettings.SupportsAudioSlider == Framework.UI.Video.Switcher.DisplaySettings.WindowSettings.AudioSliderType.SingleAudioDestination)
-                {
-                    string outputId = m_AudioMixer.GetLogicalOutput(video.VideoSource.AudioRowNum);
-
-                    var o = m_AudioMixer.AudioMixerConfig.ActivePreset.Outputs.Where(outp => outp.Id == outputId).FirstOrDefault();
-                    if (o != null)
-                        video.VideoSource.WindowSettings.UpdateAudioSliderDbVisual(o.FaderLevelDb);
-                    else
-                    {
-                        var i = m_AudioMixer.AudioMixerConfig.ActivePreset.Inputs.Where(inp => inp.Id == outputId).FirstOrDefault();
-                        if (i != null)
-                            video.VideoSource.WindowSettings.UpdateAudioSliderDbVisual(i.FaderLevelDb);
-                    }
-                }
-            }
+                UpdateAudioSliderFromMixer(video);
         }
 
         private void OnDDRAudioSlider(object sender, Components.UI.Shortcuts.ShortcutEventArgs e)

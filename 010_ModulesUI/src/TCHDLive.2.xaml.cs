@@ -1,5 +1,6 @@
 using Components.UI.Config;
 using Components.UI.Controls;
+using Components.UI.Styles;
 using Components.UI.DDR;
 using Components.UI.IsoMonitors;
 using Components.UI.Shortcuts;
@@ -153,8 +154,8 @@ namespace Modules.UI
                     // restart.
                     process.Exited += OnMacroApplicationExited;
                     process.StartInfo = startInfo;
-                    // Exited is only raised when EnableRaisingEvents is set, and nothing here sets
-                    // it on the new process.
+                    // Exited is only raised when EnableRaisingEvents is set.
+                    process.EnableRaisingEvents = true;
                     process.Start();
                 })
                 { Name = "UI.OnMacroApplicationExited", IsBackground = true }.Start();
@@ -358,7 +359,7 @@ namespace Modules.UI
         {
             if (e.Column == null) return;
             // Only frame buffer columns open from this request. Every other type is ignored.
-            if (e.Column.Type != ColumnType.BUFFER) return;
+            if (e.Column.Type != ColumnType.FrameBuffer) return;
             OpenInputConfig(e.Column, sender as FrameworkElement);
         }
         private void OnRequestGrab(object sender, GrabArgs e)
@@ -392,7 +393,7 @@ namespace Modules.UI
             }
             else if (iso.IsoMonitorData.IsoType == IsoType.FrameBuffer)
             {
-                var fbList = ColumnList.GetColumnList().GetColumnByType(ColumnType.BUFFER).OrderBy(x => x.ColumnIndex).ToList();
+                var fbList = ColumnList.GetColumnList().GetColumnByType(ColumnType.FrameBuffer).OrderBy(x => x.ColumnIndex).ToList();
                 Column fbColumn = ColumnList.GetColumnList().GetColumn(iso.SwitcherIoIndex);
                 if (fbColumn != null && fbList.Contains(fbColumn))
                     args.SetValue("sources", "framebuffer" + (fbList.IndexOf(fbColumn) + 1).ToString());
@@ -458,14 +459,14 @@ namespace Modules.UI
             // use the DDR panel type.
             Dictionary<ColumnType, IsoType> map = new Dictionary<ColumnType, IsoType>
             {
-                {ColumnType.REGULAR, IsoType.Input},
+                {ColumnType.Input, IsoType.Input},
                 {ColumnType.SIMPLE, IsoType.Simple},
-                {ColumnType.DDR, IsoType.DDR},
+                {ColumnType.MediaPlayer, IsoType.DDR},
                 {ColumnType.ME, IsoType.DDR},            // they are sharing media player for DDRs and ME effects for the time being (no time)
-                {ColumnType.MIXEFFECT, IsoType.MixeffEffect},
-                {ColumnType.BUFFER, IsoType.FrameBuffer},
+                {ColumnType.MixEffect, IsoType.MixeffEffect},
+                {ColumnType.FrameBuffer, IsoType.FrameBuffer},
                 {ColumnType.MACRO, IsoType.Output},
-                {ColumnType.MASK, IsoType.Output}
+                {ColumnType.MaskLuminance, IsoType.Output}
             };
 
             if (col == null || !map.ContainsKey(col.Type)) return;
@@ -514,7 +515,7 @@ namespace Modules.UI
             TheConfigPanel.InputAutoColorConfigB = null;
             TheConfigPanel.Positioning = null;
 
-            if (col.Type == ColumnType.DDR)
+            if (col.Type == ColumnType.MediaPlayer)
             {
                 //Get DDR A Input Color Property Stuff
                 if (col.DdrSourceA != null && col.DdrSourceA >= 0)
@@ -575,7 +576,7 @@ namespace Modules.UI
                     TheConfigPanel.DDRVideoDelay = valueAsDdouble;
                 }
             }
-            else if (col.Type != ColumnType.MASK)
+            else if (col.Type != ColumnType.MaskLuminance)
             {
                 TheConfigPanel.InputAutoColorConfig = (col.ColumnIndex >= 0 && col.ColumnIndex < ColumnList.AutoColorConfig.InputConfigs.Count) ? ColumnList.AutoColorConfig.InputConfigs[col.ColumnIndex] : null;
             }

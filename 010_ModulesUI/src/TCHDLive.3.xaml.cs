@@ -8,7 +8,6 @@ namespace Modules.UI
 	using System.Windows;
 	using System.Windows.Controls;
 	using Components.UI.AudioMixer;
-	using Components.UI.CG;
 	using Components.UI.Config;
 	using Components.UI.Ext;
 	using Components.UI.IsoMonitors;
@@ -26,7 +25,7 @@ namespace Modules.UI
 	/// <summary>
 	/// The live switcher window.
 	/// </summary>
-	public partial class TCHDLive : Window, I_PreviewHandler, ITitleEditOwner, IMacroVarsDatalink, IShortcutProvider, ITCHDLiveService, IExtApp, Components.UI.Controls.ControlsHelper.IHasSwitcherHwnd, IDisposable
+	public partial class TCHDLive
 	{
         public void initHandlersAfterLoad()
         {
@@ -223,26 +222,26 @@ namespace Modules.UI
 		{
 			// Refreshes the slider type from the current number of mixer inputs before it is
 			// checked, because that type can depend on the input count.
-			prevControl.UpdateSupportsAudioSlider(m_AudioMixer.AudioMixerConfig.ActivePreset.Inputs.Count());
+			prevControl.UpdateSupportsAudioSlider(AudioMixer.AudioMixerConfig.ActivePreset.Inputs.Count());
 			if (prevControl.VideoSource.WindowSettings.SupportsAudioSlider == Framework.UI.Video.Switcher.DisplaySettings.WindowSettings.AudioSliderType.Input)
 			{
 				// AudioRowNum is used directly as an index into the inputs, so it must be within
 				// range for the active preset.
-				prevControl.VideoSource.WindowSettings.UpdateAudioSliderDbVisual(m_AudioMixer.AudioMixerConfig.ActivePreset.Inputs[prevControl.VideoSource.AudioRowNum].FaderLevelDb);
+				prevControl.VideoSource.WindowSettings.UpdateAudioSliderDbVisual(AudioMixer.AudioMixerConfig.ActivePreset.Inputs[prevControl.VideoSource.AudioRowNum].FaderLevelDb);
 			}
 			else if (prevControl.VideoSource.WindowSettings.SupportsAudioSlider == Framework.UI.Video.Switcher.DisplaySettings.WindowSettings.AudioSliderType.Output)
 			{
 				// The logical output id may name an output stream or, if no output matches, an
 				// input stream. If neither matches, the slider is left unchanged.
-				string outputId = m_AudioMixer.GetLogicalOutput(prevControl.VideoSource.AudioRowNum);
-				OutputStream output = m_AudioMixer.AudioMixerConfig.ActivePreset.Outputs.Where(outp => outp.Id == outputId).FirstOrDefault();
+				string outputId = AudioMixer.GetLogicalOutput(prevControl.VideoSource.AudioRowNum);
+				OutputStream output = AudioMixer.AudioMixerConfig.ActivePreset.Outputs.Where(outp => outp.Id == outputId).FirstOrDefault();
 				if (output != null)
 				{
 					prevControl.VideoSource.WindowSettings.UpdateAudioSliderDbVisual(output.FaderLevelDb);
 				}
 				else
 				{
-					InputStream input = m_AudioMixer.AudioMixerConfig.ActivePreset.Inputs.Where(inp => inp.Id == outputId).FirstOrDefault();
+					InputStream input = AudioMixer.AudioMixerConfig.ActivePreset.Inputs.Where(inp => inp.Id == outputId).FirstOrDefault();
 					if (input != null)
 						prevControl.VideoSource.WindowSettings.UpdateAudioSliderDbVisual(input.FaderLevelDb);
 				}
@@ -262,22 +261,22 @@ namespace Modules.UI
 		{
 			// Mirrors UpdateAudioSliderFromMixer in the other direction. The same lookup order
 			// applies: input row, then output id, then input id.
-			prevControl.UpdateSupportsAudioSlider(m_AudioMixer.AudioMixerConfig.ActivePreset.Inputs.Count());
+			prevControl.UpdateSupportsAudioSlider(AudioMixer.AudioMixerConfig.ActivePreset.Inputs.Count());
 			if (prevControl.VideoSource.WindowSettings.SupportsAudioSlider == Framework.UI.Video.Switcher.DisplaySettings.WindowSettings.AudioSliderType.Input)
 			{
-				m_AudioMixer.AudioMixerConfig.ActivePreset.Inputs[prevControl.VideoSource.AudioRowNum].FaderLevelDb = prevControl.VideoSource.WindowSettings.AudioSliderDb;
+				AudioMixer.AudioMixerConfig.ActivePreset.Inputs[prevControl.VideoSource.AudioRowNum].FaderLevelDb = prevControl.VideoSource.WindowSettings.AudioSliderDb;
 			}
 			else if (prevControl.VideoSource.WindowSettings.SupportsAudioSlider == Framework.UI.Video.Switcher.DisplaySettings.WindowSettings.AudioSliderType.Output)
 			{
-				string outputId = m_AudioMixer.GetLogicalOutput(prevControl.VideoSource.AudioRowNum);
-				OutputStream output = m_AudioMixer.AudioMixerConfig.ActivePreset.Outputs.Where(outp => outp.Id == outputId).FirstOrDefault();
+				string outputId = AudioMixer.GetLogicalOutput(prevControl.VideoSource.AudioRowNum);
+				OutputStream output = AudioMixer.AudioMixerConfig.ActivePreset.Outputs.Where(outp => outp.Id == outputId).FirstOrDefault();
 				if (output != null)
 				{
 					output.FaderLevelDb = prevControl.VideoSource.WindowSettings.AudioSliderDb;
 				}
 				else
 				{
-					InputStream input = m_AudioMixer.AudioMixerConfig.ActivePreset.Inputs.Where(inp => inp.Id == outputId).FirstOrDefault();
+					InputStream input = AudioMixer.AudioMixerConfig.ActivePreset.Inputs.Where(inp => inp.Id == outputId).FirstOrDefault();
 					if (input != null)
 						input.FaderLevelDb = prevControl.VideoSource.WindowSettings.AudioSliderDb;
 				}
@@ -417,7 +416,7 @@ namespace Modules.UI
 		private bool IsHardwareColumn(KeyValuePair<int, SourceActive> KV)
 		{
 			// GetColumn returns null for an unknown key; that case counts as not hardware.
-			return m_ColumnList.GetColumn(KV.Key) != null && m_ColumnList.GetColumn(KV.Key).Type == ColumnType.HARDWARE;
+			return m_ColumnList.GetColumn(KV.Key) != null && m_ColumnList.GetColumn(KV.Key).Type == ColumnType.Input;
 		}
 
 		private static bool IsProcessedHw(List<int> Processed, int hwIndex, int i)

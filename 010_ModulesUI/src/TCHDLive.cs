@@ -1,16 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
-using Components.UI.CG;
 using Components.UI.Config;
 using Components.UI.Controls.ControlsHelper;
 using Components.UI.Macros;
 using Components.UI.RemoteStreaming;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Services.Interfaces.Services;
+using Components.UI.Shortcuts;
 using Components.UI.Switcher;
 using Components.UI.Switcher.Interfaces.Constants;
 using Components.UI.VideoControls;
@@ -22,7 +23,7 @@ using Timer = System.Timers.Timer;
 
 namespace Modules.UI
 {
-    public partial class TCHDLive : System.Windows.Window, I_PreviewHandler, ITitleEditOwner, IMacroVarsDatalink, IShortcutProvider, ITCHDLiveService, Components.UI.Ext.IExtApp, IHasSwitcherHwnd
+    public partial class TCHDLive
     {
         #region Event Handling Methods
 
@@ -66,9 +67,9 @@ namespace Modules.UI
             // One column can land in more than one list if it matches several tests.
             foreach (Column col in columnList ?? Enumerable.Empty<Column>())
             {
-                if (col?.Type == ColumnType.FrameStore_R)
+                if (col?.Type == ColumnType.FrameBuffer)
                     frameBufferColumns.Add(col);
-                if (col?.Type == ColumnType.DDR1_R)
+                if (col?.Type == ColumnType.MediaPlayer)
                     ddrColumns.Add(col);
                 if (col?.IsIPSource == true)
                     inputColumns.Add(col);
@@ -89,10 +90,7 @@ namespace Modules.UI
                 // changes. The bounds check skips columns with no matching output rather than
                 // throwing.
                 if (NetoutBfrInputs != null && index < NetoutBfrInputs.Count) NetoutBfrInputs[index].Id = frameBufferCol.CustomShortName;
-                frameBufferCol.ShortNameChanged += (anonSender, anonArgs) =>
-                {
-                    if (NetoutBfrInputs != null && index < NetoutBfrInputs.Count) NetoutBfrInputs[index].Id = frameBufferCol.CustomShortName;
-                };
+                frameBufferCol.ShortNameChanged += (anonSender, anonArgs) => OnBfrInputStreamChanged(index, frameBufferCol, anonSender, anonArgs);
             }
             // DDR columns pair with DDR network outputs by position, the same way buffer columns
             // do.
@@ -101,10 +99,7 @@ namespace Modules.UI
                 var index = i;
                 var ddrCol = ddrColumns[index];
                 if (NetoutDdrInputs != null && index < NetoutDdrInputs.Count) NetoutDdrInputs[index].Id = ddrCol.CustomShortName;
-                ddrCol.ShortNameChanged += (anonSender, anonArgs) =>
-                {
-                    if (NetoutDdrInputs != null && index < NetoutDdrInputs.Count) NetoutDdrInputs[index].Id = ddrCol.CustomShortName;
-                };
+                ddrCol.ShortNameChanged += (anonSender, anonArgs) => OnDdrInputStreamChanged(index, ddrCol, anonSender, anonArgs);
             }
             foreach (var inputCol in inputColumns)
             {
@@ -121,10 +116,7 @@ namespace Modules.UI
                     // An input number at or beyond the output count is skipped. Its shortcut is
                     // still registered.
                     if (NetoutHwInputs != null && NetoutHwInputs.Count > index) NetoutHwInputs[index].Id = inputCol.CustomShortName;
-                    inputCol.ShortNameChanged += (anonSender, anonArgs) =>
-                        {
-                            if (NetoutHwInputs != null && NetoutHwInputs.Count > index) NetoutHwInputs[index].Id = inputCol.CustomShortName;
-                        };
+                    inputCol.ShortNameChanged += (anonSender, anonArgs) => OnHwInputStreamChanged(index, inputCol, anonSender, anonArgs);
                 }
             }
             shortcuts.AttachToShortcut("netpvw", ProcessExtShortcut);
@@ -341,28 +333,13 @@ namespace Modules.UI
             // The output config panel is opened first, then switched to the requested tab. The tab
             // name matches without regard to case, and anything unrecognized falls back to
             // Outputs.
-            if (TopBarControl.StreamingButton != null) TopBarControl.StreamingButton.RequestStreamSourceSetup += (localSender, localArgs) =>
-            {
-                OnRequestOutputConfig(localSender, localArgs);
-
-                StreamSourceSetupEventArgs setupArgs = localArgs as StreamSourceSetupEventArgs;
-                OutputConfigPanel.OutputTabType selectTab = OutputConfigPanel.OutputTabType.Outputs;
-                if (setupArgs != null)
-                {
-                    OutputConfigPanel.OutputTabType selection;
-                    if (Enum.TryParse(setupArgs.TabTypeName, true, out selection)) selectTab = selection;
-                }
-                TheOutputConfigPanel.SelectTab(selectTab);
-            };
+            if (TopBarControl.StreamingButton != null) TopBarControl.StreamingButton.RequestStreamSourceSetup += OnRequestOutputConfigReceived;
 
             // The audio mixer may not exist yet. In that case setup waits for its creation event,
             // so SetUpAudiomixer runs in either case.
             if (AudioMixer == null)
             {
-                m_TCHDCommand.OnAudiomixerCreated += (anonSender, anonArgs) =>
-                {
-                    SetUpAudiomixer();
-                };
+                m_TCHDCommand.OnAudiomixerCreated += OnAnonReceiveLocalAdminRequest;
             }
             else
             {
@@ -400,47 +377,7 @@ namespace Modules.UI
             // System.Timers.Timer raises Elapsed on a thread-pool thread every 2000 ms until it is
             // stopped.
             Timer timer = new Timer( 2000 );
-            timer.Elapsed += (s, args) =>
-            {
-                IntPtr currentParent = IntPtr.Zero;
-                // The parent handle has to be read on the UI thread. Invoke blocks this timer
-                // thread until the read finishes.
-                this.Dispatcher.Invoke( () =>
-                {
-                    currentParent = GetParentHwnd();
-                } );
-
-                // A change counts only when both the previous and current handles are non-zero.
-                // The first tick just records the handle.
-                bool parentChanged = _LastParentWindow != IntPtr.Zero && currentParent != IntPtr.Zero && _LastParentWindow != currentParent;
-                IntPtr switcherHwnd = ( IntPtr )_TcModel.DisplaySettings.SwitcherWindows.HwndPreviews; // Once the switcher is connected, hwnd preview should be set
-                Utilities.FrameworkDebugOutput( "SETUP Entering timer to Wait until the switcher window has parented us", "STARTUP" );
-                // As soon as we get a parent change, or a switcher hwnd, we stop the timer
-                if ( parentChanged ||  switcherHwnd != IntPtr.Zero )
-                {
-                    // Stopping does not cancel a tick that has already started, so the refresh
-                    // below could be scheduled more than once.
-                    timer.Stop();
-
-                    Utilities.FrameworkDebugOutput( "SETUP timer STOPPED", "STARTUP" );
-                    
-                    // The DDR list views refresh 3 s after the switcher is detected. The
-                    // continuation runs on a thread-pool thread, not the UI thread.
-                    Task.Delay( 3000 ).ContinueWith( ( task ) =>
-                    {
-                        foreach ( var ddr in m_LowerTabPane.DdrList.Select( (j, i) => new {Ddr = j, Index = i}) )
-                        {
-                            Utilities.FrameworkDebugOutput($"DDR{ddr.Index} ListView Started", "OWNER");
-                            ddr.Ddr.Ddr.RefreshListView();
-                            Utilities.FrameworkDebugOutput($"DDR{ddr.Index} Refresh ListView Completed", "STARTUP");
-                        }                        
-                    } );
-                }
-                // The handle is recorded on every tick, including the tick that stops the timer.
-                _LastParentWindow = currentParent;
-                
-                Utilities.FrameworkDebugOutput( $"{currentParent} Switcher wind is: {switcherHwnd}", "OWNER" );
-            };
+            timer.Elapsed += (s, args) => OnTimerOSwnerElapsed(timer, s, args);
 
             timer.Start();
 

@@ -1,25 +1,10 @@
-using FrameWork.Communication.CLR;
-using FrameWork.Data.CLR;
 using FrameWork.Debug.CLR;
 using FrameWork.Display.CLR;
-using FrameWork.Publishing.CLR;
 using FrameWork.Versions.Base.CLR;
 using FrameWork.Versions.CLR;
 using FrameWork.Win32Utilities.CLR;
-using Framework.Debug.CLR;
-using Framework.Publishing;
 using Framework.UI;
 using Framework.UI.Video;
-using Processing.Base.CLR;
-using Processing.FileReader.Main.CLR.Base;
-using Processing.LiveSet.CLR;
-using Processing.LiveSets.CLR;
-using Processing.Macros.CLR;
-using Processing.Media.Main.CLR.Base;
-using Processing.Media.Observers.CLR.Base;
-using Processing.Ndi.Interop.CLR;
-using Processing.StreamUpdate.CLR;
-using Processing.UI.Clocks.CLR;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,14 +22,12 @@ using System.Data;
 
 using System.Xml.Linq;
 using Components.UI.Controls;
-using NdiHelpers;
 
 using Components.UI.Shortcuts;
 using Components.UI.Config;
 using Components.UI.Macros;
 using Components.UI.Switcher;
 
-using Modules.UI.Skins;
 
 
 using Components.UI.Ext;
@@ -52,107 +35,48 @@ using Components.UI.Services.Interfaces;
 using Components.UI.Styles;
 using System.Windows.Controls.Ribbon;
 
-using Components.UI.LiveStory;
 
 
 using Components.UI.StreamUpdate;
 using Components.UI.RemoteStreaming;
-using Processing.Streaming.CLR;
-using Processing.Streaming.CMAF.CLR;
-using Processing.RemoteStreaming.CLR;
-using Processing.Intuition.CLR;
-using FrameWork.Interop.CLR;
-using Processing.CNNMonitor.CLR;
-using Processing.InVideo.CLR.Thumbnail;
 
 
-using Components.UI.PTZ.LiveStory;
-using FrameWork.Logging.CLR;
-using FrameWork.CheckNVENC.CLR;
-using FrameWork.Audio_Tonal_Helpers.CLR;
 
-using Components.UI.Ext.Entities;
-using Modules.UI.Extensions;
-using Components.UI.Controls.ViewModels;
 using Media = System.Windows.Media;
-using System.Windows.Interactivity;
 
 using System.Net.NetworkInformation;
-using Components.UI.Controls.Utilities;
 using Components.UI.Switcher.Entities;
 using Components.UI.Services;
-using Components.UI.Services.Entities;
-using Components.UI.Services.CommonServices;
 using Components.UI.Services.Interfaces.Entities;
-using Components.UI.AudioMixer.Entities;
-using Modules.UI.ADR;
-using Components.UI.WindowedControls.Entities;
 
-using Processing.AutoUpdate.CLR;
-using Processing.Streaming.ATS.Keys.CLR;
-using Modules.UI.Macros;
-using FrameWork.Logging.CLR.Extensions;
-using FrameWork.Logging.CLR.Entities;
 
-using Framework.UI.NDI;
-using Processing.SparseArray.CLR;
-using Modules.UI.Macros.Entities;
-using Components.UI.Switcher.Services;
 using Framework.UI.Admin;
 
 using static Components.UI.Styles.ControlsHelper;
 
-using Processing.RemoteStreaming.CLR.Entities;
-using Processing.Interop.CLR;
-using FrameWork.Logging.CLR.Loggers.SOT;
-using static Components.UI.StreamUpdate.MetricsHelper;
-using Components.UI.Macros.Entities.Containers;
-using static Processing.Interop.CLR.NativeMethods;
-using Components.UI.Macros.Constants;
 
-using static Components.UI.RemoteStreaming.RemoteStreamingHelpers;
 using Components.UI.DDR;
 using Components.UI.WindowedControls;
-using Components.UI.RemoteStreaming.Entities;
-using Components.UI.Controls.Popups;
-using Modules.UI.LEDDisplay;
-using Processing.UI.Settings.CLR;
-using Components.UI.LiveStory.Dialogs;
-using Components.UI.Switcher.Ribbon;
-using Components.UI.Layouts;
-using Processing.Interop.Entities;
-using Components.UI.Shortcuts.Entities;
-using Components.UI.Controls.Views;
-using Components.UI.RemoteStreaming.Dialogs;
-using Modules.UI.Routing;
 using System.Windows.Automation.Peers;
-using Components.UI.Switcher.Audio.Views;
 using Components.UI.AudioMixer;
-using net.flyingpoodle.miniupnpc.wrapper.miniupnp;
 using Components.UI.VideoControls;
-using static Components.UI.RemoteStreaming.Entities.StreamingDestinationObject;
-using Processing.Streaming.Source.CLR;
-using Components.UI.Routing;
-using static Processing.Interop.CLR.NativeMethods.NvEncodeGUIDs;
 
 using Keys = System.Windows.Input.Key;
-using static Framework.UI.DialogBoxHelpers;
 using System.Security.Cryptography;
-using Components.UI.CG;
 
 namespace Modules.UI
 {
 	/// <summary>
 	/// Interaction logic for TCHDLive.xaml
 	/// </summary>
-	public partial class TCHDLive : Window, I_PreviewHandler, ITitleEditOwner, IMacroVarsDatalink, IShortcutProvider, Components.UI.Services.Interfaces.Services.ITCHDLiveService, IExtApp, Components.UI.Controls.ControlsHelper.IHasSwitcherHwnd, IDisposable
+	public partial class TCHDLive : Window, I_PreviewHandler, ITitleEditOwner, IMacroVarsDatalink, IShortcutProvider, Components.UI.Services.Interfaces.Services.ITCHDLiveService, IExtApp, Components.UI.Controls.ControlsHelper.IHasSwitcherHwnd, IDisposable, Components.UI.IsoMonitors.IIsoMonitorsHost
 	{
 		private Dictionary<OnyxLowerTabItem, string> megaTabTabs = new Dictionary<OnyxLowerTabItem, string>();
-		public TcModel TcModel { get; }
+		public TcModel TcModel => _TcModel;
 
-		public TopBar ZennoNiaTopBar { get; }
+		public TopBar ZennoNiaTopBar => TopBarControl;
 
-		public LowerTabPane LowerTabsPane { get; }
+		public LowerTabPane LowerTabsPane => m_LowerTabPane;
 		public Components.UI.AudioMixer.AudioMixer4 AudioMixer { get; set; } = null;
 		private TcsAudioBarViewModel _tcsAudioBarViewModel { get; set; } = null;
 		private TcsMAMEBarViewModel _tcsMAMEBarViewModel { get; set; } = null;
@@ -163,7 +87,7 @@ namespace Modules.UI
 		{
 			if (m_LEDControl != null)
 			{
-				var mainWindow = Components.UI.Controls.ControlsHelper.FindSpecificParent<TCHDLive>(this);
+				var mainWindow = ControlsHelper.FindSpecificParent<TCHDLive>(this);
 				var switcherHWND = new IntPtr(mainWindow.TcModel.DisplaySettings.SwitcherWindows.HwndPreviews);
 				m_LEDControl.OpenLEDConfigWindow(switcherHWND);
 			}
@@ -572,7 +496,7 @@ namespace Modules.UI
 			{
 				// Only stored values 1 and 2 are accepted and mapped to indexes 0 and 1; anything
 				// else, including a missing value, falls back to the first tab.
-				if (Components.UI.Controls.ControlsHelper.ToInteger(tabIndex) > 0 && Components.UI.Controls.ControlsHelper.ToInteger(tabIndex) < 3)
+				if (ControlsHelper.ToInteger(tabIndex) > 0 && ControlsHelper.ToInteger(tabIndex) < 3)
 					ParentTabControl_SimpleTabs.SelectedIndex = short.Parse(tabIndex) - 1;
 				else
 					ParentTabControl_SimpleTabs.SelectedIndex = 0;

@@ -1,11 +1,9 @@
-using Components.UI.CG;
 using Components.UI.Controls;
-using Components.UI.Controls.Extensions;
 using Components.UI.Ext;
 using Components.UI.Macros;
 using Components.UI.Services;
-using Components.UI.Services.Entities;
 using Components.UI.Services.Interfaces;
+using Components.UI.Services.Interfaces.Constants;
 using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Services.Interfaces.Services;
 using Components.UI.Services.Services;
@@ -23,9 +21,9 @@ using FrameWork.Versions.CLR;
 using FrameWork.Win32Utilities.CLR;
 using Framework.UI;
 using Framework.UI.Admin;
+using Framework.Versions;
 using Framework.UI.Localization;
 using Framework.UI.Video.Launcher;
-using Framework.UI.Video.Network.Input;
 using Framework.UI.Video.Network.Output;
 using Modules.UI.Importing;
 using System;
@@ -40,23 +38,13 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
-using BackgroundActivity;
 using Components.UI.Config;
-using Components.UI.PTZ;
-using Components.UI.Satsuki.Common;
-using Components.UI.Satsuki.Record;
-using Components.UI.StreamUpdate.Platforms;
-using Components.UI.LiveStory.Trello;
 using Components.UI.RemoteStreaming;
-using Components.UI.Switcher.Painting;
 using System.Security.Principal;
-using Framework.Versions.Branding;
-using Components.UI.CG.TaskbarGraphics;
-using Components.UI.Switcher.Settings;
 
 namespace Modules.UI
 {
-    public partial class TCHDLive : Window, I_PreviewHandler, ITitleEditOwner, IMacroVarsDatalink, IShortcutProvider, Components.UI.Services.Interfaces.Services.ITCHDLiveService, IExtApp, ControlsHelper.IHasSwitcherHwnd, IDisposable
+    public partial class TCHDLive
     {
         public TCHDLive()
         {
@@ -162,7 +150,7 @@ namespace Modules.UI
                 { ColumnType.MediaPlayer, "Media Players" },
                 { ColumnType.HyperDeck, "Media Players" },
                 { ColumnType.MixEffect, "Mix Effects" },
-                { ColumnType.Buffer, "Buffers" },
+                { ColumnType.FrameBuffer, "Buffers" },
                 { ColumnType.Other, "Other" }
             };
 
@@ -350,7 +338,7 @@ namespace Modules.UI
             { 
                 if (m_liveCallConnectNotification) NotificationSystem.Instance.AddMessage(LocalizedString.GetStringResource("LiveCallAndAppDesktopVersion1909Warning"), PriorityLevel.Urgent);
 
-                if (WorkspaceManager.ShowAppDesktop && m_winVersionCheckForAppDesk)
+                if (WorkspaceManager.ShowAppDesktop && WorkspaceManager.m_winVersionCheckForAppDesk)
                         WindowManager.Init();
             }), DispatcherPriority.ContextIdle);
         }

@@ -1,7 +1,6 @@
 using Components.UI.AudioMixer;
 using Components.UI.Shortcuts;
 using Components.UI.Switcher;
-using Modules.UI.Shortcut_Delegates.VUMetersToSurface;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -149,7 +148,7 @@ namespace Modules.UI {
                         // CreatedByDelegate marks the copy so handlers can tell a forwarded event
                         // from a direct press.
                         localE.CreatedByDelegate = true;
-                        ms_shortcuts.TriggerShortcut(eventName, localE, ShortcutProcessing.Asynchronous, false);
+                        ms_shortcuts.TriggerShortcut(eventName, localE, ShortcutProcessing.Async, false);
                     }
                 }
             }
@@ -399,7 +398,7 @@ namespace Modules.UI {
                 var sArgs = e.Clone();
                 sArgs.ShortcutName = suffix;
                 sArgs.CreatedByDelegate = true;
-                ms_shortcuts.TriggerShortcut(suffix, sArgs, ShortcutProcessing.Asynchronous, false);
+                ms_shortcuts.TriggerShortcut(suffix, sArgs, ShortcutProcessing.Async, false);
             }
         }
 

@@ -3,9 +3,9 @@ using Components.UI.Controls;
 using Components.UI.IsoMonitors;
 using Components.UI.Ext;
 using Components.UI.Switcher;
+using Components.UI.Styles;
 using Components.UI.VideoControls.AppDesktop;
 using FrameWork.Versions.CLR;
-using Modules.UI.Widgets.Routers;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -86,7 +86,7 @@ namespace Modules.UI
       private List<string> m_SourcesNotFound = new List<string>();
       private int m_MultiviewIndex { get; set; }
       private string m_AppDesktopTemplateKey { get; set; }
-      private bool m_winVersionCheckForAppDesk = true;
+      internal static bool m_winVersionCheckForAppDesk = true;
 
       public Slot SelectedInterfaceSlot
       {
@@ -487,8 +487,8 @@ namespace Modules.UI
                            parentGrid.ColumnDefinitions[columnIndex + 1].Width = new GridLength(m_splitterDefaults[spl].Second, GridUnitType.Star);
                            // Double-clicking a splitter restores the defaults captured when its
                            // template was loaded, then stores them.
-                           SessionHandler.GetSessionHandler().SetAttribute(SelectedInterfaceSlot.SavePrefix + "splitter_first_" + splitterIndex, parentGrid.ColumnDefinitions[columnIndex].Width.Value.ToString(), "workspace_splitters");
-                           SessionHandler.GetSessionHandler().SetAttribute(SelectedInterfaceSlot.SavePrefix + "splitter_second_" + splitterIndex, parentGrid.ColumnDefinitions[columnIndex + 1].Width.Value.ToString(), "workspace_splitters");
+                           SessionHandler.GetSessionHandler().SetAttribute(SelectedInterfaceSlot.SavePrefix + "splitter_first_" + (TallMode ? "tall" : "normal") + "_" + splitterIndex, parentGrid.ColumnDefinitions[columnIndex].Width.Value.ToString(), "workspace_splitters");
+                           SessionHandler.GetSessionHandler().SetAttribute(SelectedInterfaceSlot.SavePrefix + "splitter_second_" + (TallMode ? "tall" : "normal") + "_" + splitterIndex, parentGrid.ColumnDefinitions[columnIndex + 1].Width.Value.ToString(), "workspace_splitters");
                         }
                      }
                   }
@@ -501,8 +501,8 @@ namespace Modules.UI
                         {
                            parentGrid.RowDefinitions[rowIndex].Height = new GridLength(m_splitterDefaults[spl].First, GridUnitType.Star);
                            parentGrid.RowDefinitions[rowIndex + 1].Height = new GridLength(m_splitterDefaults[spl].Second, GridUnitType.Star);
-                           SessionHandler.GetSessionHandler().SetAttribute(SelectedInterfaceSlot.SavePrefix + "splitter_first_" + splitterIndex, parentGrid.RowDefinitions[rowIndex].Height.Value.ToString(), "workspace_splitters");
-                           SessionHandler.GetSessionHandler().SetAttribute(SelectedInterfaceSlot.SavePrefix + "splitter_second_" + splitterIndex, parentGrid.RowDefinitions[rowIndex + 1].Height.Value.ToString(), "workspace_splitters");
+                           SessionHandler.GetSessionHandler().SetAttribute(SelectedInterfaceSlot.SavePrefix + "splitter_first_" + (TallMode ? "tall" : "normal") + "_" + splitterIndex, parentGrid.RowDefinitions[rowIndex].Height.Value.ToString(), "workspace_splitters");
+                           SessionHandler.GetSessionHandler().SetAttribute(SelectedInterfaceSlot.SavePrefix + "splitter_second_" + (TallMode ? "tall" : "normal") + "_" + splitterIndex, parentGrid.RowDefinitions[rowIndex + 1].Height.Value.ToString(), "workspace_splitters");
                         }
                      }
                   }

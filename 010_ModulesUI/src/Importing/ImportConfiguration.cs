@@ -103,7 +103,7 @@ namespace Modules.UI.Importing
                 string columnIdValue = string.Format("{0}", column.Id);
                 // "Clip" menu items work with video sources
                 if (column.SourceUsage.HasFlag(
-                    Components.UI.Services.Interfaces.Constants.SourceUsage.Video)
+                    Components.UI.Services.Interfaces.Constants.SourceUsage.VideoSource)
                     && !columnIdValue.ToLower().StartsWith("gfx"))
                 {
                     // A video column that is not graphics accepts both clips and stills, so it is

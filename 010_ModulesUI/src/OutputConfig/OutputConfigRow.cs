@@ -593,9 +593,7 @@ namespace Modules.UI.OutputConfig
             {
                 if (value == connectionTypeComponent) return;
                 connectionTypeComponent = value;
-                // The raised name "ConnectionTypeComponent" differs from the property name
-                // ConnectionTypeIsComponent.
-                OnPropertyChanged("ConnectionTypeComponent");
+                OnPropertyChanged("ConnectionTypeIsComponent");
                 OnChanged(OutputConfigChangeType.ConnectionType);
             }
         }

@@ -307,9 +307,9 @@ namespace Modules.UI.OutputConfig
 
 			var rows = new Dictionary<Rows, string>
 			{
-				{ Rows.Program, Strings.Program },
-				{ Rows.ProgramClean, Strings.OutputConfigPanel_ProgramClean },
-				{ Rows.Preview, Strings.Preview },
+				{ Rows.program, Strings.Program },
+				{ Rows.raw_key, Strings.OutputConfigPanel_ProgramClean },
+				{ Rows.preview, Strings.Preview },
 			};
 
 			// Program, clean program and preview are top-level items only for rows that are not
