@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
 using Components.UI.DDR;
 using Components.UI.Switcher;
@@ -9,7 +10,7 @@ namespace Modules.UI
 {
     /// <summary>
     /// The live window's lower tab pane: the media players tab (one DDR panel per media player
-    /// column), the buffers tab and the audio mixer tab (the input pane of the audio mixer).
+    /// column), the buffers tab and the audio mixer tab (an input pane per audio mixer input).
     /// </summary>
     public class LowerTabPane : TabControl
     {
@@ -30,13 +31,19 @@ namespace Modules.UI
         private readonly TabItem _buffersTab = new TabItem { Name = "BuffersTab", Header = "BUFFERS" };
         private readonly TabItem _audiomixerTab = new TabItem { Name = "AudiomixerTab", Header = "AUDIO MIXER" };
         private readonly StackPanel _ddrPanels = new StackPanel { Orientation = Orientation.Horizontal };
-        private readonly Components.UI.AudioMixer.InputPane _inputPane = new Components.UI.AudioMixer.InputPane();
+        private readonly ItemsControl _inputPanes = new ItemsControl();
         private Components.UI.AudioMixer.AudioMixer4 _audioMixer;
 
         public LowerTabPane()
         {
             _ddrsTab.Content = _ddrPanels;
-            _audiomixerTab.Content = _inputPane;
+            var panel = new FrameworkElementFactory(typeof(StackPanel));
+            panel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
+            var inputPane = new FrameworkElementFactory(typeof(Components.UI.AudioMixer.InputPane));
+            inputPane.SetBinding(Components.UI.AudioMixer.InputPane.InputProperty, new System.Windows.Data.Binding());
+            _inputPanes.ItemsPanel = new ItemsPanelTemplate(panel);
+            _inputPanes.ItemTemplate = new DataTemplate { VisualTree = inputPane };
+            _audiomixerTab.Content = _inputPanes;
             Items.Add(_ddrsTab);
             Items.Add(_buffersTab);
             Items.Add(_audiomixerTab);
@@ -67,7 +74,7 @@ namespace Modules.UI
             set
             {
                 _audioMixer = value;
-                _inputPane.DataContext = value;
+                _inputPanes.ItemsSource = value?.Inputs;
             }
         }
 

@@ -532,6 +532,7 @@ namespace Modules.UI
 
             foreach (var input in AudioMixer.AudioMixerConfig.ActivePreset.Inputs)
             {
+                input.ConfigRequest += OnAudioConfigRequest;
                 input.InputChanged += (sender, args) =>
                 {
                     if (args.Type == AudioConfigChangedEventArgs.ChangedType.PreMute

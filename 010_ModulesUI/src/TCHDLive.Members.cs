@@ -42,7 +42,13 @@ namespace Modules.UI
 
         private TCHDCommand m_TCHDCommand;
         private SwitcherEventsServer m_SwitcherEventsServer;
-        private TcWndProc _TcWndProc;
+        private NotificationSystemServer m_NotificationSystemServer;
+        private Components.UI.DDR.SharedPlaylistFinderReceiver m_SharedPlaylistFinderReceiver;
+        private ExternalInputViewModel m_ExternalInputViewModel;
+        private Components.UI.DDR.DdrRunLog m_DdrRunLog;
+        private WorkspaceManager m_WorkspaceManager;
+        private Components.UI.Macros.GlobalVariablesConfiguration m_GlobalVariables;
+        private readonly TcWndProc _TcWndProc = new TcWndProc();
         private Framework.UI.KeyboardHook _KeyboardHook;
         private DispatcherTimer _UpdateStateTimer;
         private readonly Framework.UI.Video.WebServer.PageDictionary _pgDict = new Framework.UI.Video.WebServer.PageDictionary();
@@ -167,12 +173,15 @@ namespace Modules.UI
 
         /// <summary>
         /// Creates the window's communication servers: the command server that the engine sends
-        /// its start-up &lt;config&gt; and &lt;exit/&gt; to, and the switcher events server.
+        /// its start-up &lt;config&gt; and &lt;exit/&gt; to, the switcher events server, the notifications
+        /// server (for the notification button) and the shared playlists' finder.
         /// </summary>
         private void InitFC3Servers()
         {
             m_TCHDCommand = new TCHDCommand(CommandServerName, this);
             m_SwitcherEventsServer = new SwitcherEventsServer();
+            m_NotificationSystemServer = new NotificationSystemServer();
+            m_SharedPlaylistFinderReceiver = new Components.UI.DDR.SharedPlaylistFinderReceiver();
         }
 
         /// <summary>Runs off the UI thread: starts the thread that updates the built-in web pages.</summary>
@@ -187,14 +196,19 @@ namespace Modules.UI
             Utilities.FrameworkDebugOutput($"Version : {FrameWork.Versions.CLR.Access.Setting("/product/version_id")} build {Application.Current?.Properties["build_number"]}", "TCXDINFO");
         }
 
-        /// <summary>One external (IP) source controller per switcher input, for its video and for its audio.</summary>
+        /// <summary>
+        /// One external (IP) source controller per switcher input, for its video and for its audio,
+        /// choosing from the NDI sources found (published as the "ndi_sources" web page).
+        /// </summary>
         private void InitExternalSourceControllers()
         {
             var service = new Components.UI.Services.IPSourceService(new Framework.UI.Video.RemoteSource.IdentifySources());
+            m_ExternalInputViewModel = new ExternalInputViewModel(this);
+            m_ExternalInputViewModel.InitRemoteIdentifySources();
             for (int i = 0; i < NumSwitcherInputs; i++)
             {
-                m_ExtInputVideoSourceControllerList.Add(new ExternalInputSourceController(service, i));
-                m_ExtInputAudioSourceControllerList.Add(new ExternalInputSourceController(service, i));
+                m_ExtInputVideoSourceControllerList.Add(new ExternalInputSourceController(service, i, m_ExternalInputViewModel));
+                m_ExtInputAudioSourceControllerList.Add(new ExternalInputSourceController(service, i, m_ExternalInputViewModel));
             }
         }
 
@@ -425,7 +439,61 @@ namespace Modules.UI
             DelegateManager?.ProductSurfaceDelegate?.RefreshSurfaceLights();
         }
 
+        /// <summary>"streaming_toggle" starts or stops the main stream output's streams and recordings (a value of 0 stops, none toggles).</summary>
+        private void OnStreamingToggle(object sender, ShortcutEventArgs args)
+        {
+            var controller = Components.UI.RemoteStreaming.StreamingConfiguration.GetControllerFromIndex(0);
+            if (controller == null)
+                return;
+            if (Convert.ToBoolean(args.Value ?? !controller.IsStreaming))
+            {
+                if (!controller.IsStreaming)
+                    controller.Streamer.StartStreaming(controller);
+            }
+            else if (controller.IsStreaming)
+                controller.Streamer.StopStreaming(controller);
+        }
+
         #endregion Shortcut handlers
+
+        #region Menus and popups
+
+        /// <summary>The macros menu's global variables window (kept, it only hides when closed).</summary>
+        private void OnGlobalVariablesClick(object sender, RoutedEventArgs e)
+        {
+            if (m_GlobalVariables == null)
+            {
+                m_GlobalVariables = new Components.UI.Macros.GlobalVariablesConfiguration();
+                m_GlobalVariables.FixOwner();
+            }
+            m_GlobalVariables.Show();
+        }
+
+        /// <summary>An audio mixer input's gear: its audio settings open beside it.</summary>
+        private void OnAudioConfigRequest(object sender, Components.UI.AudioMixer.AudioConfigRequestEventArgs e)
+        {
+            TheAudioConfigPanel.AudioMixer = AudioMixer;
+            TheAudioConfigPanel.AudioStream = e.AudioStream;
+            TheAudioConfigPanel.InputSourceController = e.AudioStream.ConfigExternalInputSourceController;
+            TheAudioConfigPopup.PlacementTarget = e.PlacementTarget;
+            TheAudioConfigPopup.IsOpen = true;
+        }
+
+        private void OnAudioConfigClose(object sender, EventArgs e)
+        {
+            TheAudioConfigPopup.IsOpen = false;
+        }
+
+        /// <summary>The workspace area's layouts, chosen from the workspaces menu; the app desktop is one of them.</summary>
+        private void InitWorkspaces()
+        {
+            m_WorkspaceManager = new WorkspaceManager(TheWorkspaceArea, TheWorkspaceMenu, 16.0 / 9.0, "interface", "WORKSPACES",
+                new[] { new Uri("pack://application:,,,/Modules.UI;component/Workspaces/Workspaces.xaml") }, new DwmManager(), -1,
+                appDesktopUri: new Uri("pack://application:,,,/Modules.UI;component/Workspaces/AppDesktop.xaml"));
+            m_WorkspaceManager.LoadSavedSlot();
+        }
+
+        #endregion Menus and popups
 
         #region Keys
 
@@ -472,6 +540,12 @@ namespace Modules.UI
                 CleanUpForExit();
             }
             Dispose();
+        }
+
+        /// <summary>Closing the window cleans up for exit (the session saves for exit) while the window still stands.</summary>
+        private void OnTCHDClosing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            OnApplicationExit(sender, null);
         }
 
         private void OnSaveForExit(object sender, EventArgs e)

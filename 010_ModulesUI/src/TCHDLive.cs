@@ -122,10 +122,12 @@ namespace Modules.UI
             shortcuts.AttachToShortcut("netpvw", ProcessExtShortcut);
             shortcuts.AttachToShortcut("gpi", ProcessExtShortcut);
             shortcuts.AttachToShortcut("http_request", ProcessHttpRequestShortcut);
+            shortcuts.AttachToShortcut("streaming_toggle", OnStreamingToggle);
             launchExeAgent = new LaunchExeAgent();
 
             // Prefill the startup focused DDR
             DelegateManager.DdrKeyboardFocusFilter.CurrentFocusedDdr = m_LowerTabPane.CurrentSelectedDdr;
+            SetupDelegateManager();
 
             // We must recreate the previews since the SDK creates these too late for us to use for general use.
             m_MePreviewManager = new MePreviewManager(Components.UI.Switcher.Switcher.ListOfTheSwitcherViewModels.Cast<ISwitcherViewModel>().ToList());
@@ -299,6 +301,8 @@ namespace Modules.UI
             //GetSessionHandler() returns an existing SessionHandler (or a new one if not existing)
             //Order of event list is arbitrary
             System.Windows.Application.Current.Exit += new ExitEventHandler(OnApplicationExit);
+            Framework.UI.Graphics.DisplayManager.DisplaySettingChanged += OnDisplaySettingsChanged;
+            System.Windows.Media.RenderCapability.TierChanged += OnRenderCapabilityTierChanged;
             sh.SaveForExit += OnSaveForExit;
             Monitors_Grid.SizeChanged += new SizeChangedEventHandler(MonitorsPanel_SizeChanged);
 
@@ -391,6 +395,9 @@ namespace Modules.UI
             });
 
 
+
+            initHandlersAfterLoad();
+            InitWorkspaces();
 
             Utilities.FrameworkDebugOutput("SETUP OnTCHDLoaded Completed", "STARTUP");
         }

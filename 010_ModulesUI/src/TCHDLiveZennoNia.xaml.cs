@@ -76,6 +76,7 @@ namespace Modules.UI
                 Application.Current.Properties["Session"] = _launcherConfiguration.SessionName;
                 Application.Current.Properties["SessionTag"] = _launcherConfiguration.SessionTag;
                 SessionHandler.GetSessionHandler().InitSessionHandler(sessionsDirectory, true);
+                m_DdrRunLog = new Components.UI.DDR.DdrRunLog(System.IO.Path.Combine(sessionsDirectory, "DDR Run Log"));
                 UserHandler.GetUserHandler().InitUserHandler();
                 Shortcuts.GetShortcuts().AttachToShortcut("set_datalink", ProcessSetDataLinkShortcut);
                 Shortcuts.GetShortcuts().AttachToShortcut("datalink_set", ProcessDataLinkSetShortcut);
@@ -87,6 +88,7 @@ namespace Modules.UI
             }
 
             Shortcuts.GetShortcuts().UpdateStateWebPage += OnUpdateStateWebPage;  // Send Datalink Values to back TC Control Panel in WebBrowserControl
+            Shortcuts.GetShortcuts().UpdateStateWebPage += (s, e) => Dispatcher.BeginInvoke(new Action(() => OnFullStateChanged(s, e)));
 
             LogVersion();
             // Blocks the UI thread, polling every 10 ms, until the input configuration has been

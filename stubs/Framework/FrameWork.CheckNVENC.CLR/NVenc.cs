@@ -1,13 +1,16 @@
-// Stand-in for the engine's check of the graphics card's hardware encoder sessions (outside code): no
-// encoder here, so no streams can be encoded on it.
+// Stand-in for the engine's check of the graphics card's hardware encoder sessions (outside code, a device):
+// the stand-in card takes as many sessions as the product's settings configure encoders.
 namespace FrameWork.CheckNVENC.CLR
 {
     public static class NVenc
     {
-        /// <summary>Number of streams the hardware encoder can take (0 without one).</summary>
+        /// <summary>Number of streams the hardware encoder can take.</summary>
         public static int CheckNVencSupport()
         {
-            return 0;
+            int configurable, nonConfigurable;
+            int.TryParse(FrameWork.Versions.CLR.Access.Setting("/streaming/num_configurable_encoders"), out configurable);
+            int.TryParse(FrameWork.Versions.CLR.Access.Setting("/streaming/num_non_configurable_encoders"), out nonConfigurable);
+            return configurable + nonConfigurable;
         }
     }
 }

@@ -10,10 +10,14 @@ namespace FrameWork.Communication3.CLR
         private static readonly Dictionary<string, CommunicationsServerInterface> servers = new Dictionary<string, CommunicationsServerInterface>();
         private readonly string name;
 
+        /// <summary>Raised with the name once a server has registered under it.</summary>
+        public static event Action<string> Registered;
+
         public Server(string name, CommunicationsServerInterface receiver, bool local = false)
         {
             this.name = name;
             lock (servers) servers[name] = receiver;
+            Registered?.Invoke(name);
         }
 
         internal static bool Deliver(string name, Xml message)
