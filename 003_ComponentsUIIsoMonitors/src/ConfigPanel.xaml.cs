@@ -1246,7 +1246,7 @@ namespace Components.UI.IsoMonitors
         {
             get
             {
-                if (Column != null && Column.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.srcDDR)
+                if (Column != null && Column.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.MediaPlayer)
                 {
                     if (Column.DdrSourceA != null &&
                         Column.DdrSourceA.Value >= 0 &&
@@ -1263,7 +1263,7 @@ namespace Components.UI.IsoMonitors
             }
             set
             {
-                if (Column != null && Column.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.srcDDR)
+                if (Column != null && Column.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.MediaPlayer)
                 {
                     if (Column.DdrSourceA != null &&
                         Column.DdrSourceA.Value >= 0 &&
@@ -1295,7 +1295,7 @@ namespace Components.UI.IsoMonitors
         {
             get
             {
-                if (Column != null && Column.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.srcDDR)
+                if (Column != null && Column.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.MediaPlayer)
                 {
                     if (Column.DdrSourceA != null &&
                         Column.DdrSourceA.Value >= 0 &&
@@ -1312,7 +1312,7 @@ namespace Components.UI.IsoMonitors
             }
             set
             {
-                if (Column != null && Column.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.srcDDR)
+                if (Column != null && Column.Type == Components.UI.Switcher.Interfaces.Constants.ColumnType.MediaPlayer)
                 {
                     if (Column.DdrSourceA != null &&
                         Column.DdrSourceA.Value >= 0 &&

@@ -6,13 +6,11 @@ namespace Components.UI.IsoMonitors
     public enum IsoType
     {
         Unknown,
-        Ext,
         Input,
         Simple,
         DDR,
         SilentDdr,
         AnyPlayer,
-        MeRow,
         MixeffEffect,
         FrameBuffer,
         Output,
@@ -28,7 +26,6 @@ namespace Components.UI.IsoMonitors
     {
         None,
         Switcher,
-        Scopes,
         Image,
         Clock,
         PreviewMonitor
@@ -42,7 +39,6 @@ namespace Components.UI.IsoMonitors
         None,
         Blank,
         Switcher,
-        Input,
         Preview,
         Program,
         ProgramClean,

@@ -87,7 +87,7 @@ namespace PrisaDex.NdiSourceManager
 
         public abstract void SaveToRegistry(RegistryKey key);
 
-        public abstract object Clone();
+        public abstract override object Clone();
 
         public void NotifyPropertyChanged(string propertyName)
         {

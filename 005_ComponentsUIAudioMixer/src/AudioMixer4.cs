@@ -25,7 +25,6 @@ namespace Components.UI.AudioMixer
             {
                 var input = new InputStream("Input" + (i + 1), true) { ConfigExternalInputSourceController = inputControllers[i], Index = i };
                 input.ClearAllSolosButThis = ClearAllSolosBut;
-                input.ConfigRequest += (s, e) => ConfigDataContext = e.AudioStream;
                 Inputs.Add(input);
             }
         }

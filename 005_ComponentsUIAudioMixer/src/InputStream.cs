@@ -143,8 +143,7 @@ namespace Components.UI.AudioMixer
         }
 
         /// <summary>
-        /// Sets the named property back to its default value; notifyMacros also reports the value as the
-        /// shortcut "prefix_property".
+        /// Sets the named property back to its default value.
         /// </summary>
         public void RestoreDefault(string propertyName, bool notifyMacros)
         {
@@ -153,8 +152,6 @@ namespace Components.UI.AudioMixer
             if (value == null)
                 return;
             property.SetValue(this, value);
-            if (notifyMacros)
-                Shortcuts.Shortcuts.GetShortcuts().SendShortcutToMacro(ShortcutsPrefix + "_" + propertyName.ToLowerInvariant(), value);
         }
 
         protected void OnPropertyChanged(string name)

@@ -1,14 +1,11 @@
 namespace Framework.UI.Admin
 {
-    using FrameWork.Versions.Base.CLR;
-
     /// <summary>
     /// Configuration for the Viz 2110 IO module; every other setting is the SDI IO module's.
     /// </summary>
     class Selroto2110IOConfig : SelrotoSDIIOConfig
     {
         public override string Name { get { return "SELROTO_2110_IO"; } }
-        public override ProductType ProductType { get { return ProductType.SELROTO_2110_IO; } }
         public override string VerboseName { get { return "Viz 2110 IO Module"; } }
         public override string GenericName { get { return "Selroto 2110 IO"; } }
     }

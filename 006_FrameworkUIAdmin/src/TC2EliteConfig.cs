@@ -8,7 +8,7 @@ namespace Framework.UI.Admin
     class TC2EliteConfig : TC1Config
     {
         public override string Name { get { return "TC2ELITE"; } }
-        public override ProductType ProductType { get { return ProductType.TC2Elite; } }
+        public override ProductType ProductType { get { return ProductType.frameworks_TC2ELITE; } }
         public override string VerboseName { get { return "TC2 Elite"; } }
         public override string LauncherScriptPath { get { return "TC2ELITE.xml"; } }
     }

@@ -10,18 +10,15 @@ namespace Framework.UI.Admin
     {
         private static bool s_SentToZennoNia;
 
-        public UserInfoDialogModel(string serial, string hardwareId, UserInfoDestination destination)
+        public UserInfoDialogModel(string serial)
         {
             Serial = serial;
-            HardwareId = hardwareId;
-            Destination = destination;
         }
 
         public string Serial { get; }
-        public string HardwareId { get; }
-        public UserInfoDestination Destination { get; }
         public string Name { get; set; }
         public string Email { get; set; }
+        public System.Windows.Input.ICommand OkCommand => new Framework.UI.Commands.DelegateCommand(Ok);
 
         public static void ClearHasUserInfoBeenSent()
         {
@@ -35,7 +32,7 @@ namespace Framework.UI.Admin
 
         public static void OpenDialogAndSendUserInfo(string serial, string hardwareId, UserInfoDestination destination)
         {
-            var model = new UserInfoDialogModel(serial, hardwareId, destination);
+            var model = new UserInfoDialogModel(serial);
             OpenDialog(model, null);
             if (model.DialogResult == true)
             {

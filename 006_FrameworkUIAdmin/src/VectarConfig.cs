@@ -8,7 +8,7 @@ namespace Framework.UI.Admin
     class VectarConfig : ProductConfig
     {
         public override string Name { get { return "Vectar"; } }
-        public override ProductType ProductType { get { return ProductType.Vectar; } }
+        public override ProductType ProductType { get { return ProductType.frameworks_VEC; } }
         public override string VerboseName { get { return "Vectar"; } }
         public override string GenericName { get { return "Vectar"; } }
 

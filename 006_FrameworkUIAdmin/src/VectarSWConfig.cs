@@ -1,14 +1,11 @@
 namespace Framework.UI.Admin
 {
-    using FrameWork.Versions.Base.CLR;
-
     /// <summary>
     /// Configuration for the software-only Vectar ("Vectar Plus"), picked by name on a software-only machine.
     /// </summary>
     class VectarSWConfig : VectarConfig
     {
         public override string Name { get { return "Vectar_SW"; } }
-        public override ProductType ProductType { get { return ProductType.Vectar_SW; } }
         public override string VerboseName { get { return "Vectar Plus"; } }
         public override string LauncherScriptPath { get { return "Vectar_SW.xml"; } }
     }

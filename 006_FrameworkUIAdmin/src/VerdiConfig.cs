@@ -8,7 +8,7 @@ namespace Framework.UI.Admin
     class VerdiConfig : ProductConfig
     {
         public override string Name { get { return "Verdi"; } }
-        public override ProductType ProductType { get { return ProductType.Verdi; } }
+        public override ProductType ProductType { get { return ProductType.frameworks_VERDI; } }
         public override string VerboseName { get { return "Verdi"; } }
         public override string GenericName { get { return "Verdi"; } }
 

@@ -56,7 +56,9 @@ namespace Components.UI.DDR
 
         private void OnSharedPlaylistsOpened(object sender, RoutedEventArgs e)
         {
-            SharedPlaylistAccess.PopulateMenu(SharedPlaylistsMenu, OnSharedPlaylistClick);
+            // Only the root's own opening rebuilds it; a host's submenu opening bubbles up here too.
+            if (e.OriginalSource == SharedPlaylistsMenu)
+                SharedPlaylistAccess.PopulateMenu(SharedPlaylistsMenu, OnSharedPlaylistClick);
         }
 
         private void OnSharedPlaylistClick(object sender, RoutedEventArgs e)

@@ -205,6 +205,7 @@ namespace Modules.UI
             var service = new Components.UI.Services.IPSourceService(new Framework.UI.Video.RemoteSource.IdentifySources());
             m_ExternalInputViewModel = new ExternalInputViewModel(this);
             m_ExternalInputViewModel.InitRemoteIdentifySources();
+            m_ExternalInputViewModel.InitExtInputSources();
             for (int i = 0; i < NumSwitcherInputs; i++)
             {
                 m_ExtInputVideoSourceControllerList.Add(new ExternalInputSourceController(service, i, m_ExternalInputViewModel));

@@ -278,7 +278,7 @@ namespace Modules.UI
             child.SnapsToDevicePixels = true;
             IsoMonitorData isoData = new IsoMonitorData(string.Concat(m_Name, "_", SelectedInterfaceSlot.SavePrefix, splitterCounter.ToString()));
             Column switcherColumn = null;
-            if (isoData.IsoMode != IsoMode.Scopes) isoData.ImagePath = null;
+            if (isoData.IsoMode != IsoMode.Image) isoData.ImagePath = null;
 
             bool isSpecialSource = (string.Compare(child.Tag as string, "waveform", true) == 0 || string.Compare(child.Tag as string, "vectorscope", true) == 0 || string.Compare(child.Tag as string, "preview_scopes") == 0);
 
@@ -298,7 +298,7 @@ namespace Modules.UI
                   }
                }
                // Saved scope images whose file has gone are blanked too.
-               if (isoData.IsoMode == IsoMode.Scopes && !File.Exists(isoData.ImagePath))
+               if (isoData.IsoMode == IsoMode.Image && !File.Exists(isoData.ImagePath))
                {
                   isoData.ClearData();
                   isoData.BusFollowing = IsoBus.None;

@@ -30,21 +30,24 @@ namespace Modules2.Replay.WPF
 	public partial class MainWindow
 	{
 		/// <summary>
-		/// Timecode settings kept in the session.
+		/// The timecode settings as the dashboard shows them: the LTC offset and the 12 h subtract.
 		/// </summary>
 		private class TimecodeSettings
 		{
-			public double TimecodeConfig_LTCOffset
+			private readonly MainWindow m_window;
+
+			public TimecodeSettings(MainWindow window)
 			{
-				get { double.TryParse(SessionHandler.GetSessionHandler().GetAttribute("TimecodeConfig_LTCOffset"), NumberStyles.Float, CultureInfo.InvariantCulture, out double v); return v; }
+				m_window = window;
 			}
 
-			public bool TimecodeConfig_IsOffset => SessionHandler.GetSessionHandler().GetAttribute("TimecodeConfig_IsOffset") == "True";
+			public double TimecodeConfig_LTCOffset => m_window.LTCOffsetSlider.Value;
+			public bool TimecodeConfig_IsOffset => m_window.TimeCodeSubtract.IsChecked == true;
 		}
 
 		private readonly MainModel m_main_model;
 		private readonly MainController m_controller_main;
-		private readonly TimecodeSettings m_Cereal = new TimecodeSettings();
+		private readonly TimecodeSettings m_Cereal;
 		private readonly ProductionClockModel m_ProductionClockModel = new ProductionClockModel();
 		private readonly PreviewWindowHandler m_PreviewHandler = new PreviewWindowHandler();
 		private readonly ReplayDataGrid[] m_clip_spreadsheets;
@@ -84,8 +87,8 @@ namespace Modules2.Replay.WPF
 		{
 			m_main_model = model;
 			m_controller_main = controller;
+			m_Cereal = new TimecodeSettings(this);
 			EnablePanAndScan = "true" == FrameWork.Versions.CLR.Access.Setting("/features/pan_and_scan");
-			HasTagsExport = _supportsExcelTags || "true" == FrameWork.Versions.CLR.Access.Setting("/features/tags");
 
 			InitializeComponent();
 			DataContext = this;
@@ -108,6 +111,8 @@ namespace Modules2.Replay.WPF
 			SetupWorkspaces();
 			SetupVgaResolutions();
 			SetupTimecodeInputConfigs();
+			// The production clock chosen is the source the inputs' timecode configs follow.
+			ProductionClockSource.SelectionChanged += (s, e) => m_ProductionClockModel.ClockType = ProductionClockSource.SelectedItem as string;
 			SetupHeadPhonesVolume();
 			AttachShortcuts();
 			SetupRenderClipAnglePreviewsBinding();
@@ -183,8 +188,6 @@ namespace Modules2.Replay.WPF
 				return;
 			if (output.ActiveMode == OutputModel.Mode.ePlaylist)
 				m_controller_main.LoadPlaylist(output.Index, GetCurrentPlaylistModel());
-			else if (output.ActiveMode == OutputModel.Mode.eLive)
-				m_controller_main.Playa(output.Index)?.Load(null);
 		}
 
 		private OutputModel.Mode GetCurrentOutputActiveMode()
@@ -464,15 +467,6 @@ namespace Modules2.Replay.WPF
 		public void DskInputPreviewLoaded(object sender, RoutedEventArgs e, bool main)
 		{
 			InputPreviewLoaded(sender, e, main);
-		}
-
-		/// <summary>
-		/// Clicking an output's monitor makes it the active output, unless the active one plays.
-		/// </summary>
-		private void OnOutputPreviewClicked(object sender, MouseButtonEventArgs e)
-		{
-			if (sender is OutputVideoPreview preview && m_controller_main.GetActivePlaya().IsStopped())
-				m_main_model.ActiveOutput = preview.Index;
 		}
 
 		private void OnMainOutputPreviewLoaded(object sender, RoutedEventArgs e)

@@ -91,18 +91,5 @@ namespace Components.UI.RemoteStreaming
       }
       return true;
     }
-
-    /// <summary>
-    /// While the output streams, a preset selected for it joins at once and a deselected one stops.
-    /// </summary>
-    internal void OnPresetSelectionChanged(StreamConnectionPreset preset)
-    {
-      if (!IsStreaming)
-        return;
-      if (preset.IsSelectedFor(Index))
-        Streamer.StartSingleStream(preset, this);
-      else
-        Streamer.StopSingleStream(preset, this, false);
-    }
   }
 }

@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using System.Collections.Specialized;
 using System.Linq;
 
 using Components.UI.RemoteStreaming.ViewModels;
@@ -17,11 +16,6 @@ namespace Components.UI.RemoteStreaming
 
     public static ObservableCollection<StreamingProfile> StreamingProfileCollection { get; } = new ObservableCollection<StreamingProfile>();
 
-    static StreamingConfiguration()
-    {
-      StreamConnectionPresetCollection.CollectionChanged += OnPresetsChanged;
-    }
-
     /// <summary>
     /// Creates one controller per encoder session.
     /// </summary>
@@ -34,21 +28,6 @@ namespace Components.UI.RemoteStreaming
     public static StreamController GetControllerFromIndex(int index)
     {
       return StreamControllerCollection.FirstOrDefault(controller => controller.Index == index);
-    }
-
-    private static void OnPresetsChanged(object sender, NotifyCollectionChangedEventArgs e)
-    {
-      if (e.OldItems != null)
-        foreach (StreamConnectionPreset preset in e.OldItems)
-          preset.SelectionChanged -= OnPresetSelectionChanged;
-      if (e.NewItems != null)
-        foreach (StreamConnectionPreset preset in e.NewItems)
-          preset.SelectionChanged += OnPresetSelectionChanged;
-    }
-
-    private static void OnPresetSelectionChanged(StreamConnectionPreset preset, int index)
-    {
-      GetControllerFromIndex(index)?.OnPresetSelectionChanged(preset);
     }
   }
 }

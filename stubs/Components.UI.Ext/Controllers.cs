@@ -8,12 +8,9 @@ namespace Components.UI.Ext
 
         public class LauncherController
         {
-            /// <summary>True once the program told the launcher it is closing.</summary>
-            public bool IsClosing { get; private set; }
-
+            /// <summary>Tells the launcher the program is closing (no launcher runs here).</summary>
             public void Closing()
             {
-                IsClosing = true;
             }
         }
     }

@@ -5,9 +5,6 @@ namespace Components.UI.Ext
     {
         public ExternalOutputPhoneController(IExtApp app)
         {
-            App = app;
         }
-
-        public IExtApp App { get; }
     }
 }

@@ -6,20 +6,6 @@ namespace Components.UI.VideoControls
 {
     public class GenlockControl : UserControl
     {
-        private bool _GenlockEnabled;
-
         public event EventHandler GenlockEnabledChanged;
-
-        public bool GenlockEnabled
-        {
-            get { return _GenlockEnabled; }
-            set
-            {
-                if (_GenlockEnabled == value)
-                    return;
-                _GenlockEnabled = value;
-                GenlockEnabledChanged?.Invoke(this, EventArgs.Empty);
-            }
-        }
     }
 }

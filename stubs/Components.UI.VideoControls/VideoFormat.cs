@@ -21,11 +21,8 @@ namespace Components.UI.VideoControls
         /// <summary>The frame rate starts as the first of the given rates; the size calculator and default resolution are the caller's.</summary>
         protected VideoFormat(Func<object, Size> sizeCalculator, VideoFramerateCollection framerates, object defaultResolution)
         {
-            Framerates = framerates;
             _Framerate = framerates.FirstOrDefault();
         }
-
-        public VideoFramerateCollection Framerates { get; }
 
         public BroadcastFormatType BroadcastFormat { get { return _BroadcastFormat; } set { _BroadcastFormat = value; NotifyPropertyChanged("BroadcastFormat"); } }
         public VideoFramerate Framerate { get { return _Framerate; } set { _Framerate = value; NotifyPropertyChanged("Framerate"); } }

@@ -6,7 +6,6 @@ namespace Components.UI.VideoControls
     public sealed class VideoFramerateCollection : ReadOnlyCollection<VideoFramerate>
     {
         public static readonly VideoFramerateCollection NTSC = new VideoFramerateCollection(new VideoFramerate(30000, 1001), new VideoFramerate(60000, 1001));
-        public static readonly VideoFramerateCollection PAL = new VideoFramerateCollection(new VideoFramerate(25, 1), new VideoFramerate(50, 1));
 
         public VideoFramerateCollection(params VideoFramerate[] framerates)
             : base(framerates)

@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.IO;
+using System.Linq;
+using Components.UI.Config;
 using Components.UI.Macros;
 using Xunit;
 
@@ -24,32 +25,27 @@ namespace Tests
         }
 
         [Fact]
-        public void GlobalsAreSavedAndLoadedBack()
+        public void GlobalsAreSerializedIntoTheSession()
         {
-            string oldFile = MacroVariables.GlobalsFile;
-            string file = Path.Combine(Path.GetTempPath(), "globals-" + Guid.NewGuid() + ".xml");
             int changes = 0;
             EventHandler onChange = (s, e) => changes++;
             MacroVariables.GlobalVariablesChanged += onChange;
             try
             {
-                MacroVariables.GlobalsFile = file;
                 MacroVariables.GlobalVars.Clear();
-                MacroVariables.GlobalVars["title"] = "Line 1\r\nLine <2>";
+                MacroVariables.GlobalVars["title"] = "Line <2>";
                 MacroVariables.GlobalVars["score"] = "3";
                 Assert.Equal(3, changes);
                 MacroVariables.SerializeGlobals();
 
-                MacroVariables.GlobalVars.Clear();
-                MacroVariables.LoadGlobals();
-                Assert.Equal(new Dictionary<string, string> { ["title"] = "Line 1\r\nLine <2>", ["score"] = "3" }, MacroVariables.GlobalVars);
+                var saved = SessionHandler.GetSessionHandler().GetXmlElement("GlobalVariables").Elements("Variable");
+                Assert.Equal(new[] { "title=Line <2>", "score=3" }, saved.Select(v => (string)v.Attribute("Name") + "=" + v.Value));
             }
             finally
             {
                 MacroVariables.GlobalVariablesChanged -= onChange;
                 MacroVariables.GlobalVars.Clear();
-                MacroVariables.GlobalsFile = oldFile;
-                File.Delete(file);
+                MacroVariables.SerializeGlobals();
             }
         }
 

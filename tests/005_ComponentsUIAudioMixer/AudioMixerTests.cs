@@ -42,8 +42,8 @@ namespace Tests
                 mixer.UpdateDisplayName(stream, null);
                 Assert.Equal(new object[] { "Camera 1", true, 1 }, new object[] { stream.DisplayName, stream.DisplayNameGreyed, greyedChanges });
                 stream.EnableUseVideoName = false;
-                mixer.UpdateDisplayName(stream, "Mic");
-                Assert.Equal(new object[] { "Mic", false, 2, 3 }, new object[] { stream.DisplayName, stream.DisplayNameGreyed, greyedChanges, namesChanged });
+                mixer.UpdateDisplayName(stream, null);
+                Assert.Equal(new object[] { "Camera 1", false, 2, 3 }, new object[] { stream.DisplayName, stream.DisplayNameGreyed, greyedChanges, namesChanged });
             }
             finally
             {

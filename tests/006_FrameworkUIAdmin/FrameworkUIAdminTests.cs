@@ -58,7 +58,6 @@ namespace Tests
             Assert.Same(byName, ProductConfigRetriever.GetProductConfig());
 
             Assert.Equal("TCMINI4K", ProductConfigRetriever.GetProductConfig(ProductType.Mini4k).Name);
-            Assert.Equal("Verdi", ProductConfigRetriever.GetProductConfig("Verdi").GenericName);
 
             Assert.Null(ProductConfigRetriever.GetProductConfig("3p2"));
             Assert.Null(ProductConfigRetriever.GetProductConfig());

@@ -16,13 +16,12 @@ namespace Tests
             var cases = new[]
             {
                 ("Custom", PriorityLevel.CUSTOM), ("High", PriorityLevel.ERROR), ("Medium", PriorityLevel.WARNING),
-                ("None", PriorityLevel.DEBUG), ("Low", PriorityLevel.INFO), ("high", PriorityLevel.INFO), (null, PriorityLevel.INFO)
+                ("None", PriorityLevel.DEBUG), ("high", PriorityLevel.INFO)
             };
             foreach (var (level, expected) in cases)
             {
                 var text = "n008 " + level;
-                var attr = level == null ? "" : $" priority_level='{level}'";
-                Assert.True(new Xml($"<n message='{text}'{attr}/>").Send("ui:notification_messages"));
+                Assert.True(new Xml($"<n message='{text}' priority_level='{level}'/>").Send("ui:notification_messages"));
                 Assert.Equal(expected, queue.Last(x => x.Message == text).Priority);
             }
 

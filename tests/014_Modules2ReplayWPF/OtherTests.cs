@@ -52,16 +52,16 @@ namespace Tests
 
             var display = new Display();
             Assert.Empty(helper.GetDisplayModes(null));
-            display.SupportedDisplayModes = new System.Collections.Generic.List<Display.DisplayMode> { Mode(800, 600, 4, 3, 60), Mode(800, 600, 4, 3, 75), Mode(1024, 768, 4, 3) };
+            display.SupportedDisplayModes = new System.Collections.Generic.List<DisplayMode> { Mode(800, 600, 4, 3, 60), Mode(800, 600, 4, 3, 75), Mode(1024, 768, 4, 3) };
             var modes = helper.GetDisplayModes(display);
             Assert.Equal(2, modes.Length);
             Assert.Equal(60, modes[0].Frequency);
             Assert.Null(helper.GetAttachedDisplay(-1));
         }
 
-        private static Display.DisplayMode Mode(int w, int h, int ax, int ay, int hz = 60)
+        private static DisplayMode Mode(int w, int h, int ax, int ay, int hz = 60)
         {
-            return new Display.DisplayMode { Bounds = new System.Drawing.Rectangle(0, 0, w, h), AspectRatioX = ax, AspectRatioY = ay, Frequency = hz };
+            return new DisplayMode { Bounds = new System.Drawing.Rectangle(0, 0, w, h), AspectRatioX = ax, AspectRatioY = ay, Frequency = hz };
         }
 
         [Fact]

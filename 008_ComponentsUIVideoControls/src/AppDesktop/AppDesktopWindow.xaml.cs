@@ -184,7 +184,6 @@ namespace Components.UI.VideoControls.AppDesktop
             var desktopX = appDesktopWindow.Left;
             var desktopY = appDesktopWindow.Top;
 
-            // Uses this instance's bounds, not appDesktopWindow's, when the two differ.
             if (!PartOfAppIsWithinWindow(cords, appDesktopWindow))
             {
                 /* found that we were moving the app bc the input screen was different so, only move the screens if we're forcing the app to launch on a certain screen,

@@ -5,7 +5,6 @@ namespace Components.UI.VideoControls.AppDesktop
     /// </summary>
     public enum ShowWindowCommands
     {
-        Hide = 0,
         Normal = 1,
         Minimized = 2,
         Maximized = 3

@@ -12,14 +12,12 @@ namespace Modules2.Replay.WPF
 	/// </summary>
 	public class RenderFileProgressDialog : Window
 	{
-		private readonly MainController m_controller;
 		private readonly PlaybackController m_playa;
 		private readonly string m_path;
 		private readonly CustomProgressBar m_progress = new CustomProgressBar { Height = 16, Minimum = 0, Maximum = 1 };
 
 		public RenderFileProgressDialog(MainModel model, MainController controller, string path)
 		{
-			m_controller = controller;
 			m_playa = controller.GetActivePlaya();
 			m_path = path;
 

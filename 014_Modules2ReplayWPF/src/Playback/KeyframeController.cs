@@ -16,12 +16,6 @@ namespace Modules2.Replay.WPF
 
 		private static readonly Dictionary<IKeyframeCollection, List<PtzKeyframe>> ms_cache = new Dictionary<IKeyframeCollection, List<PtzKeyframe>>();
 
-		public static bool HasUnsavedChanges(IKeyframeCollection collection)
-		{
-			lock (ms_cache)
-				return ms_cache.ContainsKey(collection);
-		}
-
 		/// <summary>
 		/// Takes the copy unless one is held already.
 		/// </summary>

@@ -40,7 +40,6 @@ namespace Modules2.Replay.WPF
 			Shortcuts.GetShortcuts().AttachToShortcut("import_file_playlist", (s, e) => ImportFiles(e, true));
 		}
 
-		public MainModel Model => m_model;
 		public Operations Ops { get; }
 
 		/// <summary>

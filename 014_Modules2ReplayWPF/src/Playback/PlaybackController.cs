@@ -159,7 +159,11 @@ namespace Modules2.Replay.WPF
 			switch (xml.Name.LocalName)
 			{
 				case "current_item":
-					Project?.SetCurrentItem((int)xml.Attribute("id"), (int?)xml.Attribute("camera") ?? -1, Output, (int?)xml.Attribute("media_missing") == 1);
+					int camera = (int?)xml.Attribute("camera") ?? -1;
+					// The item on air follows the camera the engine shows before it is marked on air.
+					if (camera >= 0)
+						Project?.Find(p => p.ID == (int)xml.Attribute("id"))?.UpdateCameraAngle(camera);
+					Project?.SetCurrentItem((int)xml.Attribute("id"), camera, Output, (int?)xml.Attribute("media_missing") == 1);
 					break;
 				case "state":
 					m_stopped = (string)xml.Attribute("value") == "stopped";

@@ -14,8 +14,6 @@ namespace Components.UI.RemoteStreaming.Plugins
 
     public override Guid Identifier => new Guid("5B0F7C1E-3D2A-4E8B-9C61-2F4A8D7E0B13");
 
-    public override bool AllowMultiChannelSelections => true;
-
     public override ObservableCollection<SelectableItem> SelectableItemCollection { get; protected set; } = new ObservableCollection<SelectableItem>();
   }
 }

@@ -15,12 +15,6 @@ namespace Components.UI.RemoteStreaming.ViewModels
     private SelectableItem _SelectableItem;
     private readonly bool[] _IsSelectedFor = new bool[3];
 
-    /// <summary>
-    /// Raised with the output index when the preset is selected for an output or deselected from
-    /// it, unless <see cref="DisableSelectionChangedEvent"/> is set.
-    /// </summary>
-    public event Action<StreamConnectionPreset, int> SelectionChanged;
-
     public event EventHandler<SelectableItemChangedEventArgs> IsSelectableItemChanged;
 
     public string Name { get; set; }
@@ -71,33 +65,24 @@ namespace Components.UI.RemoteStreaming.ViewModels
     public bool IsSelectedForMain
     {
       get { return _IsSelectedFor[0]; }
-      set { SetSelected(0, value); }
+      set { _IsSelectedFor[0] = value; }
     }
 
     public bool IsSelectedForAux
     {
       get { return _IsSelectedFor[1]; }
-      set { SetSelected(1, value); }
+      set { _IsSelectedFor[1] = value; }
     }
 
     public bool IsSelectedForAux2
     {
       get { return _IsSelectedFor[2]; }
-      set { SetSelected(2, value); }
+      set { _IsSelectedFor[2] = value; }
     }
 
     public bool IsSelectedFor(int index)
     {
       return index >= 0 && index < _IsSelectedFor.Length && _IsSelectedFor[index];
-    }
-
-    private void SetSelected(int index, bool value)
-    {
-      if (_IsSelectedFor[index] == value)
-        return;
-      _IsSelectedFor[index] = value;
-      if (!DisableSelectionChangedEvent)
-        SelectionChanged?.Invoke(this, index);
     }
 
     public string GenerateBroadcastUrl()

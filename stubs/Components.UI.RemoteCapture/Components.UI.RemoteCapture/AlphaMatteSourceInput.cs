@@ -6,12 +6,9 @@ namespace Components.UI.RemoteCapture
         public bool HasAlphaEnabled { get; set; }
         /// <summary>The source whose video is used as this input's alpha matte.</summary>
         public object CurrentAlphaSource { get; set; }
-        /// <summary>How many times the alpha source's format was taken over from its input.</summary>
-        public int FormatUpdates { get; private set; }
-
+        /// <summary>Engine-side (the matte takes its source's format): not done here.</summary>
         public void UpdateAlphaSourceFormatNo()
         {
-            FormatUpdates++;
         }
     }
 }

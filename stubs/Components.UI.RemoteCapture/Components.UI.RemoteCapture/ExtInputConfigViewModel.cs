@@ -18,7 +18,6 @@ namespace Components.UI.RemoteCapture
 
         public int InputNum { get; }
         public ExternalInputSourceController ExtInputVideoSourceController { get; set; }
-        public ExternalInputSourceController ExtInputAudioSourceController { get; set; }
 
         public string GrabFolder
         {

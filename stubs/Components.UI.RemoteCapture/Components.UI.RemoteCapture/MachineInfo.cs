@@ -1,5 +1,5 @@
-// Stand-in for the remote-capture library's computer name model (outside code): plain state; renaming the
-// computer is only recorded (it takes effect after a reboot).
+// Stand-in for the remote-capture library's computer name model (outside code): plain state; the operating
+// system's renaming of the computer is not done here.
 using System;
 using System.ComponentModel;
 
@@ -24,12 +24,8 @@ namespace Components.UI.RemoteCapture
             set { m_IsMachineEditable = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsMachineEditable))); }
         }
 
-        /// <summary>The name the computer gets at the next reboot; null when none was asked for.</summary>
-        public static string PendingComputerName { get; private set; }
-
         public static void SetComputerName(string name)
         {
-            PendingComputerName = name;
         }
     }
 }

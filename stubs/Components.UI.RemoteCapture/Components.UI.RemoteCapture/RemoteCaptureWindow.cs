@@ -87,7 +87,6 @@ namespace Components.UI.RemoteCapture
                 m_ExternalInputViewModels.Add(new ExtInputConfigViewModel(i)
                 {
                     ExtInputVideoSourceController = video,
-                    ExtInputAudioSourceController = audio,
                     GrabFolder = session.GetAttribute("Path", "GrabInput_" + i)
                 });
             }

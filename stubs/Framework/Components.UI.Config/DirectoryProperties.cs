@@ -27,14 +27,15 @@ namespace Components.UI.Config
             return GetDirectories(type)[0];
         }
 
-        /// <summary>The folders of the kind: the setting /directories/&lt;kind&gt; (folders separated by '|'), else
-        /// Configuration/&lt;kind&gt; beside the program.</summary>
+        /// <summary>The folders of the kind, each ending with a separator (callers append file names): the setting
+        /// /directories/&lt;kind&gt; (folders separated by '|'), else Configuration/&lt;kind&gt; beside the program.</summary>
         public static System.Collections.Generic.List<string> GetDirectories(ShortcutType type)
         {
             string folders = Access.Setting("/directories/" + type);
-            return string.IsNullOrEmpty(folders)
-                ? new System.Collections.Generic.List<string> { Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Configuration", type.ToString()) }
-                : new System.Collections.Generic.List<string>(folders.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries));
+            var list = string.IsNullOrEmpty(folders)
+                ? new[] { Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Configuration", type.ToString()) }
+                : folders.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+            return new System.Collections.Generic.List<string>(System.Linq.Enumerable.Select(list, f => f.TrimEnd('\\', '/') + Path.DirectorySeparatorChar));
         }
 
         /// <summary>The shared folder of the kind (the setting /share_directories/&lt;kind&gt;, else Share/&lt;kind&gt; beside the program).</summary>

@@ -28,11 +28,6 @@ namespace Components.UI.Config
             LastUserActivity = DateTime.Now;
         }
 
-        public void MouseMove()
-        {
-            LastUserActivity = DateTime.Now;
-        }
-
         /// <summary>The point (in the main window) the mouse moved to last.</summary>
         public System.Windows.Point LastMousePosition { get; private set; }
 

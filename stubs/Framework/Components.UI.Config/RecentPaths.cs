@@ -41,16 +41,6 @@ namespace Components.UI.Config
                 SelectedPathChanged?.Invoke(this, EventArgs.Empty);
             }
         }
-
-        /// <summary>Puts the path first (once), keeping at most MaxCount paths.</summary>
-        public void Add(string fullPath)
-        {
-            LastPaths.RemoveAll(p => p.FullPath == fullPath);
-            LastPaths.Insert(0, new RecentPath(fullPath));
-            while (LastPaths.FindAll(p => !p.IsBrowse && !p.IsSeparator).Count > MaxCount)
-                LastPaths.RemoveAt(LastPaths.FindLastIndex(p => !p.IsBrowse && !p.IsSeparator));
-            LastPathsChanged?.Invoke(this, EventArgs.Empty);
-        }
     }
 
     public class RecentPath

@@ -34,12 +34,6 @@ namespace Components.UI.Config
                 return (string)document.Root.Attribute(XmlConvert.EncodeLocalName(name)) ?? "";
         }
 
-        public void SetAttribute(string name, string value)
-        {
-            lock (sync)
-                document.Root.SetAttributeValue(XmlConvert.EncodeLocalName(name), value);
-        }
-
         /// <summary>Writes the attributes to the file.</summary>
         public void TriggerSaveForExit()
         {

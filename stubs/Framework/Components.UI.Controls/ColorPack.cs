@@ -5,11 +5,6 @@ namespace Components.UI.Controls
 {
     public class ColorPack
     {
-        public ColorPack(Color color)
-        {
-            Color = color;
-        }
-
         public Color Color { get; }
     }
 }

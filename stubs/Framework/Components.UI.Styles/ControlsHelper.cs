@@ -35,11 +35,6 @@ namespace Components.UI.Styles
             return value != null && int.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? result : 0;
         }
 
-        public static bool IsZeroOrNaN(double value)
-        {
-            return value == 0 || double.IsNaN(value);
-        }
-
         /// <summary>The text without the prefix, when it starts with it.</summary>
         public static string RemoveStrFromBeginning(string text, string prefix)
         {

@@ -21,7 +21,6 @@ namespace Components.UI.Switcher.Interfaces.Constants
         ME,
         MACRO,
         PtzInput,
-        srcDDR,
         srcMeRow,
         srcFb,
         srcUserCategory

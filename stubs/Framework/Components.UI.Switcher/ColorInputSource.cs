@@ -5,23 +5,11 @@ namespace Components.UI.Switcher
 {
     public class ColorInputSource : IColorInputSource
     {
-        public ColorInputSource(int index, string availableNamedInput, ColorPack color)
-        {
-            Index = index;
-            AvailableNamedInput = availableNamedInput;
-            Color = color;
-        }
-
         public int Index { get; }
         public string AvailableNamedInput { get; }
         public ColorPack Color { get; }
 
         /// <summary>Raised when the color changes.</summary>
         public event System.EventHandler SourceChanged;
-
-        public void OnSourceChanged()
-        {
-            SourceChanged?.Invoke(this, System.EventArgs.Empty);
-        }
     }
 }

@@ -51,11 +51,6 @@ namespace Components.UI.Switcher
         /// <summary>Raised when the automatic colors changed.</summary>
         public static event System.EventHandler AutoColorUpdated;
 
-        public static void OnAutoColorUpdated()
-        {
-            AutoColorUpdated?.Invoke(null, System.EventArgs.Empty);
-        }
-
         /// <summary>The columns of the type.</summary>
         public static IEnumerable<Column> GetColumnList(Components.UI.Switcher.Interfaces.Constants.ColumnType type)
         {

@@ -5,11 +5,6 @@ namespace Components.UI.Switcher
 {
     public class DefaultOutputChangedEventArgs : EventArgs
     {
-        public DefaultOutputChangedEventArgs(object defaultOutput)
-        {
-            DefaultOutput = defaultOutput;
-        }
-
         public object DefaultOutput { get; }
     }
 }

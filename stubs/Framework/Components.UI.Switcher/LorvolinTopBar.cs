@@ -7,10 +7,5 @@ namespace Components.UI.Switcher
     {
         /// <summary>Raised when the bar's default output is changed.</summary>
         public static event EventHandler<DefaultOutputChangedEventArgs> DefaultOutputChanged;
-
-        public void SetDefaultOutput(object output)
-        {
-            DefaultOutputChanged?.Invoke(this, new DefaultOutputChangedEventArgs(output));
-        }
     }
 }

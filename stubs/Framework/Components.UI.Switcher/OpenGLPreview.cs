@@ -33,10 +33,6 @@ namespace Components.UI.Switcher
             Outputs[outputIndex] = Tuple.Create(videoSourceType, videoSourceIndex);
         }
 
-        public void OnAudioRowChanged() => AudioRowChanged?.Invoke(this, EventArgs.Empty);
-        public void OnMonitorSliderChanged() => MonitorSliderChanged?.Invoke(this, EventArgs.Empty);
-        public void OnOutputsChanged() => OutputsChanged?.Invoke(this, EventArgs.Empty);
-
         public class PreviewVideoSource
         {
             public int AudioRowNum { get; set; }

@@ -5,11 +5,6 @@ namespace Components.UI.Switcher
 {
     public class RequestConfigArgs : EventArgs
     {
-        public RequestConfigArgs(Column column)
-        {
-            Column = column;
-        }
-
         public Column Column { get; }
     }
 }

@@ -5,11 +5,6 @@ namespace Components.UI.Switcher
 {
     public class StreamSourceSetupEventArgs : EventArgs
     {
-        public StreamSourceSetupEventArgs(string tabTypeName)
-        {
-            TabTypeName = tabTypeName;
-        }
-
         /// <summary>The output settings tab to show.</summary>
         public string TabTypeName { get; }
     }

@@ -9,10 +9,5 @@ namespace Components.UI.Switcher
 
         /// <summary>Raised when the user asks to set up the stream's source.</summary>
         public event EventHandler RequestStreamSourceSetup;
-
-        public void RequestSourceSetup(EventArgs args)
-        {
-            RequestStreamSourceSetup?.Invoke(this, args);
-        }
     }
 }

@@ -51,15 +51,5 @@ namespace Components.UI.Switcher
             PREVIZSwitcherVIewModel = null;
             bFinishedLoading = false;
         }
-
-        public static void OnSwitcherModuleReady()
-        {
-            SwitcherModuleReady?.Invoke(null, EventArgs.Empty);
-        }
-
-        public static void OnModuleRefresh()
-        {
-            ModuleRefresh?.Invoke(null, EventArgs.Empty);
-        }
     }
 }

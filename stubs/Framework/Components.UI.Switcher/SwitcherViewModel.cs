@@ -19,28 +19,11 @@ namespace Components.UI.Switcher
 
         public event EventHandler<SwitcherPaneModeChangedEventArgs> SwitcherPaneModeChanged;
         public event EventHandler<UndoRedoChangedEventArgs> UndoRedoChanged;
-
-        public void OnSwitcherPaneModeChanged(bool isExpressMode)
-        {
-            TheSwitcherPaneData.IsExpressMode = isExpressMode;
-            SwitcherPaneModeChanged?.Invoke(this, new SwitcherPaneModeChangedEventArgs(isExpressMode));
-        }
-
-        public void OnUndoRedoChanged(UndoRedoChangedEventArgs.UndoRedoAction action)
-        {
-            UndoRedoChanged?.Invoke(this, new UndoRedoChangedEventArgs(action));
-        }
     }
 
     /// <summary>A switcher pane changed between the full and the compact (express) layout.</summary>
     public class SwitcherPaneModeChangedEventArgs : EventArgs
     {
-        public SwitcherPaneModeChangedEventArgs(bool isExpressMode)
-        {
-            IsExpressMode = isExpressMode;
-        }
-
-        public bool IsExpressMode { get; }
     }
 
     /// <summary>What the switcher can undo and redo now.</summary>
@@ -52,11 +35,6 @@ namespace Components.UI.Switcher
             Undo,
             Redo,
             Both
-        }
-
-        public UndoRedoChangedEventArgs(UndoRedoAction action)
-        {
-            URA = action;
         }
 
         public UndoRedoAction URA { get; }

@@ -30,8 +30,6 @@ namespace FrameWork.Communication3.CLR
             return true;
         }
 
-        public bool Send(string serverName, bool wait, Xml message) { return Deliver(serverName, message); }
-
         public void Dispose()
         {
             lock (servers)

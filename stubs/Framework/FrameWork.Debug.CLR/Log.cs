@@ -5,12 +5,6 @@ namespace FrameWork.Debug.CLR
     {
         public static bool IsClosed { get; private set; }
 
-        public static void Write(string text)
-        {
-            if (!IsClosed)
-                System.Diagnostics.Debug.WriteLine(text);
-        }
-
         /// <summary>Ends the log; later writes are dropped.</summary>
         public static void Close()
         {

@@ -81,16 +81,5 @@ namespace FrameWork.Versions.Base.CLR
         frameworks_VPCR,
         vPCR_SW,
         V,
-        TC1Elite,
-        TC2Core,
-        TC2Elite,
-        Vectar,
-        Vectar_SW,
-        Verdi,
-        Verdi_SW,
-        NC2IO,
-        NC1IOIP,
-        SELROTO_2110_IO,
-        SELROTO_2110_IO_SW,
     }
 }

@@ -30,7 +30,8 @@ namespace FrameWork.Versions.Base.CLR
 
         public ProductCategory ProductCategory() { return _category; }
 
-        public ProductType ProductType() { return FrameWork.Versions.Base.CLR.ProductType.frameworks_UNKNOWN; }
+        /// <summary>The product the settings name (as Access.ProductType()).</summary>
+        public ProductType ProductType() { return FrameWork.Versions.CLR.Access.ProductType(); }
 
         public string SerialNumber() { return _serial; }
 

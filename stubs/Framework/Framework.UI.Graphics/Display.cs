@@ -6,11 +6,6 @@ namespace Framework.UI.Graphics
 {
     public class Display
     {
-        /// <summary>A display mode: the area in screen pixels and its refresh rate.</summary>
-        public class DisplayMode : Framework.UI.Graphics.DisplayMode
-        {
-        }
-
         public DisplayMode CurrentDisplayMode { get; set; } = new DisplayMode();
 
         /// <summary>The area windows may use, in screen pixels.</summary>
@@ -32,7 +27,6 @@ namespace Framework.UI.Graphics
         public static int PrimaryDpi => Framework.UI.UnifiedDisplayManager.DisplayManager.GetPrimaryDisplay.CurrentDPI ?? 100;
     
         public string DisplayName { get; set; }
-        public string DeviceName { get; set; }
 
         /// <summary>Keeps the new mode of the display; false when the display is not attached.</summary>
         public bool SetResolutionAndFrequency(int width, int height, int frequency)

@@ -35,7 +35,7 @@ namespace Framework.UI.Graphics
             if (monitor != null)
             {
                 display.CurrentDisplayMode.Bounds = monitor.Screen.Bounds;
-                display.SupportedDisplayModes = new System.Collections.Generic.List<Display.DisplayMode> { display.CurrentDisplayMode };
+                display.SupportedDisplayModes = new System.Collections.Generic.List<DisplayMode> { display.CurrentDisplayMode };
             }
             return display;
         }

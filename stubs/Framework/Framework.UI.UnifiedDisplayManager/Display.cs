@@ -45,8 +45,6 @@ namespace Framework.UI.UnifiedDisplayManager
             popup.VerticalOffset = bounds.Top + (bounds.Height - (child?.ActualHeight ?? 0)) / 2;
         }
     
-        /// <summary>The monitor's name as the system lists it.</summary>
-        public string DisplayName { get; set; }
         /// <summary>The display device's name (e.g. "\\.\DISPLAY1").</summary>
         public string DeviceName { get; set; }
 }

@@ -13,16 +13,6 @@ namespace Framework.UI.Video.DataLink
             return s_Instance;
         }
 
-        /// <summary>The key's value; null when it is not set.</summary>
-        public string GetValue(string key)
-        {
-            lock (m_Values)
-            {
-                string value;
-                return m_Values.TryGetValue(key, out value) ? value : null;
-            }
-        }
-
         public void SetValue(string key, string value)
         {
             lock (m_Values)

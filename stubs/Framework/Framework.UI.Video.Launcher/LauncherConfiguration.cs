@@ -13,17 +13,23 @@ namespace Framework.UI.Video.Launcher
         public string SessionTag { get; set; }
         public List<Directory> Directories { get; } = new List<Directory>();
 
-        /// <summary>The configuration in the file; an empty one when there is no such file.</summary>
+        /// <summary>
+        /// The configuration in the file (a relative name is beside the program; relative folders in it are
+        /// beside the file); an empty one when there is no such file.
+        /// </summary>
         public static LauncherConfiguration Load(string path)
         {
             var configuration = new LauncherConfiguration();
-            if (string.IsNullOrEmpty(path) || !File.Exists(path))
+            if (string.IsNullOrEmpty(path))
+                return configuration;
+            path = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, path);
+            if (!File.Exists(path))
                 return configuration;
             var root = XElement.Load(path);
             configuration.SessionName = (string)root.Attribute("session_name");
             configuration.SessionTag = (string)root.Attribute("session_tag");
             foreach (var directory in root.Elements("directory"))
-                configuration.Directories.Add(new Directory((string)directory.Attribute("tag"), directory.Elements("path").Select(p => p.Value)));
+                configuration.Directories.Add(new Directory((string)directory.Attribute("tag"), directory.Elements("path").Select(p => Path.Combine(Path.GetDirectoryName(path), p.Value))));
             return configuration;
         }
 

@@ -8,16 +8,7 @@ namespace Framework.UI.Video.Switcher.DisplaySettings
         /// <summary>The handles of the switcher's windows.</summary>
         public class SwitcherWindowsType
         {
-            private long m_HwndContainer;
-
             public long HwndPreviews { get; set; }
-
-            /// <summary>The window holding the switcher's windows; setting it raises HwndContainerUpdated.</summary>
-            public long HwndContainer
-            {
-                get { return m_HwndContainer; }
-                set { m_HwndContainer = value; HwndContainerUpdated?.Invoke(this, new IntPtr(value)); }
-            }
 
             public event EventHandler<IntPtr> HwndContainerUpdated;
         }

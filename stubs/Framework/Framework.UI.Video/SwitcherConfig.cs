@@ -7,7 +7,7 @@ namespace Framework.UI.Video
         public int DuplicatedOutput { get; private set; } = -1;
 
         /// <summary>The switcher offers per-angle thumbnail previews.</summary>
-        public bool ThumbsPreviewFeature { get; set; } = FrameWork.Versions.CLR.Access.Setting("/features/thumbs_preview") == "true";
+        public bool ThumbsPreviewFeature { get; set; }
 
         public void DuplicateOutputOnAll(int output)
         {

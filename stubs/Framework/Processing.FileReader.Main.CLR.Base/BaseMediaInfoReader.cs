@@ -6,12 +6,6 @@ namespace Processing.FileReader.Main.CLR.Base
 {
     public abstract class BaseMediaInfoReader
     {
-        protected BaseMediaInfoReader(string fileLocation)
-        {
-            FileLocation = fileLocation;
-        }
-
-        public string FileLocation { get; }
         public double Duration { get; protected set; }
         public double Framerate { get; protected set; }
         public int Width { get; protected set; }
