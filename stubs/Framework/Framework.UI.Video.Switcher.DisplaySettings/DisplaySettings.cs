@@ -9,6 +9,7 @@ namespace Framework.UI.Video.Switcher.DisplaySettings
         public class SwitcherWindowsType
         {
             public long HwndPreviews { get; set; }
+            public long HwndContainer { get; set; }
 
             public event EventHandler<IntPtr> HwndContainerUpdated;
         }

@@ -1,18 +1,14 @@
-// Stand-in for the engine's switcher display settings (outside code): plain state of this process.
+// Stand-in for the engine's switcher display settings as a program holds them (outside code): the switcher
+// display settings (with their window handles) plus the window the engine draws its previews into.
 namespace Framework.UI.Video
 {
-    public class SwitcherDisplaySettings : RootViewModel
+    public class SwitcherDisplaySettings : Switcher.DisplaySettings.DisplaySettings
     {
+        public SwitcherDisplaySettings() : base("Switcher.display_settings", "Switcher.display_settings.UI")
+        {
+        }
+
         /// <summary>The window the engine draws its previews into (0 for none).</summary>
         public long HwndToUse { get; set; }
-
-        /// <summary>The switcher's windows; null until the engine has made them.</summary>
-        public SwitcherWindowsData SwitcherWindows { get; set; }
-
-        public class SwitcherWindowsData
-        {
-            public long HwndPreviews { get; set; }
-            public long HwndContainer { get; set; }
-        }
     }
 }
