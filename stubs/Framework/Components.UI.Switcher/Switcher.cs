@@ -25,12 +25,13 @@ namespace Components.UI.Switcher
         public static event EventHandler ModuleRefresh;
         public static event EventHandler NetworkRecorderInitialized;
 
-        /// <summary>Creates the main switcher's view model and tells the listeners.</summary>
+        /// <summary>Creates the main switcher's view model and tells the listeners; the module is then ready.</summary>
         public static void Construct()
         {
             if (ListOfTheSwitcherViewModels.Count == 0)
                 ListOfTheSwitcherViewModels.Add(new SwitcherViewModel("main"));
             SwitcherViewModelsCreated?.Invoke(null, EventArgs.Empty);
+            SwitcherModuleReady?.Invoke(null, EventArgs.Empty);
         }
 
         public static void OnNetworkRecorderInitialized()
