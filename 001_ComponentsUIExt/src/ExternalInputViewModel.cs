@@ -294,7 +294,6 @@ namespace Components.UI.Ext
 
                         m_ExtInSourceList.Remove(src);
                         changesFound = true;
-                        NDISourceOffline?.Invoke(this, new NDISourceOfflineArgs(src as NDISourceModel));
                     }
                     if (changesFound && NDISourceListUpdated != null)
                     {

@@ -7,14 +7,5 @@ namespace Components.UI.Ext
     /// </summary>
     public class NDISourceOfflineArgs : EventArgs
     {
-        public NDISourceOfflineArgs(NDISourceModel source = null)
-        {
-            Source = source;
-        }
-
-        /// <summary>
-        /// The source that left the list (null when none is named).
-        /// </summary>
-        public NDISourceModel Source { get; }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Components.UI.Config;
 using Components.UI.Ext;
 using Components.UI.Services;
 using Components.UI.Switcher;
@@ -46,10 +47,8 @@ namespace Tests
             var vm = new ExternalInputViewModel(new App());
             int updates = 0;
             var appeared = new List<string>();
-            var offline = new List<string>();
             vm.NDISourceListUpdated += (s, e) => updates++;
             vm.NDISourceAppearedEvent += (s, e) => appeared.Add(e.DeserializedSource);
-            vm.NDISourceOffline += (s, e) => offline.Add(e.Source.Label);
             vm.DeserializedNDISources = new List<string> { "HOST (Cam 1)" };
             try
             {
@@ -69,7 +68,6 @@ namespace Tests
 
                 NDIlib.withdraw_source("HOST (Cam 1)");
                 vm.RefreshSourceList();
-                Assert.Equal(new[] { "HOST (Cam 1)" }, offline);
                 WaitFor(() => !PageDictionary.GetPage("ndi_sources").Contains("Cam 1"));
                 NDIlib.withdraw_source("HOST (REC (Clip))");
                 vm.RefreshSourceList();
@@ -83,6 +81,25 @@ namespace Tests
                 NDIlib.withdraw_source("HOST (REC (Clip))");
                 vm.DeserializedNDISources = null;
                 vm.Dispose();
+            }
+        }
+
+        [Fact]
+        public void SavedMediaSourcesAreReadBack()
+        {
+            var saved = new ExternalInputSourceController(null, 9);
+            saved.ExternalSources.Add(new MediaFileModel("/media/a.mov"));
+            saved.ExternalSources.Add(new NDISourceModel("HOST (Cam 1)", "127.0.0.1:5961"));
+            saved.ExternalSources.Add(new MediaFileModel("/media/b.png"));
+            try
+            {
+                saved.SerializeMediaSources();
+                Assert.Equal(new[] { "/media/a.mov", "/media/b.png" }, new ExternalInputSourceController(null, 9).ExternalSources.Cast<MediaFileModel>().Select(x => x.Path));
+                Assert.Empty(new ExternalInputSourceController(null, 8).ExternalSources);
+            }
+            finally
+            {
+                SessionHandler.GetSessionHandler().SetAttribute("MediaSources", "", "ExtInput_9", false);
             }
         }
 

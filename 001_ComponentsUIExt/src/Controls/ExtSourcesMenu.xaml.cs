@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
+using System.Windows.Interop;
 using FrameworkVersions = FrameWork.Versions.CLR;
 
 namespace Components.UI.Ext.Controls
@@ -595,7 +596,7 @@ namespace Components.UI.Ext.Controls
             switch (actionArgs.Action)
             {
                 case ComboAction.AddIpCamera:
-                    ExternalInputSourceController.OpenIpSourceManager();
+                    ExternalInputSourceController.OpenIpSourceManager(new WindowInteropHelper(Window.GetWindow(this)).Handle);
                     // When the macros feature is enabled, opening these managers is also reported
                     // to the macro system.
                     if (_supportsMacros)

@@ -9,15 +9,10 @@ namespace Components.UI.RemoteCapture
         private string m_GrabFolder = string.Empty;
         private string m_DisplayName = string.Empty;
 
-        public ExtInputConfigViewModel(int inputNum)
-        {
-            InputNum = inputNum;
-        }
-
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public int InputNum { get; }
         public ExternalInputSourceController ExtInputVideoSourceController { get; set; }
+        public ExternalInputSourceController ExtInputAudioSourceController { get; set; }
 
         public string GrabFolder
         {

@@ -8,10 +8,7 @@ namespace Components.UI.RemoteCapture
     {
         public enum ShowWindowEnum
         {
-            Hide = 0,
-            ShowNormal = 1,
-            Minimize = 6,
-            Restore = 9
+            Minimize = 6
         }
 
         [StructLayout(LayoutKind.Sequential)]

@@ -1,6 +1,8 @@
 // Stand-in for the remote-capture library's base window (outside code): the state a remote-capture window
-// shares with its program (inputs, workspaces, settings) and the helpers it calls; engine-side work
-// (preview windows, VU, tally) is not done here.
+// shares with its program (inputs, workspaces, settings) and the helpers it calls. Its workspaces host one
+// preview per input (tagged "Input1"...), whose Loaded reaches OnNetProgramInputLoaded and whose double click
+// opens the settings popup over it; drawing video into the previews, VU and tally are the engine's work and
+// are not done here.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -8,6 +10,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using Components.UI.Config;
@@ -47,6 +50,7 @@ namespace Components.UI.RemoteCapture
         protected MediaBrowser m_MediaBrowser;
         protected bool m_CursorHidden;
         protected DateTime m_LastWin32MouseDown;
+        private readonly List<PreviewWindow> m_Previews = new List<PreviewWindow>();
 
         /// <summary>Raised once the derived window has set IsWindowInitialized.</summary>
         public event EventHandler OnWindowInitializedEvent;
@@ -68,7 +72,8 @@ namespace Components.UI.RemoteCapture
             }
         }
 
-        /// <summary>One configuration view model per input, with its controllers and the grab folder and latencies kept in the session.</summary>
+        /// <summary>One configuration view model per input, with its controllers and the grab folder, display name and
+        /// latencies kept in the session; the input's recorder records into its grab folder.</summary>
         protected void SetupExtConfigViewModels()
         {
             m_ExternalInputViewModels.Clear();
@@ -84,11 +89,20 @@ namespace Components.UI.RemoteCapture
                     video.VideoDelay = delay;
                 if (audio != null && int.TryParse(session.GetAttribute("Delay", "AudioLatencySetting_" + i), out delay))
                     audio.AudioDelay = delay;
-                m_ExternalInputViewModels.Add(new ExtInputConfigViewModel(i)
+                var recorder = i < m_App.RecordConfiguration.Recorders.Count ? m_App.RecordConfiguration.Recorders[i] : null;
+                var viewModel = new ExtInputConfigViewModel
                 {
                     ExtInputVideoSourceController = video,
-                    GrabFolder = session.GetAttribute("Path", "GrabInput_" + i)
-                });
+                    ExtInputAudioSourceController = audio,
+                    DisplayName = session.GetAttribute("DisplayName", "ExtInput_" + i)
+                };
+                viewModel.PropertyChanged += (s, e) =>
+                {
+                    if (recorder != null && e.PropertyName == nameof(ExtInputConfigViewModel.GrabFolder))
+                        recorder.Path = viewModel.GrabFolder;
+                };
+                viewModel.GrabFolder = session.GetAttribute("Path", "GrabInput_" + i);
+                m_ExternalInputViewModels.Add(viewModel);
             }
         }
 
@@ -114,20 +128,60 @@ namespace Components.UI.RemoteCapture
         {
         }
 
-        /// <summary>Fills the list with the display's workspace layouts, tagged by index.</summary>
+        /// <summary>Fills the list with the display's workspace layouts, tagged by index, each with a preview of every input.</summary>
         protected void PopulateWorkSpaces(List<WorkspaceBase> workspaces, bool isPrimary)
         {
             workspaces.Clear();
             for (int i = 0; i < WorkspaceLayouts; i++)
-                workspaces.Add(new WorkspaceBase { Tag = i.ToString(), IsPrimaryWorkspace = isPrimary });
+                workspaces.Add(WithPreviews(new WorkspaceBase { Tag = i.ToString(), IsPrimaryWorkspace = isPrimary }, 0, m_App.NumInputs));
         }
 
-        /// <summary>One full-frame workspace per input, tagged by input.</summary>
+        /// <summary>One full-frame workspace per input, tagged by input, with that input's preview.</summary>
         protected void InitFullFrameWorkspaces()
         {
             m_FullFrameWorkspaces.Clear();
             for (int i = 0; i < m_App.NumInputs; i++)
-                m_FullFrameWorkspaces.Add(new FullFrameWorkspace { Tag = i.ToString(), IsPrimaryWorkspace = true });
+                m_FullFrameWorkspaces.Add(WithPreviews(new FullFrameWorkspace { Tag = i.ToString(), IsPrimaryWorkspace = true }, i, 1));
+        }
+
+        private WorkspaceBase WithPreviews(WorkspaceBase workspace, int firstInput, int count)
+        {
+            var grid = new UniformGrid();
+            for (int i = firstInput; i < firstInput + count; i++)
+            {
+                var preview = new NetInputVideoPreview { Tag = "Input" + (i + 1) };
+                preview.Loaded += OnNetProgramInputLoaded;
+                m_Previews.Add(preview);
+                grid.Children.Add(preview);
+            }
+            workspace.Content = grid;
+            return workspace;
+        }
+
+        /// <summary>Once the window is initialized, a double click on an input's preview opens the settings popup over it.</summary>
+        protected void HandlePopupActions()
+        {
+            OnWindowInitializedEvent += (s, e) =>
+            {
+                foreach (var preview in m_Previews)
+                    preview.MouseDoubleClick += OnPreviewSetupAction;
+            };
+        }
+
+        private void OnPreviewSetupAction(object sender, MouseButtonEventArgs e)
+        {
+            if (m_SetupConfigPopup == null)
+                return;
+            CloseAllOpenedPopups(null);
+            m_SetupConfigPopup.PlacementTarget = (PreviewWindow)sender;
+            m_SetupConfigPopup.IsOpen = true;
+        }
+
+        /// <summary>Keeps the inputs' display names in the session.</summary>
+        protected void SerializePreviewWindowSettings()
+        {
+            for (int i = 0; i < m_ExternalInputViewModels.Count; i++)
+                SessionHandler.GetSessionHandler().SetAttribute("DisplayName", m_ExternalInputViewModels[i].DisplayName, "ExtInput_" + i, true);
         }
 
         /// <summary>Leaves full-frame preview on the display.</summary>
@@ -217,13 +271,11 @@ namespace Components.UI.RemoteCapture
             MessageBox.Show(this, "Desktop composition is off: the video previews may not show.", Title, MessageBoxButton.OK, MessageBoxImage.Warning);
         }
 
-        // Engine-side work (preview windows, tally, VU meters, media controllers, preview storyboards, quality): not done here.
+        // The engine's work (its video windows, tally, VU meters, media controllers, preview storyboards, quality): not done here.
         protected void ClearWindows() { }
         protected void InitTallyStates() { }
-        protected void HandlePopupActions() { }
         protected void SetMediaControllerMediaAddedEvents() { }
         protected void SetupSwitcherVuXML() { }
-        protected void SerializePreviewWindowSettings() { }
         protected void TogglePreviewWindowStoryboards(PreviewWindow previewWindow) { }
         protected void AdjustQualityForHardwareInputs(int switcherIn, bool isHardwareInput) { }
     }

@@ -9,13 +9,11 @@ namespace Components.UI.RemoteCapture
 
         public SerializedSettings(int numInputs)
         {
-            NumInputs = numInputs;
             int value;
             PrimaryMonitorWorkspace = int.TryParse(SessionHandler.GetSessionHandler().GetAttribute("PrimaryMonitorWorkspace", Element), out value) ? value : 0;
             SecondaryMonitorWorkspace = int.TryParse(SessionHandler.GetSessionHandler().GetAttribute("SecondaryMonitorWorkspace", Element), out value) ? value : 0;
         }
 
-        public int NumInputs { get; }
         public int PrimaryMonitorWorkspace { get; set; }
         public int SecondaryMonitorWorkspace { get; set; }
 

@@ -9,10 +9,7 @@ namespace Components.UI.RemoteCapture
     {
         public VGAScreen(Window owner)
         {
-            Owner = owner;
         }
-
-        public Window Owner { get; }
 
         public WorkspaceBase Workspace
         {

@@ -1,4 +1,3 @@
-// Stand-in for the entry of a source list (outside work in Components.UI.Ext): plain state.
 using Components.UI.Services.Interfaces.Entities;
 using Framework.UI.Localization;
 

@@ -1,4 +1,3 @@
-// Stand-in for the source list entry of an NDI source (outside work in Components.UI.Ext).
 using System.Xml.Linq;
 
 namespace Components.UI.Ext

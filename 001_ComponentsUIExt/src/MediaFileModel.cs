@@ -1,4 +1,3 @@
-// Stand-in for the source list entry of a media file (outside work in Components.UI.Ext).
 namespace Components.UI.Ext
 {
     public class MediaFileModel : ExternalSourceModel

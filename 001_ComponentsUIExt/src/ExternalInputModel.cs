@@ -1,4 +1,3 @@
-// Stand-in for the source list entry of a hardware input (outside work in Components.UI.Ext).
 namespace Components.UI.Ext
 {
     public class ExternalInputModel : ExternalSourceModel

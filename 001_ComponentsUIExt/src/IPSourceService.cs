@@ -1,5 +1,3 @@
-// Stand-in for the IP source service (outside work in the Components.UI.Ext assembly): it owns the switcher
-// source notifier; its load is done once it is constructed.
 using Components.UI.Ext;
 using Framework.UI.Video;
 

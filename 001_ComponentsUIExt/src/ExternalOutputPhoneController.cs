@@ -1,4 +1,3 @@
-// Stand-in for the external-sources library's controller of the headphone output on the motherboard (outside code).
 namespace Components.UI.Ext
 {
     public class ExternalOutputPhoneController

@@ -1,10 +1,11 @@
-// Stand-in for the controller of one switcher input's external source (outside work in Components.UI.Ext):
-// choosing a source tells the IP source notifier; the source list comes from the external input view model.
 using System;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Windows;
+using System.Windows.Data;
 using Components.UI.Services;
 using Components.UI.Services.Interfaces.Entities;
 using Framework.UI.Video;
@@ -27,11 +28,28 @@ namespace Components.UI.Ext
             m_Sources = sources;
             SwitcherIn = switcherIn;
             RefreshSourceList();
+            foreach (var path in Components.UI.Config.SessionHandler.GetSessionHandler().GetAttribute("MediaSources", "ExtInput_" + switcherIn).Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries))
+                ExternalSources.Add(new MediaFileModel(path));
         }
 
         public int SwitcherIn { get; }
         public VCS.PhysicalInputKind ModelType { get; set; } = VCS.PhysicalInputKind.EXT;
         public ObservableCollection<ExternalSourceModel> ExternalSources { get; } = new ObservableCollection<ExternalSourceModel>();
+
+        private ICollectionView m_ExternalSourcesView;
+
+        /// <summary>The sources grouped by DisplayCategory, as the source menus list them.</summary>
+        public ICollectionView ExternalSourcesView
+        {
+            get { return m_ExternalSourcesView ?? (m_ExternalSourcesView = CreateSourcesView()); }
+        }
+
+        private ICollectionView CreateSourcesView()
+        {
+            var view = new ListCollectionView(ExternalSources);
+            view.GroupDescriptions.Add(new PropertyGroupDescription(nameof(ExternalSourceModel.DisplayCategory)));
+            return view;
+        }
 
         /// <summary>The chosen source: the IP source notifier hears of the change before SelectedSourceChanged is raised.</summary>
         public object CurrentExternalSource
@@ -92,12 +110,13 @@ namespace Components.UI.Ext
                 ExternalSources.Add(added);
         }
 
-        /// <summary>The IP source manager window is outside work: nothing opens here.</summary>
-        public static void OpenIpSourceManager()
+        /// <summary>Starts the IP source manager beside the program, owned by the host window.</summary>
+        public static void OpenIpSourceManager(IntPtr hostWindow)
         {
+            Process.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PrisaDex.NdiSourceManager.exe"), hostWindow.ToInt64().ToString());
         }
 
-        /// <summary>The remote connection manager window is outside work: nothing opens here.</summary>
+        /// <summary>The remote connection manager is a program outside these parts: nothing opens here.</summary>
         public static void OpenRemoteConnectionManager()
         {
         }

@@ -1,4 +1,3 @@
-// Stand-in for the application's set of controllers (outside work in Components.UI.Ext).
 namespace Components.UI.Ext
 {
     public class Controllers
@@ -8,7 +7,7 @@ namespace Components.UI.Ext
 
         public class LauncherController
         {
-            /// <summary>Tells the launcher the program is closing (no launcher runs here).</summary>
+            /// <summary>Tells the launcher the program is closing: the launcher is a program outside these parts, so nothing is sent here.</summary>
             public void Closing()
             {
             }
