@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Data;
 using Components.UI.Services;
 using Components.UI.Services.Interfaces.Entities;
+using Framework.UI.Localization;
 using Framework.UI.Video;
 
 namespace Components.UI.Ext
@@ -27,6 +28,7 @@ namespace Components.UI.Ext
             m_Service = service;
             m_Sources = sources;
             SwitcherIn = switcherIn;
+            ExternalSources.Add(new ExternalSourceModel("None", LocalizedString.GetStringResource("None")) { Type = ExternalSourceModel.TypeEnum.Disconnect });
             RefreshSourceList();
             foreach (var path in Components.UI.Config.SessionHandler.GetSessionHandler().GetAttribute("MediaSources", "ExtInput_" + switcherIn).Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries))
                 ExternalSources.Add(new MediaFileModel(path));

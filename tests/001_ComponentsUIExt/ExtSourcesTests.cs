@@ -94,8 +94,8 @@ namespace Tests
             try
             {
                 saved.SerializeMediaSources();
-                Assert.Equal(new[] { "/media/a.mov", "/media/b.png" }, new ExternalInputSourceController(null, 9).ExternalSources.Cast<MediaFileModel>().Select(x => x.Path));
-                Assert.Empty(new ExternalInputSourceController(null, 8).ExternalSources);
+                Assert.Equal(new[] { "/media/a.mov", "/media/b.png" }, new ExternalInputSourceController(null, 9).ExternalSources.OfType<MediaFileModel>().Select(x => x.Path));
+                Assert.Empty(new ExternalInputSourceController(null, 8).ExternalSources.OfType<MediaFileModel>());
             }
             finally
             {
