@@ -1,7 +1,7 @@
 namespace Framework.UI.Admin
 {
     /// <summary>
-    /// Base for the 3Play replay models; each model keeps its own input count, which may be changed
+    /// Base for the replay models; each model keeps its own input count, which may be changed
     /// at run time.
     /// </summary>
     public abstract class ThreePlayBaseConfig : ProductConfig

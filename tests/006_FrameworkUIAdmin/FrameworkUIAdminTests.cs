@@ -104,7 +104,7 @@ namespace Tests
         [Fact]
         public void RegistrationRequestWaitsAMinuteLongerAndGetsNoCode()
         {
-            using (var register = new WebRegister("http://localhost/TricasterServices.svc") { Async = false })
+            using (var register = new WebRegister("http://localhost/RegistrationServices.svc") { Async = false })
             {
                 Assert.Equal(TimeSpan.FromMinutes(2), register.SendTimeOut);
                 Assert.Equal(TimeSpan.FromMinutes(11), register.ReceiveTimeOut);
