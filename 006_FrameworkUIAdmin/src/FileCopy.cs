@@ -1,4 +1,3 @@
-// Stand-in for the admin library's file copy, transcoding and media content helpers (outside code).
 using System;
 using System.Diagnostics;
 using System.IO;

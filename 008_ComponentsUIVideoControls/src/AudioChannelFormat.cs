@@ -1,4 +1,3 @@
-// Stand-in for the video controls' audio channel layout option (outside work in Components.UI.VideoControls).
 namespace Components.UI.VideoControls
 {
     public sealed class AudioChannelFormat

@@ -1,4 +1,3 @@
-// Stand-in for the video controls' audio sample rate option, in Hz (outside work in Components.UI.VideoControls).
 namespace Components.UI.VideoControls
 {
     public sealed class AudioSampleRate

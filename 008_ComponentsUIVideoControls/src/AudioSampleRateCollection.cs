@@ -1,4 +1,3 @@
-// Stand-in for the video controls' list of audio sample rates (outside work in Components.UI.VideoControls).
 using System.Collections.ObjectModel;
 
 namespace Components.UI.VideoControls

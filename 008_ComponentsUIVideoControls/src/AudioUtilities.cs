@@ -1,4 +1,3 @@
-// Stand-in for the video controls' audio level helpers (outside work in Components.UI.VideoControls).
 using System;
 
 namespace Components.UI.VideoControls

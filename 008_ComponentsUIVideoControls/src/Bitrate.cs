@@ -1,4 +1,3 @@
-// Stand-in for the video controls' audio bitrate option, in kbit/s (outside work in Components.UI.VideoControls).
 namespace Components.UI.VideoControls
 {
     public sealed class Bitrate

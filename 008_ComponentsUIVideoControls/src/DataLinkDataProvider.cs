@@ -1,5 +1,3 @@
-// Stand-in for the video controls' data-link text provider (outside work in Components.UI.VideoControls):
-// the data-link values set in the process replace their %key% in a text.
 using System;
 using System.Collections.Concurrent;
 

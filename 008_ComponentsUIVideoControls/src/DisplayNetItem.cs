@@ -1,4 +1,3 @@
-// Stand-in for the video controls' entry of a network source list (outside work in Components.UI.VideoControls).
 namespace Components.UI.VideoControls
 {
     public class DisplayNetItem

@@ -1,4 +1,3 @@
-// Stand-in for the video controls' file list (outside work in Components.UI.VideoControls): whether its shortcuts are attached.
 namespace Components.UI.VideoControls
 {
     public static class FileList

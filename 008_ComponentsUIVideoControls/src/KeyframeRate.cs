@@ -1,4 +1,3 @@
-// Stand-in for the video controls' key-frame interval option, in seconds (outside work in Components.UI.VideoControls).
 namespace Components.UI.VideoControls
 {
     public sealed class KeyframeRate

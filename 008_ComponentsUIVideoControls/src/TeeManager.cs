@@ -1,5 +1,3 @@
-// Stand-in for the video controls' router of sources to outputs (tees) (outside work in Components.UI.VideoControls):
-// the mappings are plain state of this process.
 using System.Collections.Generic;
 using System.Xml.Linq;
 using Components.UI.Switcher;

@@ -1,5 +1,3 @@
-// Stand-in for the video controls' video format base (outside work in Components.UI.VideoControls):
-// format, frame rate, scan and size, with change notification and its XML form.
 using System;
 using System.ComponentModel;
 using System.Linq;

@@ -1,4 +1,3 @@
-// Stand-in for the video controls' frame rate lists (outside work in Components.UI.VideoControls).
 using System.Collections.ObjectModel;
 
 namespace Components.UI.VideoControls

@@ -1,11 +1,11 @@
-// Stand-in for the video controls' counts of outputs (outside code): read from the product's settings
-// (/output_hw/num_outputs, num_hdmi_outputs, num_network_outputs, num_aux_audios, independent_outputs,
-// /audio/outputs_support_audio); a missing setting counts 0 (or false).
 using System.Linq;
 using FrameWork.Versions.CLR;
 
 namespace Components.UI.VideoControls.Interfaces
 {
+    /// <summary>
+    /// The counts of outputs from the product's settings; a missing setting counts 0 (or false).
+    /// </summary>
     public static class Constants
     {
         public static int NumStandardOutputs => Count("/output_hw/num_outputs");
