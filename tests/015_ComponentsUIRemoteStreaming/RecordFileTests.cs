@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Components.UI.RemoteStreaming.Plugins;
 using Components.UI.RemoteStreaming.ViewModels;
-using Components.UI.VideoControls;
+using Framework.UI.Video.DataLink;
 using Xunit;
 
 namespace Tests
@@ -14,7 +14,7 @@ namespace Tests
         {
             string dir = Path.Combine(Path.GetTempPath(), "rs015_" + Guid.NewGuid().ToString("N"));
             string key = "show" + Guid.NewGuid().ToString("N");
-            DataLinkDataProvider.Values[key] = "Demo";
+            DataLinkStateData.GetDataLinkStateData().SetValue(key, "Demo");
             try
             {
                 var preset = new StreamConnectionPreset { Plugin = new RecordFile(), RecordPath = dir, FileName = "%" + key + "% take" };
@@ -33,7 +33,7 @@ namespace Tests
             }
             finally
             {
-                DataLinkDataProvider.Values.TryRemove(key, out _);
+                DataLinkStateData.GetDataLinkStateData().RemoveKey(key);
                 if (Directory.Exists(dir))
                     Directory.Delete(dir, true);
             }

@@ -24,5 +24,12 @@ namespace Framework.UI.Video.DataLink
             lock (m_Values)
                 m_Values.Remove(key);
         }
+
+        /// <summary>A copy of the keys and values set so far.</summary>
+        public Dictionary<string, string> GetValues()
+        {
+            lock (m_Values)
+                return new Dictionary<string, string>(m_Values);
+        }
     }
 }
