@@ -1,0 +1,6 @@
+namespace Components.UI.AudioMixer
+{
+    public interface IAudioMixer
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Components.UI.VideoControls
+{
+    public class TeeSoundConfig
+    {
+    }
+}
