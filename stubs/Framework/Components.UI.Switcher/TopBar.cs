@@ -1,4 +1,4 @@
-// Stand-in for the switcher library's top bar of the live window (outside code): its menus and buttons are plain state.
+// Stand-in for the switcher library's top bar of the live window (outside code): its menus are plain state; it shows the streaming button.
 using System.Windows.Controls;
 
 namespace Components.UI.Switcher
@@ -6,6 +6,12 @@ namespace Components.UI.Switcher
     public class TopBar : UserControl
     {
         public MenuController MenuController { get; } = new MenuController();
+
+        public TopBar()
+        {
+            StreamingButton = new StreamingButton { Content = "STREAM", HorizontalAlignment = System.Windows.HorizontalAlignment.Left };
+            Content = StreamingButton;
+        }
 
         /// <summary>The record settings reached from the bar; null when the bar has none.</summary>
         public RecordConfig RecordConfig { get; set; }
