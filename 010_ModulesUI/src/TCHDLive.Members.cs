@@ -470,6 +470,19 @@ namespace Modules.UI
             m_GlobalVariables.Show();
         }
 
+        /// <summary>The import media entry: the picked files join the import queue, which reads them and starts importing.</summary>
+        private void OnImportMediaClick(object sender, RoutedEventArgs e)
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog { Multiselect = true };
+            if (dialog.ShowDialog(this) != true)
+                return;
+            var importConfiguration = new Importing.ImportConfiguration();
+            var items = dialog.FileNames.Select(file => new Importing.ViewModels.ImportItem(file)).ToList();
+            items.ForEach(importConfiguration.ImportItemCollection.Add);
+            Importing.ImportConfiguration.AddItems(items);
+            importConfiguration.BeginProcessing();
+        }
+
         /// <summary>An audio mixer input's gear: its audio settings open beside it.</summary>
         private void OnAudioConfigRequest(object sender, Components.UI.AudioMixer.AudioConfigRequestEventArgs e)
         {

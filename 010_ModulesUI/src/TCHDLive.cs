@@ -124,6 +124,12 @@ namespace Modules.UI
             shortcuts.AttachToShortcut("http_request", ProcessHttpRequestShortcut);
             shortcuts.AttachToShortcut("streaming_toggle", OnStreamingToggle);
             launchExeAgent = new LaunchExeAgent();
+            // Products that import media start the import queue and offer the menu's import entry.
+            if (ProductConfigRetriever.GetProductConfig()?.UsesImportMedia == true)
+            {
+                Importing.ImportConfiguration.Initialize();
+                ImportMediaMenu.Visibility = Visibility.Visible;
+            }
 
             // Prefill the startup focused DDR
             DelegateManager.DdrKeyboardFocusFilter.CurrentFocusedDdr = m_LowerTabPane.CurrentSelectedDdr;

@@ -897,10 +897,8 @@ namespace Modules.UI.Importing
 
                     // Reset selections to new positions
                     ClearSelections();
-                    // The dragged items are selected again at their new positions, and the view
-                    // scrolls to the last one.
+                    // The dragged items are selected again at their new positions.
                     ForceSelectedItems(importItems);
-                    Controls.ImportBinWindow.TriggerScrollViewerChange(importItems.Last());
                 }
             }
         }
