@@ -37,7 +37,7 @@ namespace Tests
                 try
                 {
                     Assert.True(controller.Streamer.StartStreaming(controller), controller.Streamer.Error);
-                    controller.IsStreaming = true;
+                    Assert.True(controller.IsStreaming);
 
                     List<RecordOutput.Muxer> muxers = new Framework.UI.Video.HardwareCodecs.Switcher.Record().Outputs[0].Muxers;
                     Assert.Equal(new[] { "rtmp://127.0.0.1/live/key1", "srt://127.0.0.1:9000" }, muxers.Select(m => m.Filename));
@@ -63,6 +63,7 @@ namespace Tests
                     StreamingConfiguration.StreamConnectionPresetCollection.Remove(srt);
                 }
             }
+            Assert.False(controller.IsStreaming);
         }
     }
 }
