@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using Components.UI.DDR;
 using Components.UI.Switcher;
 using Components.UI.Switcher.Interfaces.Constants;
@@ -30,7 +31,7 @@ namespace Modules.UI
         private readonly TabItem _ddrsTab = new TabItem { Name = "DDRsTab", Header = "MEDIA PLAYERS" };
         private readonly TabItem _buffersTab = new TabItem { Name = "BuffersTab", Header = "BUFFERS" };
         private readonly TabItem _audiomixerTab = new TabItem { Name = "AudiomixerTab", Header = "AUDIO MIXER" };
-        private readonly StackPanel _ddrPanels = new StackPanel { Orientation = Orientation.Horizontal };
+        private readonly UniformGrid _ddrPanels = new UniformGrid { Rows = 1 };
         private readonly ItemsControl _inputPanes = new ItemsControl();
         private Components.UI.AudioMixer.AudioMixer4 _audioMixer;
 
@@ -51,7 +52,7 @@ namespace Modules.UI
             var columns = ColumnList.GetColumnList();
             foreach (var column in columns?.Where(c => c != null && c.Type == ColumnType.MediaPlayer).OrderBy(c => c.ColumnIndex) ?? Enumerable.Empty<Column>())
             {
-                var ddr = new DDR { Name = column.Id };
+                var ddr = new DDR { Name = column.Id, ShortcutsPrefix = column.Id.ToLower() };
                 DdrList.Add(new DdrTab(column, ddr));
                 _ddrPanels.Children.Add(ddr);
             }
