@@ -427,7 +427,7 @@ namespace Framework.UI.Admin
         }
         public override object Clone()
         {
-            return new RegistrationDialogModel(this.RegistrationObject.ProductCategory(), true);
+            return new RegistrationDialogModel(this.RegistrationObject.ProductCategory(), this.AllowContinueWithEmptySerial);
         }
 
         #region Private Members

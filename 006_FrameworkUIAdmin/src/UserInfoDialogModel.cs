@@ -32,8 +32,7 @@ namespace Framework.UI.Admin
 
         public static void OpenDialogAndSendUserInfo(string serial, string hardwareId, UserInfoDestination destination)
         {
-            var model = new UserInfoDialogModel(serial);
-            OpenDialog(model, null);
+            var model = (UserInfoDialogModel)OpenDialog(new UserInfoDialogModel(serial), null);
             if (model.DialogResult == true)
             {
                 s_SentToZennoNia = ZennoNiaSubscriptionCheck.SendUserInfo(serial, hardwareId, model.Name, model.Email, destination == UserInfoDestination.All);

@@ -107,7 +107,7 @@ namespace Modules.UI
                 }
 
                 // The "don't bother me" choice is respected whether the user answered Yes or No.
-                if (dialog.DontBotherMe)
+                if (((OkCancelDialogLong)model).DontBotherMe)
                 {
                     disableFrequencyWarning();
                 }

@@ -76,6 +76,27 @@ namespace Tests
             Assert.Equal("", new WebstreamCameraModel().Url);
         }
 
+        // The source dialog edits a clone: Cancel drops it, so the listed source keeps its values.
+        [Fact]
+        public void EditingASourcesCloneLeavesTheSourceAsItWas()
+        {
+            foreach (CameraBrand brand in new NdiSourceManager().CameraBrands)
+            {
+                IpCameraModel model = brand.CreateCameraModel();
+                model.CameraName = "n";
+                model.Ip = "cam.example";
+                string url = model.Url;
+
+                IpCameraModel clone = (IpCameraModel)model.Clone();
+                Assert.Equal(model.GetType(), clone.GetType());
+                Assert.Equal(url, clone.Url);
+                clone.CameraName = "edited";
+                clone.Ip = "other.example";
+
+                Assert.Equal(new[] { "n", "cam.example", url }, new[] { model.CameraName, model.Ip, model.Url });
+            }
+        }
+
         [Fact]
         public void AnEmptyAddressIsRefused()
         {

@@ -13,5 +13,7 @@ namespace Components.UI.WindowedControls
 
         public string Title { get; }
         public string Message { get; }
+        /// <summary>The view's OK button.</summary>
+        public System.Windows.Input.ICommand OkCommand => new Framework.UI.Commands.DelegateCommand(Ok);
     }
 }

@@ -1,4 +1,7 @@
-// Stand-in for the framework's dialog model (outside code): shows a model's dialog and hands the model back.
+// Stand-in for the framework's dialog model (outside code): shows a clone of a model in a dialog and hands the clone back.
+// The plain views of the message and OK/cancel dialogs are in Themes/Generic.xaml.
+[assembly: System.Windows.ThemeInfo(System.Windows.ResourceDictionaryLocation.None, System.Windows.ResourceDictionaryLocation.SourceAssembly)]
+
 namespace Framework.UI
 {
     using System.Windows;
@@ -10,9 +13,11 @@ namespace Framework.UI
 
         public bool? DialogResult { get; set; }
 
-        /// <summary>Shows the model in a modal window (its view comes from the DataTemplate for its type).</summary>
+        /// <summary>Shows a clone of the model in a modal window (its view comes from the DataTemplate for its type)
+        /// and returns the clone, so the given model keeps its values when the dialog is cancelled.</summary>
         public static DialogModel OpenDialog(DialogModel model, Window owner)
         {
+            model = (DialogModel)model.Clone();
             Window window = new Window { Content = model, Owner = owner, SizeToContent = SizeToContent.WidthAndHeight, ResizeMode = ResizeMode.NoResize };
             window.WindowStartupLocation = owner != null ? WindowStartupLocation.CenterOwner : WindowStartupLocation.CenterScreen;
             model._window = window;

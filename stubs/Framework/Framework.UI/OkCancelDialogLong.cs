@@ -23,5 +23,7 @@ namespace Framework.UI
         public string CancelText { get; }
         /// <summary>Whether the user asked not to be asked again.</summary>
         public bool DontBotherMe { get; set; }
+        /// <summary>The view's OK button.</summary>
+        public System.Windows.Input.ICommand OkCommand => new Framework.UI.Commands.DelegateCommand(Ok);
     }
 }
