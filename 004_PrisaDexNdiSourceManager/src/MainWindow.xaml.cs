@@ -147,7 +147,7 @@ namespace PrisaDex.NdiSourceManager
                         }
 
                         // Entries with an unknown CameraType are skipped and their key names not
-                        // kept, so the save leaves them in place.
+                        // kept, so the save neither deletes nor reuses them.
                         if (selectedBrand != null)
                         {
                             this.ndiSourceManager.CameraList.Add(selectedBrand.CreateCameraModel(cameraConfig));
@@ -277,12 +277,21 @@ namespace PrisaDex.NdiSourceManager
                 this.cameraKeyNames.RemoveAt(0);
             }
 
+            // The subkeys left are the entries that were not loaded; their names are skipped below.
+            List<string> keptNames = this.cameraKey.GetSubKeyNames().ToList();
+            int next = 0;
             for (int ii = 0; ii < this.ndiSourceManager.CameraList.Count; ++ii)
             {
                 IpCameraModel camera = this.ndiSourceManager.CameraList[ii];
 
-                // Keys follow list order: the first source is "Camera0", the next "Camera1".
-                string num = "Camera" + ii.ToString();
+                // Keys follow list order: the first source is "Camera0", the next "Camera1",
+                // passing over the names of entries that were not loaded.
+                string num;
+                do
+                {
+                    num = "Camera" + (next++).ToString();
+                }
+                while (keptNames.Contains(num, StringComparer.OrdinalIgnoreCase));
 
                 RegistryKey key = this.cameraKey.CreateSubKey(num);
 
