@@ -12,6 +12,7 @@ namespace Modules2.Replay.WPF
 
 		private void OnStartup(object sender, StartupEventArgs e)
 		{
+			FrameWork.Communication3.CLR.PlaybackEngine.Register(PlaybackController.EngineName);
 			Model = new MainModel();
 			Controller = new MainController(Model);
 			MainWindow window = new MainWindow(Model, Controller);

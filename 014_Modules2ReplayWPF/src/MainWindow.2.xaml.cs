@@ -264,6 +264,7 @@ namespace Modules2.Replay.WPF
 					}
 				}
 			}
+			KeyframeUpdateCommand.Execute(null, this);
 		}
 
 		public void ResetPtz()
@@ -288,6 +289,7 @@ namespace Modules2.Replay.WPF
 				return;
 
 			KeyframeController.DumpCache(kcollection);
+			SetSaveKeyframeBtnState(false);
 			PtzController.PTZComplete();
 		}
 
@@ -299,6 +301,8 @@ namespace Modules2.Replay.WPF
 
 			// ESC goes through here; the -2 is passed to RetoreCache unchanged.
 			KeyframeController.RetoreCache(kcollection, -2);
+			SetSaveKeyframeBtnState(false);
+			KeyframeUpdateCommand.Execute(null, this);
 		}
 
 		public MainModel GetMainModel => m_main_model;
@@ -329,6 +333,8 @@ namespace Modules2.Replay.WPF
 				this.CurrentTag = m_main_model.TagsCollection[0];
 				this.NotifyPropertyChanged("CurrentTag");
 			}
+			else
+				e.Handled = Shortcuts.GetShortcuts().ProcessKeyDown(e.Key == Key.System ? e.SystemKey : e.Key, Keyboard.Modifiers);
 		}
 
 		public void SetKeyframeToggle(bool isChecked)

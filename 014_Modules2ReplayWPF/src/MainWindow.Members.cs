@@ -81,7 +81,6 @@ namespace Modules2.Replay.WPF
 		/// </summary>
 		private readonly int m_clip_column_offset_media = 4;
 		private readonly int m_no_inputs = Modules2.Replay.WPF.Clip.MaxAngles + 1;
-		private readonly int m_recorded_inputs_count = Modules2.Replay.WPF.Clip.MaxAngles;
 
 		public MainWindow(MainModel model, MainController controller)
 		{
@@ -116,6 +115,7 @@ namespace Modules2.Replay.WPF
 			SetupHeadPhonesVolume();
 			AttachShortcuts();
 			SetupRenderClipAnglePreviewsBinding();
+			SetSaveKeyframeBtnState(false);
 			LogVersion();
 
 			Loaded += (s, e) => { PtzController.Init(); UpdatePreviewMonitors(true, false); };
@@ -154,6 +154,10 @@ namespace Modules2.Replay.WPF
 		private void AttachShortcuts()
 		{
 			Shortcuts sc = Shortcuts.GetShortcuts();
+			// The program's key file: the first shortcuts.xml found in the shortcut folders.
+			string keyFile = DirectoryProperties.GetDirectories(DirectoryProperties.ShortcutType.Shortcut).Select(dir => dir + "shortcuts.xml").FirstOrDefault(System.IO.File.Exists);
+			if (keyFile != null)
+				sc.InitShortcuts("shortcuts:response", "shortcuts:command", keyFile);
 			sc.AttachToShortcut("find", OnFindTriggered);
 			sc.AttachToShortcut("goto_timecode", OnGotoTimecodeTriggered);
 			sc.AttachToShortcut("import_media", OnImportMediaTriggered);
@@ -179,6 +183,40 @@ namespace Modules2.Replay.WPF
 			m_MacrosSupport = new MacrosSupport();
 			ConfigurationManager.StateChanged += OnMacrosStateChanged;
 			ConfigurationManager.StateChanged += (s, e) => Dispatcher.Invoke(OnMacroRecorded);
+		}
+
+		/// <summary>
+		/// A click on an output's monitor makes it the output that plays, seeks and keyframes.
+		/// </summary>
+		private void OnOutputPreviewClicked(object sender, MouseButtonEventArgs e)
+		{
+			m_main_model.ActiveOutput = ((OutputVideoPreview)sender).Index;
+		}
+
+		private void OnPlayClicked(object sender, RoutedEventArgs e)
+		{
+			Play_toggle.IsChecked = true;
+			m_controller_main.GetActivePlaya().Play(false);
+		}
+
+		private void OnStopClicked(object sender, RoutedEventArgs e)
+		{
+			Play_toggle.IsChecked = Stop_toggle.IsChecked = false;
+			m_controller_main.GetActivePlaya().Stop();
+		}
+
+		/// <summary>
+		/// The live/replay switch of the active output; a playing output keeps its mode.
+		/// </summary>
+		private void OnLiveModeClicked(object sender, RoutedEventArgs e)
+		{
+			SetCurrentActiveMode(LiveMode_toggle.IsChecked == true ? OutputModel.Mode.eLive : OutputModel.Mode.eClips);
+			LiveMode_toggle.IsChecked = GetCurrentOutputActiveMode() == OutputModel.Mode.eLive;
+		}
+
+		private void mainWindow_KeyUp(object sender, KeyEventArgs e)
+		{
+			Shortcuts.GetShortcuts().ProcessKeyUp(e.Key == Key.System ? e.SystemKey : e.Key, Keyboard.Modifiers);
 		}
 
 		private void OnOutputModelPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -331,7 +369,7 @@ namespace Modules2.Replay.WPF
 		/// <summary>
 		/// Shows the settings of input inputIndex in popup.
 		/// </summary>
-		private void SetupInputConfigPopupDataContext(Popup popup, int inputIndex)
+		internal void SetupInputConfigPopupDataContext(Popup popup, int inputIndex)
 		{
 			popup.DataContext = m_TimecodeInputConfigList != null && inputIndex >= 0 && inputIndex < m_TimecodeInputConfigList.Count
 				? (object)m_TimecodeInputConfigList[inputIndex] : inputIndex;
@@ -347,6 +385,37 @@ namespace Modules2.Replay.WPF
 			Search_popup.IsOpen = show;
 			if (show)
 				SearchBox.Focus();
+		}
+
+		/// <summary>
+		/// Lists the clips of the current list whose ID, file name or angle names hold the text.
+		/// </summary>
+		private void OnSearchTextChanged(object sender, TextChangedEventArgs e)
+		{
+			SearchResults.Items.Clear();
+			string text = SearchBox.Text.Trim();
+			if (text.Length == 0)
+				return;
+			foreach (Clip clip in GetCurrentClipsModel() ?? Enumerable.Empty<Clip>())
+			{
+				string label = string.Join(" ", new[] { clip.ParentID + "-" + clip.ID, System.IO.Path.GetFileName(clip.FilePath ?? "") }.Concat(clip.Aliases.Where(a => !string.IsNullOrEmpty(a))));
+				if (label.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
+					SearchResults.Items.Add(new ListBoxItem { Content = label, Tag = clip });
+			}
+		}
+
+		/// <summary>
+		/// Loads the chosen clip on the active output, as a go to timecode does.
+		/// </summary>
+		private void OnSearchResultChosen(object sender, MouseButtonEventArgs e)
+		{
+			if (!((SearchResults.SelectedItem as ListBoxItem)?.Tag is Clip clip))
+				return;
+			PlaybackController playa = m_controller_main.GetActivePlaya();
+			playa.Stop();
+			m_main_model.Output(playa.Output).ActiveMode = OutputModel.Mode.eClips;
+			m_controller_main.LoadClip(playa.Output, clip, clip.IsNative ? 0 : -1);
+			ShowSearchResults(false);
 		}
 
 		/// <summary>
@@ -385,9 +454,12 @@ namespace Modules2.Replay.WPF
 			}
 		}
 
+		/// <summary>
+		/// Windowed unless maximized to fill its display.
+		/// </summary>
 		private bool IsInWindowMode()
 		{
-			return WindowStyle != WindowStyle.None;
+			return WindowState != WindowState.Maximized;
 		}
 
 		/// <summary>
@@ -492,7 +564,7 @@ namespace Modules2.Replay.WPF
 			if (DisplayManager.SecondaryDisplay != null && DisplayManager.SecondaryDisplay.IsAttached)
 			{
 				var area = DisplayManager.SecondaryDisplay.WorkingArea;
-				screen = new VGAScreen(0) { Left = area.Left, Top = area.Top, Width = area.Width, Height = area.Height, Workspace = vga };
+				screen = new VGAScreen { Left = area.Left, Top = area.Top, Width = area.Width, Height = area.Height, Workspace = vga };
 				screen.Show();
 			}
 			m_VgaScreenList.Add(screen);

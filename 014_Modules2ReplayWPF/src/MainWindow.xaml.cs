@@ -133,22 +133,6 @@ namespace Modules2.Replay.WPF
         }
 
         //
-        // Called when a key is pressed in the transition preset buttons
-        //
-        private void OnPresetButtonKeyDown(object sender, KeyEventArgs e)
-        {
-            if (sender as Button == null)
-                return;
-
-            if (e.Key == Key.Escape)
-            {
-                //close the popup
-                Transition_popup.IsOpen = false;
-                e.Handled = true;
-            }
-        }
-
-        //
         // Called when the FailSafe camera configuration is clicked
         //
         private void OnFailSafeCamConfigClicked(object sender, RoutedEventArgs e)
@@ -915,9 +899,9 @@ namespace Modules2.Replay.WPF
                     // The padding is repeated until ChangedAndSync accepts the change block.
                     do
                     {
-                        // This only grows the input list up to the recorded input count. Extra
-                        // entries are never removed.
-                        while (m_main_model.TimecodeConfiguration.Inputs.Count < m_recorded_inputs_count)
+                        // This only grows the input list up to the input count, the fail-safe
+                        // camera included. Extra entries are never removed.
+                        while (m_main_model.TimecodeConfiguration.Inputs.Count < m_no_inputs)
                         {
                             m_main_model.TimecodeConfiguration.AddDefaultItemToList("Inputs", null);
                         }

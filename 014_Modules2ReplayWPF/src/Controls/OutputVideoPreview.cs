@@ -67,6 +67,7 @@ namespace Modules2.Replay.WPF.Controls
 			KeyframeController.Cache(collection);
 			collection.AddOrUpdateKeyframe(new PtzKeyframe { Pan = pan, Tilt = tilt, Zoom = zoom, Timecode = time, RealTimecode = realTimecode, Angle = CurrentItem.GetCameraAngle() }, true);
 			RequestKeyframeRendererUpdate();
+			(Application.Current.MainWindow as MainWindow)?.SetSaveKeyframeBtnState(true);
 		}
 
 		/// <summary>
@@ -84,6 +85,7 @@ namespace Modules2.Replay.WPF.Controls
 			KeyframeController.Cache(collection);
 			collection.RemoveKeyframe(kf);
 			RequestKeyframeRendererUpdate();
+			(Application.Current.MainWindow as MainWindow)?.SetSaveKeyframeBtnState(true);
 		}
 
 		public void SelectPreviousKeyframe()
@@ -106,6 +108,7 @@ namespace Modules2.Replay.WPF.Controls
 			m_selected?.Unselect();
 			m_selected = model;
 			model.Select();
+			(Application.Current.MainWindow as MainWindow)?.SetKeyframeToggle(true);
 			PtzController.SetTC(model.Keyframe.Timecode, Index);
 			Playa?.SeekItem(CurrentItem, model.Keyframe.Timecode);
 			PtzController.PanTiltZoom(model.Keyframe.Pan, model.Keyframe.Tilt, model.Keyframe.Zoom, true);

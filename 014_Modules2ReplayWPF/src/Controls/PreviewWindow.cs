@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Media;
 using Framework.UI.Video;
 
 namespace Modules2.Replay.WPF.Controls
@@ -43,19 +44,17 @@ namespace Modules2.Replay.WPF.Controls
 	}
 
 	/// <summary>
-	/// A video monitor; the engine draws the video, the control holds its HUD, its configuration
-	/// popup and its mouse-over storyboards.
+	/// A video monitor; the engine draws the video, the control holds its HUD and its
+	/// configuration popup. Its transparent background takes the mouse over the whole monitor.
 	/// </summary>
 	public class PreviewWindow : UserControl
 	{
 		public static readonly DependencyProperty IndexProperty = DependencyProperty.Register("Index", typeof(int), typeof(PreviewWindow),
 			new PropertyMetadata(0, (d, e) => ((PreviewWindow)d).Model = new PreviewWindowModel((int)e.NewValue)));
 
-		public static readonly DependencyProperty MouseStoryboardsEnabledProperty = DependencyProperty.Register("MouseStoryboardsEnabled", typeof(bool),
-			typeof(PreviewWindow), new PropertyMetadata(true));
-
 		public PreviewWindow()
 		{
+			Background = Brushes.Transparent;
 			HudGrid = new Grid { VerticalAlignment = VerticalAlignment.Bottom, Height = 24 };
 			Content = new Grid { Children = { HudGrid } };
 		}
@@ -79,18 +78,16 @@ namespace Modules2.Replay.WPF.Controls
 
 		public Popup ConfigurationPopup { get; set; }
 
-		public bool MouseStoryboardsEnabled => (bool)GetValue(MouseStoryboardsEnabledProperty);
-
 		/// <summary>
-		/// Lets the mouse-over storyboards of this preview run, or keeps them still.
+		/// This monitor has no mouse-over storyboards to run or keep still.
 		/// </summary>
 		public void ToggleMouseStoryboards(bool enable)
 		{
-			SetValue(MouseStoryboardsEnabledProperty, enable);
 		}
 
 		/// <summary>
-		/// Opens (or closes) the configuration popup for target at the given placement.
+		/// Opens (or closes) the configuration popup for target at the given placement, showing the
+		/// settings of target's input.
 		/// </summary>
 		public void OpenConfigurationPopup(bool open, PreviewWindow target, PlacementMode placement)
 		{
@@ -98,7 +95,7 @@ namespace Modules2.Replay.WPF.Controls
 				return;
 			if (open)
 			{
-				ConfigurationPopup.DataContext = target.Model;
+				(Application.Current.MainWindow as MainWindow)?.SetupInputConfigPopupDataContext(ConfigurationPopup, target.Index);
 				ConfigurationPopup.PlacementTarget = target;
 				ConfigurationPopup.Placement = placement;
 			}

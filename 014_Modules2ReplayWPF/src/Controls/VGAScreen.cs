@@ -11,15 +11,12 @@ namespace Modules2.Replay.WPF
 	{
 		private WorkspaceBase m_workspace;
 
-		public VGAScreen(int windowIndex)
+		public VGAScreen()
 		{
-			WindowIndex = windowIndex;
 			WindowStyle = WindowStyle.None;
 			ResizeMode = ResizeMode.NoResize;
 			ShowInTaskbar = false;
 		}
-
-		public int WindowIndex { get; }
 
 		public WorkspaceBase Workspace
 		{

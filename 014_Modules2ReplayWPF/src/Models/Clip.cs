@@ -42,13 +42,13 @@ namespace Modules2.Replay.WPF
 		public bool AudioEnabled
 		{
 			get => m_audio_enabled;
-			set { m_audio_enabled = value; NotifyPropertyChanged(nameof(AudioEnabled)); }
+			set { m_audio_enabled = value; NotifyPropertyChanged(nameof(AudioEnabled)); RaiseUIChangedParam(nameof(AudioEnabled), false); }
 		}
 
 		public double AudioLevel
 		{
 			get => m_audio_level;
-			set { m_audio_level = value; NotifyPropertyChanged(nameof(AudioLevel)); }
+			set { m_audio_level = value; NotifyPropertyChanged(nameof(AudioLevel)); RaiseUIChangedParam(nameof(AudioLevel), false); }
 		}
 
 		public static int GetFileMissingMask()

@@ -24,8 +24,8 @@ namespace Modules2.Replay.WPF
 		public Stack<IUndoRedo> RedoStack { get; } = new Stack<IUndoRedo>();
 
 		/// <summary>
-		/// Adds one file clip per existing file, in and out spanning the whole file (its length is
-		/// learnt when played). no_prompt skips asking about files already in the list.
+		/// Adds one file clip per existing file, from 0 with its out point open until the engine
+		/// marks the media's end once the clip is loaded. no_prompt also adds files already in the list.
 		/// </summary>
 		public void import_clips(ArrayList files, bool no_prompt)
 		{

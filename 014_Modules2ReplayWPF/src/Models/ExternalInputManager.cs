@@ -1,17 +1,15 @@
-using System;
-
 namespace Modules2.Replay.WPF
 {
 	/// <summary>
-	/// Tells the external inputs' views to show their macro state again.
+	/// The external inputs of the window.
 	/// </summary>
 	public class ExternalInputManager
 	{
-		public event EventHandler InputsMacroStateChanged;
-
+		/// <summary>
+		/// No view here shows an input's macro state, so there is nothing to refresh.
+		/// </summary>
 		public void ForceUpdateOnInputsMacroState()
 		{
-			InputsMacroStateChanged?.Invoke(this, EventArgs.Empty);
 		}
 	}
 }

@@ -24,7 +24,8 @@ namespace Modules2.Replay.WPF
 
 		private Mode m_active_mode = Mode.eClips;
 		private ConnectionType m_analog_type = ConnectionType.eComponent;
-		private OutputVideoPreview m_current_output;
+		// Held as object so the model loads without the WPF assemblies (the preview is a WPF control).
+		private object m_current_output;
 
 		public OutputModel(int index)
 		{
@@ -50,7 +51,7 @@ namespace Modules2.Replay.WPF
 		/// </summary>
 		public OutputVideoPreview CurrentOutput
 		{
-			get => m_current_output;
+			get => (OutputVideoPreview)m_current_output;
 			set { m_current_output = value; NotifyPropertyChanged(nameof(CurrentOutput)); }
 		}
 

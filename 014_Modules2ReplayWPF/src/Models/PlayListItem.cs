@@ -35,7 +35,7 @@ namespace Modules2.Replay.WPF
 		public double Speed
 		{
 			get => m_speed;
-			set { m_speed = value; NotifyPropertyChanged(nameof(Speed)); Parent?.UpdateEndsAt(Parent.IndexOf(this)); }
+			set { m_speed = value; NotifyPropertyChanged(nameof(Speed)); Parent?.UpdateEndsAt(Parent.IndexOf(this)); RaiseUIChangedParam(nameof(Speed), false); }
 		}
 
 		/// <summary>

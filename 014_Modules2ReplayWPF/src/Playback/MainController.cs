@@ -35,6 +35,9 @@ namespace Modules2.Replay.WPF
 			m_model = model;
 			m_playas = model.OutputModels.Select(o => new PlaybackController(o.Index)).ToList();
 			Ops = new Operations(this);
+			model.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(MainModel.AuxAnalogConnection)) ConfigureMatroxSDIOutputs(); };
+			foreach (OutputModel output in model.OutputModels)
+				output.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(OutputModel.AnalogType)) ConfigureMatroxSDIOutputs(); };
 
 			Shortcuts.GetShortcuts().AttachToShortcut("import_file_clipslist", (s, e) => ImportFiles(e, false));
 			Shortcuts.GetShortcuts().AttachToShortcut("import_file_playlist", (s, e) => ImportFiles(e, true));
@@ -197,8 +200,20 @@ namespace Modules2.Replay.WPF
 							foreach (Sheet sheet in wb.Workbook.Descendants<Sheet>())
 							{
 								WorksheetPart ws = (WorksheetPart)wb.GetPartById(sheet.Id);
-								List<string> names = ws.Worksheet.Descendants<Cell>().Select(c => c.InlineString?.Text?.Text ?? c.CellValue?.Text ?? "").ToList();
-								read.Add(MakeTags(sheet.Name, names));
+								// A tag's place follows its cell (row by row, NO_TAGS_ROW to a row); shared
+								// strings are looked up in the workbook's table.
+								string[] names = new string[Tags.MaxTags];
+								int next = 0;
+								foreach (Cell c in ws.Worksheet.Descendants<Cell>())
+								{
+									int idx = c.CellReference?.Value != null ? CellIndex(c.CellReference.Value) : next;
+									next = idx + 1;
+									if (idx >= 0 && idx < names.Length)
+										names[idx] = c.DataType?.Value == CellValues.SharedString
+											? wb.SharedStringTablePart.SharedStringTable.Elements<SharedStringItem>().ElementAt(int.Parse(c.CellValue.Text)).InnerText
+											: c.InlineString?.InnerText ?? c.CellValue?.Text ?? "";
+								}
+								read.Add(MakeTags(sheet.Name, names.ToList()));
 							}
 						}
 					}
@@ -235,6 +250,18 @@ namespace Modules2.Replay.WPF
 				for (int i = 0; i < names.Count && i < Tags.MaxTags; i++)
 					tags[i].Name = names[i];
 				return tags;
+			}
+
+			/// <summary>
+			/// The tag index of a cell reference: "D2" is the fourth tag of the second row; -1 past a
+			/// row's last tag column.
+			/// </summary>
+			private static int CellIndex(string reference)
+			{
+				int col = 0, i = 0;
+				for (; i < reference.Length && char.IsLetter(reference[i]); i++)
+					col = col * 26 + char.ToUpperInvariant(reference[i]) - 'A' + 1;
+				return col > Tags.NO_TAGS_ROW ? -1 : (int.Parse(reference.Substring(i)) - 1) * Tags.NO_TAGS_ROW + col - 1;
 			}
 
 			private static List<string> SplitCsvLine(string line)

@@ -173,6 +173,14 @@ namespace Modules2.Replay.WPF
 					PtzController.SetTC((double)xml.Attribute("time"), Output);
 					PtzController.SetRTC((string)xml.Attribute("rtc") ?? "0", Output);
 					break;
+				case "mark_in":
+					Project?.MarkIn((int)xml.Attribute("id"), (double)xml.Attribute("time"));
+					break;
+				case "mark_out":
+					// The engine marks the out point of the item on air, such as the media's end once
+					// it knows the length.
+					Project?.MarkOut((int)xml.Attribute("id"), (double)xml.Attribute("time"));
+					break;
 				case "render_progress":
 					RenderProgress?.Invoke((double)xml.Attribute("value"));
 					break;

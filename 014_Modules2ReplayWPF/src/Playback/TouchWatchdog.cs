@@ -26,10 +26,5 @@ namespace Modules2.Replay.WPF
 			m_timer.Stop();
 			m_timer.Start();
 		}
-
-		public void Stop()
-		{
-			m_timer.Stop();
-		}
 	}
 }
