@@ -3,7 +3,8 @@ using System.Windows;
 namespace Modules2.Replay.WPF
 {
 	/// <summary>
-	/// The replay program: creates the model, the controller and the main window.
+	/// The replay program: registers the engine stand-in on the bus, then creates the model, the
+	/// controller and the main window.
 	/// </summary>
 	public partial class App : Application
 	{
