@@ -23,7 +23,7 @@ namespace Components.UI.AudioMixer
         {
             for (int i = 0; inputControllers != null && i < inputControllers.Count; i++)
             {
-                var input = new InputStream("Input" + (i + 1), true) { ConfigExternalInputSourceController = inputControllers[i], Index = i };
+                var input = new InputStream("Input" + (i + 1), true) { ConfigExternalInputSourceController = inputControllers[i], Index = i, InputType = FrameWork.Data.AudioMixer.ui_configuration.Types.input_type.INPUT_EXTERNAL };
                 input.ClearAllSolosButThis = ClearAllSolosBut;
                 Inputs.Add(input);
             }

@@ -4,7 +4,6 @@ using Components.UI.SurfaceCommManager;
 using Components.UI.VideoControls.AppDesktop;
 using Framework.UI;
 using Framework.UI.Admin;
-using FrameWork.Communication3.CLR;
 using FrameWork.Versions.Base.CLR;
 using FrameWork.Versions.CLR;
 
@@ -34,7 +33,6 @@ namespace Modules.UI
                 return;
             }
 
-            Engine.AnswerOnRegistration(TCHDLive.CommandServerName);
             m_Surfaces = new SurfaceConfigurationManager { RegistryPath = @"SOFTWARE\ZennoNia\Surfaces" };
             m_Surfaces.RefreshSurfaceList();
             if (m_Surfaces.RemoteSurfAddr.HasValue)

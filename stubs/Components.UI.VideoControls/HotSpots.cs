@@ -1,4 +1,5 @@
 // Stand-in for the video controls' LiveMatte hot spots control (outside work in Components.UI.VideoControls).
+// The hot spots and their defaults live in the engine, which is not here: ResetAllHotspots does nothing.
 using System.Windows;
 using System.Windows.Controls;
 
@@ -18,7 +19,6 @@ namespace Components.UI.VideoControls
 
         public void ResetAllHotspots()
         {
-            // The settings live in the engine, which this stand-in does not have.
         }
     }
 }

@@ -1,4 +1,5 @@
 // Stand-in for the video controls' state-change (tally) macros control (outside work in Components.UI.VideoControls).
+// The tally macros and their defaults live in the engine, which is not here: restoring them does nothing.
 using System.Windows.Controls;
 
 namespace Components.UI.VideoControls
@@ -7,7 +8,6 @@ namespace Components.UI.VideoControls
     {
         public void RestoreInputTallyMacrosToDefaults()
         {
-            // The settings live in the engine, which this stand-in does not have.
         }
     }
 }

@@ -1,4 +1,5 @@
 // Stand-in for the video controls' LiveMatte settings control (outside work in Components.UI.VideoControls).
+// The matte settings and their defaults live in the engine, which is not here: RestoreDefaults does nothing.
 using System.Windows;
 using System.Windows.Controls;
 
@@ -8,7 +9,6 @@ namespace Components.UI.VideoControls
     {
         public void RestoreDefaults(object sender, RoutedEventArgs e)
         {
-            // The settings live in the engine, which this stand-in does not have.
         }
     }
 }

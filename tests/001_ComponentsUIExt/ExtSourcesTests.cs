@@ -9,7 +9,6 @@ using Components.UI.Switcher;
 using Framework.UI.Video;
 using Framework.UI.Video.WebServer;
 using FrameWork.Versions.CLR;
-using NewTek;
 using Xunit;
 
 namespace Tests
@@ -40,6 +39,14 @@ namespace Tests
             Assert.True(done());
         }
 
+        // The NDI runtime offers the IP sources stored under HKCU\SOFTWARE\NDI\URLs (as the source manager 004 stores them).
+        static void Announce(string name, string url)
+        {
+            using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"SOFTWARE\NDI\URLs\" + name)) { key.SetValue("Name", name); key.SetValue("URL", url); }
+        }
+
+        static void Withdraw(string name) => Microsoft.Win32.Registry.CurrentUser.DeleteSubKey(@"SOFTWARE\NDI\URLs\" + name, false);
+
         [Fact]
         public void NdiSourcesAreListedPublishedAndReportedOffline()
         {
@@ -55,8 +62,8 @@ namespace Tests
             {
                 vm.InitRemoteIdentifySources();
                 WaitFor(() => PageDictionary.GetPage("ndi_sources") == "<ndi_list />");
-                NDIlib.announce_source("HOST (Cam 1)", "127.0.0.1:5961");
-                NDIlib.announce_source("HOST (REC (Clip))", "127.0.0.1:5962");
+                Announce("HOST (Cam 1)", "127.0.0.1:5961");
+                Announce("HOST (REC (Clip))", "127.0.0.1:5962");
                 vm.RefreshSourceList();
                 vm.RefreshSourceList();
 
@@ -67,11 +74,11 @@ namespace Tests
                 WaitFor(() => PageDictionary.GetPage("ndi_sources").Contains("HOST (REC (Clip))"));
                 Assert.Contains("127.0.0.1:5961", PageDictionary.GetPage("ndi_sources"));
 
-                NDIlib.withdraw_source("HOST (Cam 1)");
+                Withdraw("HOST (Cam 1)");
                 vm.RefreshSourceList();
                 Assert.Equal(new[] { "HOST (Cam 1)" }, offline);
                 WaitFor(() => !PageDictionary.GetPage("ndi_sources").Contains("Cam 1"));
-                NDIlib.withdraw_source("HOST (REC (Clip))");
+                Withdraw("HOST (REC (Clip))");
                 vm.RefreshSourceList();
                 Assert.Equal(3, updates);
                 Assert.Empty(vm.ExtInSourceList);
@@ -79,9 +86,30 @@ namespace Tests
             }
             finally
             {
-                NDIlib.withdraw_source("HOST (Cam 1)");
-                NDIlib.withdraw_source("HOST (REC (Clip))");
+                Withdraw("HOST (Cam 1)");
+                Withdraw("HOST (REC (Clip))");
                 vm.DeserializedNDISources = null;
+                vm.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ASourceTheSourceManagerStoresIsInAnInputsSourceList()
+        {
+            var model = new PrisaDex.NdiSourceManager.NdiSourceManager().CameraBrands[0].CreateCameraModel();
+            model.CameraName = "Stage cam";
+            model.Ip = "10.0.0.9";
+            var vm = new ExternalInputViewModel(new App());
+            try
+            {
+                model.SaveToRegistry(Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"SOFTWARE\NDI\URLs\Camera0"));
+                vm.InitRemoteIdentifySources();
+                var controller = new ExternalInputSourceController(null, 0, vm);
+                Assert.Equal(new[] { "Stage cam|" + model.Url }, controller.ExternalSources.OfType<NDISourceModel>().Select(x => x.Label + "|" + x.URL));
+            }
+            finally
+            {
+                Withdraw("Camera0");
                 vm.Dispose();
             }
         }

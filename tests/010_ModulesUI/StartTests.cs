@@ -1,55 +1,57 @@
-using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
+using Components.UI.Ext;
+using Components.UI.Services;
+using Components.UI.Switcher;
+using Framework.UI.Video;
 using FrameWork.Communication3.CLR;
 using FrameWork.Versions.CLR;
 using Xunit;
 
 namespace Tests
 {
-    // The main program's start (App) and its window (TCHDLive, TCHDCommand) load WPF types, which Mono lacks:
-    // this is the step of the start that runs without them (finding the product is 006's, tested there).
     public class StartTests
     {
-        private class Receiver : CommunicationsServerInterface
+        // TCHDCommand, the window's command server, loads WPF types, which Mono lacks: this server, registered
+        // under its name, applies the engine's <input_config> as TCHDCommand.ProcessXml does.
+        private class CommandServer : CommunicationsServerInterface
         {
-            public XElement Message;
-            public readonly ManualResetEventSlim Received = new ManualResetEventSlim();
+            public readonly ManualResetEventSlim Configured = new ManualResetEventSlim();
 
             public override void ProcessXml(Xml p_msg)
             {
-                Message = XElement.Parse(p_msg.GetDataString());
-                Received.Set();
+                foreach (XElement iConfig in XElement.Parse(p_msg.GetDataString()).Elements("input_config"))
+                    InputConfiguration.SetupInputConfig(iConfig, null);
+                Configured.Set();
             }
         }
 
-        // TCHDCommand cannot load under Mono (its window field is a WPF type): the engine stand-in's
-        // <config> is checked where it reaches a server registered under the window's command name.
         [Fact]
-        public void EngineSendsTheStartupConfigOfTheProductsInputsAndOutputsWhenTheCommandServerRegisters()
+        public void TheEnginesInputsOnOneSourceBackUpTheFirst()
         {
-            string settings = Path.GetTempFileName(), name = "tchdlive:command" + Guid.NewGuid();
-            string oldSettings = Access.SettingsFile;
+            string settings = Path.GetTempFileName(), oldSettings = Access.SettingsFile;
+            File.WriteAllText(settings, "<settings><product><num_inputs>3</num_inputs></product><features><input_redundancy>true</input_redundancy></features></settings>");
+            Access.SettingsFile = settings;
+            var columns = ColumnList.GetColumnList().Columns;
+            int oldColumns = columns.Count;
             try
             {
-                File.WriteAllText(settings, "<settings><product><num_inputs>3</num_inputs><num_media_players>1</num_media_players></product><output_hw><num_outputs>2</num_outputs></output_hw></settings>");
-                Access.SettingsFile = settings;
-                Engine.AnswerOnRegistration(name);
-                var receiver = new Receiver();
-                using (new Server(name, receiver))
-                    Assert.True(receiver.Received.Wait(5000));
+                var receiver = new CommandServer();
+                using (new Server("tchdlive:command", receiver))
+                    Assert.True(receiver.Configured.Wait(5000));
+                var service = new IPSourceService(new RemoteSource.IdentifySources());
+                var cam = new NDISourceModel("HOST (Cam 1)", "127.0.0.1:5961");
+                foreach (int input in new[] { 0, 2 })
+                    new ExternalInputSourceController(service, input).CurrentExternalSource = cam;
 
-                Assert.Equal("config", receiver.Message.Name);
-                Assert.Equal(new[] { "0", "1", "2", null }, receiver.Message.Element("input_config").Elements().Select(e => (string)e.Attribute("switcher_input")));
-                Assert.Equal("MediaPlayer", (string)receiver.Message.Element("input_config").Elements().Last().Attribute("type"));
-                Assert.Equal(new[] { "hardware_input", "hardware_input", "hardware_input", "output_clone", "output_clone" },
-                    receiver.Message.Element("network_output_config").Elements("netout").Select(e => (string)e.Attribute("type")));
-                Assert.NotNull(receiver.Message.Element("audiomixer_config"));
+                Assert.Equal(new[] { -1, -1, 0 }, ColumnList.InputSettings.PhysicalInputs.Select(x => x.VideoFromSource));
             }
             finally
             {
+                ColumnList.InputSettings.PhysicalInputs.Clear();
+                while (columns.Count > oldColumns) columns.RemoveAt(columns.Count - 1);
                 Access.SettingsFile = oldSettings;
                 File.Delete(settings);
             }

@@ -1,5 +1,5 @@
-// Stand-in for the remote-capture library's computer name model (outside code): plain state; the operating
-// system's renaming of the computer is not done here.
+// Stand-in for the remote-capture library's computer name model (outside code): plain state. Renaming the
+// computer (SetComputerName) is the operating system's work, done at a reboot: it is not done here.
 using System;
 using System.ComponentModel;
 
@@ -26,6 +26,7 @@ namespace Components.UI.RemoteCapture
 
         public static void SetComputerName(string name)
         {
+            // The operating system's work (see the top of the file).
         }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for the shortcuts library's manager of delegates (outside code): its delegates, filters and
-// switchers are plain state of this process.
+// Stand-in for the shortcuts library's manager of delegates (outside code): its delegates and switchers are
+// plain state of this process; its filters see every shortcut before its handlers (Shortcuts).
 using System.Collections.Generic;
 using Components.UI.Switcher;
 
@@ -8,7 +8,6 @@ namespace Components.UI.Shortcuts
     public class DelegateManager
     {
         public List<Delegate> DelegateList { get; } = new List<Delegate>();
-        public List<Filter> Filters { get; } = new List<Filter>();
         public List<SwitcherViewModel> Switchers { get; } = new List<SwitcherViewModel>();
 
         /// <summary>The audio mixer the audio delegates drive.</summary>
@@ -26,7 +25,7 @@ namespace Components.UI.Shortcuts
 
         public void AddFilter(Filter filter)
         {
-            Filters.Add(filter);
+            Shortcuts.GetShortcuts().AddFilter(filter);
         }
 
         /// <summary>Adds a switcher whose rows the delegates drive (once).</summary>

@@ -1,5 +1,6 @@
 // Stand-in for the shortcuts/macros library (outside code): a shortcut reaches the handlers attached to its
-// name in this process.
+// name in this process, unless a filter registered through a DelegateManager marks it handled. A shortcut sent
+// to the macro system goes on the bus to the engine's shortcut command server, not to this process's handlers.
 using System;
 using System.Collections.Generic;
 
@@ -69,12 +70,20 @@ namespace Components.UI.Shortcuts
             SendShortcutToMacro(name, null);
         }
 
-        /// <summary>Reports the shortcut to the macro system (its handlers); a ShortcutEventArgs value carries named parameters.</summary>
+        /// <summary>
+        /// Reports the shortcut to the macro system: &lt;shortcut name value&gt; (a ShortcutEventArgs value's named
+        /// parameters as attributes) goes to the engine's command server given to InitShortcuts; no handler here runs.
+        /// </summary>
         public void SendShortcutToMacro(string name, object value)
         {
-            var args = value as ShortcutEventArgs ?? new ShortcutEventArgs { Value = value };
-            args.ShortcutName = name;
-            Deliver(args);
+            var args = value as ShortcutEventArgs;
+            var shortcut = new System.Xml.Linq.XElement("shortcut", new System.Xml.Linq.XAttribute("name", name),
+                (args != null ? args.Value : value) == null ? null : new System.Xml.Linq.XAttribute("value", args != null ? args.Value : value));
+            if (args != null)
+                foreach (var parameter in args.Values)
+                    shortcut.SetAttributeValue(parameter.Key, parameter.Value);
+            if (CommandServer != null)
+                new FrameWork.Communication3.CLR.Xml(shortcut.ToString()).Send(CommandServer);
         }
 
         private readonly Dictionary<string, object> m_States = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
@@ -130,9 +139,22 @@ namespace Components.UI.Shortcuts
             return info;
         }
 
+        private readonly List<Filter> m_Filters = new List<Filter>();
+
+        /// <summary>Lets the filter see each shortcut before its handlers (DelegateManager.AddFilter).</summary>
+        internal void AddFilter(Filter filter)
+        {
+            lock (m_Filters)
+                m_Filters.Add(filter);
+        }
+
         private void Deliver(ShortcutEventArgs args)
         {
             EventHandler<ShortcutEventArgs> handler;
+            lock (m_Filters)
+                foreach (var filter in m_Filters)
+                    if ((args = filter.FilterShortcut(args)).Handled)
+                        return;
             lock (m_Handlers)
                 m_Handlers.TryGetValue(args.ShortcutName ?? string.Empty, out handler);
             handler?.Invoke(this, args);

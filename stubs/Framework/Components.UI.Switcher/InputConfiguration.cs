@@ -1,5 +1,6 @@
 // Stand-in for the switcher library's input configuration from the engine (outside code): the engine's
-// &lt;input_config&gt; makes the switcher's columns (one per element with an id).
+// &lt;input_config&gt; makes the switcher's columns (one per element with an id) and the physical inputs
+// (ColumnList.InputSettings.PhysicalInputs, one per switcher_input).
 using System;
 using System.Linq;
 using System.Xml.Linq;
@@ -18,7 +19,7 @@ namespace Components.UI.Switcher
 
         /// <summary>
         /// Each child with an "id" becomes a column: index (else its position), type (a ColumnType name,
-        /// else Input), name (its long name) and switcher_input (its switcher input number).
+        /// else Input), name (its long name) and switcher_input (its switcher input number, which gets a physical input).
         /// </summary>
         public static void SetupInputConfig(XElement inputConfig, XElement audioMixerConfig)
         {
@@ -39,6 +40,8 @@ namespace Components.UI.Switcher
                 };
                 list.Columns.Add(column);
                 position++;
+                while (column.SwitcherInputNumber >= ColumnList.InputSettings.PhysicalInputs.Count)
+                    ColumnList.InputSettings.PhysicalInputs.Add(new Framework.UI.Video.CombInputSettings.PhysicalInput());
             }
             HasSetupInputConfig = true;
         }

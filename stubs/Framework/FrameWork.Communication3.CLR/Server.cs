@@ -1,5 +1,6 @@
 // Stand-in for the video engine's messaging server (outside code): an in-process bus. A message sent to a
-// name reaches the receiver of the server registered under that name in this process.
+// name reaches the receiver of the server registered under that name in this process; the engine hears of
+// each server that registers.
 using System;
 using System.Collections.Generic;
 
@@ -10,14 +11,11 @@ namespace FrameWork.Communication3.CLR
         private static readonly Dictionary<string, CommunicationsServerInterface> servers = new Dictionary<string, CommunicationsServerInterface>();
         private readonly string name;
 
-        /// <summary>Raised with the name once a server has registered under it.</summary>
-        public static event Action<string> Registered;
-
         public Server(string name, CommunicationsServerInterface receiver, bool local = false)
         {
             this.name = name;
             lock (servers) servers[name] = receiver;
-            Registered?.Invoke(name);
+            Engine.OnRegistered(name);
         }
 
         internal static bool Deliver(string name, Xml message)

@@ -1,5 +1,5 @@
 // Stand-in for the engine's external apps settings (outside code): the list of apps handed to the capture
-// engine is plain state of this process.
+// engine is plain state of this process. Sync reads the engine's values; the engine is not here, so it does nothing.
 using System;
 using System.Collections.ObjectModel;
 using FrameWork.Data.ExternalApp.settings.Types;
@@ -47,7 +47,6 @@ namespace Framework.UI.Video.ExternalApp
                 ExternalApps.Add(new ExternalApp());
         }
 
-        /// <summary>Reads the engine's current values; the values here are this process's own.</summary>
         public void Sync()
         {
         }

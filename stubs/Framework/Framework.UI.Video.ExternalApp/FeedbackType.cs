@@ -1,5 +1,5 @@
 // Stand-in for the engine's feedback of captured external apps (outside code): where each app's caller
-// regions are; plain state of this process (no engine reports here).
+// regions are; plain state of this process (no engine reports here, so Sync, which reads its feedback, does nothing).
 using System;
 using System.Collections.Generic;
 
@@ -33,7 +33,6 @@ namespace Framework.UI.Video.ExternalApp
 
         public List<AppFeedback> Apps { get; } = new List<AppFeedback>();
 
-        /// <summary>Reads the engine's current feedback; the values here are this process's own.</summary>
         public void Sync()
         {
         }

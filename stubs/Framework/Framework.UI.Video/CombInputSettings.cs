@@ -1,4 +1,5 @@
-// Stand-in for the engine's switcher input settings (outside code): plain state of this process.
+// Stand-in for the engine's switcher input settings (outside code): plain state of this process. A settings
+// group's values and defaults live in the engine, which is not here: SettingsGroup.RestoreDefaults does nothing.
 using System.Collections.Generic;
 using FrameWork.Data.Switcher.input_settings.Types;
 
@@ -59,7 +60,6 @@ namespace Framework.UI.Video
         {
             public void RestoreDefaults(bool sync)
             {
-                // The values and their defaults live in the engine, which is not here.
             }
         }
 

@@ -1,5 +1,6 @@
-// Stand-in for the NDI library's managed wrapper (outside code): a finder reports the sources announced to
-// it in this process (none by default); nothing is discovered on the network.
+// Stand-in for the NDI library's managed wrapper (outside code): a finder reports the IP sources the NDI runtime
+// offers from HKCU\SOFTWARE\NDI\URLs (one subkey a source, as the NDI source manager stores them: its Name and
+// URL, unless Enabled is 0); nothing is discovered on the network.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,31 +26,25 @@ namespace NewTek
             public IntPtr p_groups;
         }
 
-        private static readonly List<KeyValuePair<string, string>> s_Announced = new List<KeyValuePair<string, string>>();
         // Each finder owns the array it last returned; it is freed on the next query or on destroy.
         private static readonly Dictionary<IntPtr, List<IntPtr>> s_Finders = new Dictionary<IntPtr, List<IntPtr>>();
         private static int s_NextFinder;
 
-        /// <summary>Makes a source (its NDI name, e.g. "HOST (Cam 1)", and its "ip:port" address) known to every finder.</summary>
-        public static void announce_source(string ndiName, string urlAddress)
+        /// <summary>The enabled IP sources stored under HKCU\SOFTWARE\NDI\URLs, in the order of their keys: (name, URL).</summary>
+        private static List<KeyValuePair<string, string>> IpSources()
         {
-            lock (s_Announced)
-            {
-                withdraw_source(ndiName);
-                s_Announced.Add(new KeyValuePair<string, string>(ndiName, urlAddress));
-            }
-        }
-
-        /// <summary>The source goes offline: finders stop reporting it.</summary>
-        public static void withdraw_source(string ndiName)
-        {
-            lock (s_Announced)
-                s_Announced.RemoveAll(x => x.Key == ndiName);
+            var sources = new List<KeyValuePair<string, string>>();
+            using (var urls = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"SOFTWARE\NDI\URLs"))
+                foreach (var name in (urls?.GetSubKeyNames() ?? new string[0]).OrderBy(n => n, StringComparer.OrdinalIgnoreCase))
+                    using (var source = urls.OpenSubKey(name))
+                        if (source != null && Convert.ToInt32(source.GetValue("Enabled", 1)) != 0)
+                            sources.Add(new KeyValuePair<string, string>((string)source.GetValue("Name", ""), (string)source.GetValue("URL", "")));
+            return sources;
         }
 
         public static IntPtr find_create_v2(ref find_create_t p_create_settings)
         {
-            lock (s_Announced)
+            lock (s_Finders)
             {
                 var instance = new IntPtr(++s_NextFinder);
                 s_Finders[instance] = new List<IntPtr>();
@@ -57,34 +52,35 @@ namespace NewTek
             }
         }
 
-        /// <summary>The sources currently announced, as an array of source_t owned by the finder.</summary>
+        /// <summary>The sources currently offered, as an array of source_t owned by the finder.</summary>
         public static IntPtr find_get_current_sources(IntPtr p_instance, ref uint p_no_sources)
         {
-            lock (s_Announced)
+            lock (s_Finders)
             {
                 p_no_sources = 0;
                 List<IntPtr> owned;
                 if (!s_Finders.TryGetValue(p_instance, out owned))
                     return IntPtr.Zero;
                 Free(owned);
-                if (s_Announced.Count == 0)
+                var sources = IpSources();
+                if (sources.Count == 0)
                     return IntPtr.Zero;
                 int size = Marshal.SizeOf(typeof(source_t));
-                IntPtr array = Marshal.AllocHGlobal(size * s_Announced.Count);
+                IntPtr array = Marshal.AllocHGlobal(size * sources.Count);
                 owned.Add(array);
-                for (int i = 0; i < s_Announced.Count; i++)
+                for (int i = 0; i < sources.Count; i++)
                 {
-                    var source = new source_t { p_ndi_name = Utf8(s_Announced[i].Key, owned), p_url_address = Utf8(s_Announced[i].Value, owned) };
+                    var source = new source_t { p_ndi_name = Utf8(sources[i].Key, owned), p_url_address = Utf8(sources[i].Value, owned) };
                     Marshal.StructureToPtr(source, IntPtr.Add(array, i * size), false);
                 }
-                p_no_sources = (uint)s_Announced.Count;
+                p_no_sources = (uint)sources.Count;
                 return array;
             }
         }
 
         public static void find_destroy(IntPtr p_instance)
         {
-            lock (s_Announced)
+            lock (s_Finders)
             {
                 List<IntPtr> owned;
                 if (s_Finders.TryGetValue(p_instance, out owned))
