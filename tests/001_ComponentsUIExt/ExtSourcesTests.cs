@@ -123,7 +123,7 @@ namespace Tests
             var inputs = ColumnList.InputSettings.PhysicalInputs;
             try
             {
-                for (int i = 0; i < 8; i++) inputs.Add(new CombInputSettings.PhysicalInput { VideoFromSource = 3 });
+                for (int i = 0; i < 8; i++) inputs.Add(new CombInputSettings.PhysicalInput());
                 var service = new IPSourceService(new RemoteSource.IdentifySources());
                 var notifier = service.SourceNotifier;
                 var cam = new NDISourceModel("HOST (Cam 1)", "127.0.0.1:5961");

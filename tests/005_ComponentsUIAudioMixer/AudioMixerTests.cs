@@ -30,7 +30,7 @@ namespace Tests
         {
             var mixer = Mixer();
             var stream = mixer.Inputs[0];
-            var column = new Column("Input1", 0, ColumnType.kColumnType_Input, new SourceCategory("Inputs", null)) { CustomLongName = "Camera 1" };
+            var column = new Column("Input1", 0, ColumnType.Input, new SourceCategory("Inputs")) { CustomLongName = "Camera 1" };
             ColumnList.GetColumnList().Columns.Add(column);
             int greyedChanges = 0, namesChanged = 0;
             stream.DisplayNameGreyedChanged += (s, e) => greyedChanges++;

@@ -8,7 +8,6 @@ namespace Components.UI.Config
     {
         public enum PathType
         {
-            Any,
             Images,
             Media
         }

@@ -4,7 +4,6 @@ namespace Components.UI.Macros
     public enum ElementType
     {
         Macro,
-        Group,
-        Device
+        Group
     }
 }

@@ -5,7 +5,6 @@ namespace Components.UI.Services.Interfaces.Entities
     {
         None,
         Queued,
-        Processing,
         Complete,
         Failed,
         Cancelled

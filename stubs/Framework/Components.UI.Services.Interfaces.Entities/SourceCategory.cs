@@ -3,14 +3,9 @@ namespace Components.UI.Services.Interfaces.Entities
 {
     public class SourceCategory : ISourceCategory
     {
-        public SourceCategory(string name, object tag)
+        public SourceCategory(string name)
         {
             Name = name;
-            Tag = tag;
-        }
-
-        public SourceCategory(string name) : this(name, null)
-        {
         }
 
         public string Name { get; }

@@ -3,8 +3,7 @@ namespace Components.UI.Switcher.Interfaces.Constants
 {
     public enum ColumnType
     {
-        kColumnType_Input,
-        kColumnType_UmdFramebuffer,
+        kColumnType_UmdFramebuffer = 1,
         kColumnType_FencedFramebuffer,
         Input,
         Network,

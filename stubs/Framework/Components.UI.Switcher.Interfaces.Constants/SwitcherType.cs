@@ -3,8 +3,6 @@ namespace Components.UI.Switcher.Interfaces.Constants
 {
     public enum SwitcherType
     {
-        HD,
-        SD,
-        UHD
+        HD
     }
 }

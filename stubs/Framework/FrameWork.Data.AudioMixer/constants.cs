@@ -5,8 +5,7 @@ namespace FrameWork.Data.AudioMixer
     {
         public enum InputStreamType
         {
-            INPUT_NONE,
-            INPUT_EXTERNAL,
+            INPUT_EXTERNAL = 1,
             INPUT_TRICASTER
         }
     }

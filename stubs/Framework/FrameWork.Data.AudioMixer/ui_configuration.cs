@@ -8,9 +8,7 @@ namespace FrameWork.Data.AudioMixer
             /// <summary>The kind of a mixer input (same values as constants.InputStreamType).</summary>
             public enum input_type
             {
-                INPUT_NONE,
-                INPUT_EXTERNAL,
-                INPUT_TRICASTER
+                INPUT_EXTERNAL = 1
             }
         }
     }

@@ -11,8 +11,7 @@ namespace FrameWork.Data.RemoteSource
                 {
                     public enum source_category
                     {
-                        RECEIVER,
-                        SENDER
+                        SENDER = 1
                     }
                 }
             }

@@ -11,9 +11,6 @@ namespace FrameWork.Data.Switcher
                 {
                     public enum scopes_source_enum
                     {
-                        SOURCE_PROGRAM,
-                        SOURCE_PREVIEW,
-                        SOURCE_OUTPUT
                     }
                 }
             }
@@ -24,9 +21,7 @@ namespace FrameWork.Data.Switcher
                 {
                     public enum audio_source_enum
                     {
-                        SOURCE_NONE,
-                        SOURCE_INPUT,
-                        SOURCE_PLAYER,
+                        SOURCE_PLAYER = 2,
                         SOURCE_DDR_VIDEOPLAYER_EVICTABLE_WITH_AUDIO,
                         SOURCE_DDR_VIDEOPLAYER_UNEVICTABLE_WITH_AUDIO,
                         SOURCE_MEDIA_PLAYER,

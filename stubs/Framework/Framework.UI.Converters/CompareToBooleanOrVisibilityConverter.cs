@@ -8,9 +8,9 @@ namespace Framework.UI.Converters
 {
     public class CompareToBooleanOrVisibilityConverter : IValueConverter
     {
-        public enum CompareTypeEnum { Equals, NotEquals }
+        public enum CompareTypeEnum { Equals }
 
-        public enum ResultTypeEnum { Boolean, Visibility }
+        public enum ResultTypeEnum { Visibility = 1 }
 
         public CompareTypeEnum CompareType { get; set; }
 

@@ -6,8 +6,7 @@ namespace Framework.UI.Video
         public enum PBStateEnum
         {
             eStop,
-            ePlay,
-            ePause
+            ePlay
         }
 
         public PBStateEnum PlaybackState { get; set; } = PBStateEnum.eStop;

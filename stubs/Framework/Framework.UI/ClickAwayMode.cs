@@ -4,7 +4,6 @@ namespace Framework.UI
     public enum ClickAwayMode
     {
         Default,
-        Close,
-        Ignore
+        Close
     }
 }
