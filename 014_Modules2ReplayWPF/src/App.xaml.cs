@@ -3,8 +3,7 @@ using System.Windows;
 namespace Modules2.Replay.WPF
 {
 	/// <summary>
-	/// The replay program: registers the engine stand-in on the bus, then creates the model, the
-	/// controller and the main window.
+	/// The replay program: creates the model, the controller and the main window.
 	/// </summary>
 	public partial class App : Application
 	{
@@ -13,7 +12,6 @@ namespace Modules2.Replay.WPF
 
 		private void OnStartup(object sender, StartupEventArgs e)
 		{
-			FrameWork.Communication3.CLR.PlaybackEngine.Register(PlaybackController.EngineName);
 			Model = new MainModel();
 			Controller = new MainController(Model);
 			MainWindow window = new MainWindow(Model, Controller);

@@ -23,16 +23,16 @@ namespace Components.UI.Switcher
 
         public Column this[string id] => GetColumnById(id);
 
-        /// <summary>The column with the id; null when there is none.</summary>
+        /// <summary>The column with the id, ignoring case (the surfaces name sources in lower case); null when there is none.</summary>
         public Column GetColumnById(string id)
         {
-            return Columns.FirstOrDefault(x => x.Id == id);
+            return Columns.FirstOrDefault(x => string.Equals(x.Id, id, System.StringComparison.OrdinalIgnoreCase));
         }
 
-        /// <summary>The column whose id is the name, ignoring case; null when there is none.</summary>
+        /// <summary>The column whose id is the name; null when there is none.</summary>
         public Column GetColumnByName(string name)
         {
-            return Columns.FirstOrDefault(x => string.Equals(x.Id, name, System.StringComparison.OrdinalIgnoreCase));
+            return GetColumnById(name);
         }
 
         /// <summary>The column at the column index; null when there is none.</summary>

@@ -1,5 +1,5 @@
-// Stand-in for the video engine's playback (outside code): registered on the bus under the replay program's
-// command name, it cues the start item of each project loaded (<ntk_load>) or seeked to (<ntk_seek>), reports
+// Stand-in for the video engine's playback (outside code): it registers on the bus under the replay program's
+// command name once the program's first playback response server registers (the bus tells it), then cues the start item of each project loaded (<ntk_load>) or seeked to (<ntk_seek>), reports
 // it on air to the output's response name, and marks its out point at the media's end when the out point lies
 // past it. The length comes from the file (the movie header of an MP4/MOV file), else from the setting
 // /playback/clip_length (seconds); with neither, no mark is sent.
@@ -18,10 +18,14 @@ namespace FrameWork.Communication3.CLR
     {
         private readonly Dictionary<string, List<XElement>> projects = new Dictionary<string, List<XElement>>();
 
-        /// <summary>Registers the engine under the command name the program sends to.</summary>
-        public static void Register(string commandName)
+        /// <summary>The name the replay program sends its playback commands to.</summary>
+        internal const string CommandName = "playback:command";
+
+        /// <summary>Told by the bus of each server registering: starts the engine when an output's playback response server comes.</summary>
+        internal static void OnRegistered(string name)
         {
-            new Server(commandName, new PlaybackEngine());
+            if (name.StartsWith("UI|playback:response") && !Server.IsRegistered(CommandName))
+                new Server(CommandName, new PlaybackEngine());
         }
 
         public override void ProcessXml(Xml p_msg)

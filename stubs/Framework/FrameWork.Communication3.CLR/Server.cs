@@ -1,6 +1,6 @@
 // Stand-in for the video engine's messaging server (outside code): an in-process bus. A message sent to a
-// name reaches the receiver of the server registered under that name in this process; the engine hears of
-// each server that registers.
+// name reaches the receiver of the server registered under that name in this process; the engine and its
+// playback hear of each server that registers.
 using System;
 using System.Collections.Generic;
 
@@ -16,6 +16,12 @@ namespace FrameWork.Communication3.CLR
             this.name = name;
             lock (servers) servers[name] = receiver;
             Engine.OnRegistered(name);
+            PlaybackEngine.OnRegistered(name);
+        }
+
+        internal static bool IsRegistered(string name)
+        {
+            lock (servers) return servers.ContainsKey(name);
         }
 
         internal static bool Deliver(string name, Xml message)

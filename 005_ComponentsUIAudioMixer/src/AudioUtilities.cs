@@ -1,4 +1,3 @@
-// Stand-in for the audio mixer library's level conversions (outside code).
 using System;
 
 namespace Components.UI.AudioMixer
