@@ -133,6 +133,22 @@ namespace Modules2.Replay.WPF
         }
 
         //
+        // Called when a key is pressed in the transition preset buttons
+        //
+        private void OnPresetButtonKeyDown(object sender, KeyEventArgs e)
+        {
+            if (sender as Button == null)
+                return;
+
+            if (e.Key == Key.Escape)
+            {
+                //close the popup
+                Transition_popup.IsOpen = false;
+                e.Handled = true;
+            }
+        }
+
+        //
         // Called when the FailSafe camera configuration is clicked
         //
         private void OnFailSafeCamConfigClicked(object sender, RoutedEventArgs e)
