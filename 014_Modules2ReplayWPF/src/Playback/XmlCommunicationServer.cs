@@ -1,5 +1,3 @@
-// Stand-in for the engine messaging's named XML end point (outside code, compiled into 014): a server on the
-// in-process bus that hands the receiver each message as XML.
 using System.Xml.Linq;
 using FrameWork.Communication3.CLR;
 
