@@ -7,6 +7,6 @@ namespace Framework.UI.Admin
     {
         public override string Name { get { return "NC2IO"; } }
         public override string VerboseName { get { return "ZennoNia NC2 IO"; } }
-        public override string GenericName { get { return "NC2 Studio IO"; } }
+        public override string GenericName { get { return "NC2IO"; } }
     }
 }

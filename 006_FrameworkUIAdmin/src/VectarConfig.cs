@@ -3,7 +3,7 @@ namespace Framework.UI.Admin
     using FrameWork.Versions.Base.CLR;
 
     /// <summary>
-    /// Configuration for the Vectar model (the "Vectar" product family).
+    /// Configuration for the Vectar model.
     /// </summary>
     class VectarConfig : ProductConfig
     {

@@ -1,12 +1,12 @@
 namespace Framework.UI.Admin
 {
     /// <summary>
-    /// Configuration for the software-only Vectar ("Vectar Plus"), picked by name on a software-only machine.
+    /// Configuration for the software-only Vectar, picked by name on a software-only machine.
     /// </summary>
     class VectarSWConfig : VectarConfig
     {
         public override string Name { get { return "Vectar_SW"; } }
-        public override string VerboseName { get { return "Vectar Plus"; } }
+        public override string VerboseName { get { return "Vectar_SW"; } }
         public override string LauncherScriptPath { get { return "Vectar_SW.xml"; } }
     }
 }

@@ -3,7 +3,7 @@ namespace Framework.UI.Admin
     using FrameWork.Versions.Base.CLR;
 
     /// <summary>
-    /// Configuration for the Verdi model (the "Verdi" product family): the Vectar's capabilities, with its own theme and configuration tool.
+    /// Configuration for the Verdi model: the Vectar's capabilities, with its own theme and configuration tool.
     /// </summary>
     class VerdiConfig : VectarConfig
     {

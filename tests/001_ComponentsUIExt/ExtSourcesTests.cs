@@ -120,6 +120,8 @@ namespace Tests
             try
             {
                 model.SaveToRegistry(Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"SOFTWARE\NDI\URLs\Camera0"));
+                // An entry with no address (of a kind 004 doesn't know) can't be used: it is not offered.
+                using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"SOFTWARE\NDI\URLs\Other0")) key.SetValue("Name", "No address");
                 vm.InitRemoteIdentifySources();
                 var controller = new ExternalInputSourceController(null, 0, vm);
                 Assert.Equal(new[] { "Stage cam|" + model.Url }, controller.ExternalSources.OfType<NDISourceModel>().Select(x => x.Label + "|" + x.URL));
@@ -127,6 +129,7 @@ namespace Tests
             finally
             {
                 Withdraw("Camera0");
+                Withdraw("Other0");
                 vm.Dispose();
             }
         }

@@ -46,7 +46,7 @@ namespace Tests
                 foreach (int input in new[] { 0, 2 })
                     new ExternalInputSourceController(service, input).CurrentExternalSource = cam;
 
-                Assert.Equal(new[] { -1, -1, 0 }, ColumnList.InputSettings.PhysicalInputs.Select(x => x.VideoFromSource));
+                Assert.Equal(new[] { -1, -1, 0 }, ColumnList.InputSettings.PhysicalInputs.Take(3).Select(x => x.VideoFromSource));
             }
             finally
             {

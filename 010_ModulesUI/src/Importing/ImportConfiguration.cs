@@ -366,7 +366,7 @@ namespace Modules.UI.Importing
             // The loading flag is cleared before any reader starts, and handlers are notified so
             // the UI can show loading.
             _IsLoadingCompleted = false;
-            ImportStateChanged(null, EventArgs.Empty);
+            if (ImportStateChanged != null) ImportStateChanged(null, EventArgs.Empty);
 
             if (_TokenSource == null)
                 _TokenSource = new ConcurrentBag<CancellationTokenSource>();

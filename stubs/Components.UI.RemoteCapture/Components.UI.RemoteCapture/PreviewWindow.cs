@@ -1,7 +1,8 @@
 // Stand-in for the remote-capture library's video preview control (outside code): the area the engine draws
-// an input's video into; its Tag names the switcher input ("Input1" is input 0).
+// an input's video into, black until the video comes; its Tag names the switcher input ("Input1" is input 0).
 using System.Text.RegularExpressions;
 using System.Windows.Controls;
+using System.Windows.Media;
 
 namespace Components.UI.RemoteCapture
 {
@@ -9,6 +10,8 @@ namespace Components.UI.RemoteCapture
     {
         public PreviewWindow()
         {
+            // Painted, so that the preview gets the mouse (its double click).
+            Background = Brushes.Black;
             Content = PreviewArea = new Grid();
         }
 

@@ -1,8 +1,8 @@
 // Stand-in for the remote-capture library's base window (outside code): the state a remote-capture window
 // shares with its program (inputs, workspaces, settings) and the helpers it calls. Its workspaces host one
 // preview per input (tagged "Input1"...), whose Loaded reaches OnNetProgramInputLoaded and whose double click
-// opens the settings popup over it; drawing video into the previews, VU and tally are the engine's work and
-// are not done here.
+// opens the settings popup over it (opened from elsewhere, the popup shows the first input); drawing video into
+// the previews, VU and tally are the engine's work and are not done here.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -158,11 +158,14 @@ namespace Components.UI.RemoteCapture
             return workspace;
         }
 
-        /// <summary>Once the window is initialized, a double click on an input's preview opens the settings popup over it.</summary>
+        /// <summary>Once the window is initialized, a double click on an input's preview opens the settings popup over it;
+        /// the popup's Tag is the first input's preview, for the popup opened from elsewhere (the footer).</summary>
         protected void HandlePopupActions()
         {
             OnWindowInitializedEvent += (s, e) =>
             {
+                if (m_SetupConfigPopup != null)
+                    m_SetupConfigPopup.Tag = m_Previews.FirstOrDefault();
                 foreach (var preview in m_Previews)
                     preview.MouseDoubleClick += OnPreviewSetupAction;
             };

@@ -1,5 +1,5 @@
 // Stand-in for the config library's session folders (outside code): the folders come from the settings
-// file (/directories/<name>), or the user's video folder when none is set.
+// file (/directories/<kind>), else Configuration/<kind> beside the program.
 using System;
 using System.IO;
 using FrameWork.Versions.CLR;

@@ -164,11 +164,8 @@ namespace Components.UI.Shortcuts
         private readonly Dictionary<string, string> m_KeyMap = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private readonly HashSet<string> m_KeysDown = new HashSet<string>();
 
-        /// <summary>The keyboard configuration file read last; null before InitShortcuts.</summary>
-        public string ShortcutsConfigFile { get; private set; }
-        public string ResponseServer { get; private set; }
+        /// <summary>The engine's shortcut command server, which SendShortcutToMacro sends to; null before InitShortcuts.</summary>
         public string CommandServer { get; private set; }
-        public bool IsShutDown { get; private set; }
 
         /// <summary>
         /// Reads the shortcut configuration file: each &lt;key key=".." modifiers=".." shortcut=".."/&gt; maps a
@@ -176,9 +173,7 @@ namespace Components.UI.Shortcuts
         /// </summary>
         public void InitShortcuts(string responseServer, string commandServer, string configFile)
         {
-            ResponseServer = responseServer;
             CommandServer = commandServer;
-            ShortcutsConfigFile = configFile;
             foreach (var key in System.Xml.Linq.XElement.Load(configFile).Descendants("key"))
             {
                 string name = (string)key.Attribute("key");
@@ -215,7 +210,6 @@ namespace Components.UI.Shortcuts
         {
             lock (m_Handlers)
                 m_Handlers.Clear();
-            IsShutDown = true;
         }
 }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the switcher library's input configuration from the engine (outside code): the engine's
 // &lt;input_config&gt; makes the switcher's columns (one per element with an id) and the physical inputs
-// (ColumnList.InputSettings.PhysicalInputs, one per switcher_input).
+// (ColumnList.InputSettings.PhysicalInputs, one per switcher_input), and links each column to its physical input.
+// The switcher rows' button order is the engine's and is not kept here.
 using System;
 using System.Linq;
 using System.Xml.Linq;
@@ -13,13 +14,10 @@ namespace Components.UI.Switcher
         /// <summary>Set once the engine's input configuration has been applied.</summary>
         public static volatile bool HasSetupInputConfig;
 
-        /// <summary>The button order of the switcher rows; null before the engine sent it.</summary>
-        public static XElement SwitcherButtonOrder { get; private set; }
-        public static XElement CrossPointButtonOrder { get; private set; }
-
         /// <summary>
         /// Each child with an "id" becomes a column: index (else its position), type (a ColumnType name,
-        /// else Input), name (its long name) and switcher_input (its switcher input number, which gets a physical input).
+        /// else Input), name (its long name), switcher_input (its switcher input number, which gets a physical input),
+        /// module_id (its switcher module) and ddr_source (the physical input a media player plays through).
         /// </summary>
         public static void SetupInputConfig(XElement inputConfig, XElement audioMixerConfig)
         {
@@ -36,24 +34,26 @@ namespace Components.UI.Switcher
                 var column = new Column(id, (int?)element.Attribute("index") ?? position, type, null)
                 {
                     CustomLongName = (string)element.Attribute("name") ?? id,
-                    SwitcherInputNumber = (int?)element.Attribute("switcher_input")
+                    SwitcherInputNumber = (int?)element.Attribute("switcher_input"),
+                    SwitcherModuleId = (string)element.Attribute("module_id"),
+                    DdrSourceA = (int?)element.Attribute("ddr_source")
                 };
                 list.Columns.Add(column);
                 position++;
                 while (column.SwitcherInputNumber >= ColumnList.InputSettings.PhysicalInputs.Count)
                     ColumnList.InputSettings.PhysicalInputs.Add(new Framework.UI.Video.CombInputSettings.PhysicalInput());
+                if (column.SwitcherInputNumber >= 0)
+                    column.Input = ColumnList.InputSettings.PhysicalInputs[column.SwitcherInputNumber.Value];
             }
             HasSetupInputConfig = true;
         }
 
         public static void SetupInputSwitcherBtnOrder(XElement switcherConfig)
         {
-            SwitcherButtonOrder = switcherConfig;
         }
 
         public static void SetupCrossPointInputSwitcherBtnOrder(XElement switcherConfig)
         {
-            CrossPointButtonOrder = switcherConfig;
         }
     }
 }

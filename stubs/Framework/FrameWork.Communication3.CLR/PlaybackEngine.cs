@@ -1,16 +1,19 @@
 // Stand-in for the video engine's playback (outside code): it registers on the bus under the replay program's
-// command name once the program's first playback response server registers (the bus tells it), then cues the start item of each project loaded (<ntk_load>) or seeked to (<ntk_seek>), reports
-// it on air to the output's response name, and marks its out point at the media's end when the out point lies
-// past it. The length comes from the file (the movie header of an MP4/MOV file), else from the setting
-// /playback/clip_length (seconds); with neither, no mark is sent.
+// command name once the program's first playback response server registers (the bus tells it). On <ntk_load> it
+// puts each item of the project on air in turn, as the player takes an out point only for the item on air, and
+// marks its out point at the media's end when the out point lies past it; then it cues the start item. On
+// <ntk_seek> it cues the item sought. The length comes from the file (the movie header of an MP4/MOV file), else
+// from the setting /playback/clip_length (seconds); with neither, no mark is sent. Rendering is the engine's work
+// and is not done: <ntk_render> is answered with render_progress and render_complete with exit_code 0 (no file
+// written), <ntk_render_cancel> with render_complete.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Xml.Linq;
 using FrameWork.Versions.CLR;
+using Processing.FileReader.Main.CLR.Base;
 
 namespace FrameWork.Communication3.CLR
 {
@@ -32,23 +35,36 @@ namespace FrameWork.Communication3.CLR
         {
             XElement msg = XElement.Parse(p_msg.GetDataString());
             string output = (string)msg.Attribute("output_idx");
+            string reply = "UI|playback:response" + output;
             if (msg.Name == "ntk_load")
             {
                 projects[output] = msg.Elements().ToList();
-                Cue(output, (string)msg.Attribute("start_item"));
+                foreach (XElement item in projects[output])
+                    OnAir(reply, item);
+                Cue(output, reply, (string)msg.Attribute("start_item"));
             }
             else if (msg.Name == "ntk_seek")
-                Cue(output, (string)msg.Attribute("item_id"));
+                Cue(output, reply, (string)msg.Attribute("item_id"));
+            else if (msg.Name == "ntk_render")
+            {
+                new Xml(new XElement("render_progress", new XAttribute("value", 1)).ToString()).Send(reply);
+                new Xml(new XElement("render_complete", new XAttribute("exit_code", 0)).ToString()).Send(reply);
+            }
+            else if (msg.Name == "ntk_render_cancel")
+                new Xml(new XElement("render_complete", new XAttribute("exit_code", 0)).ToString()).Send(reply);
         }
 
         /// <summary>The item of that id, else the first one, goes on air.</summary>
-        private void Cue(string output, string id)
+        private void Cue(string output, string reply, string id)
         {
             List<XElement> items;
-            if (!projects.TryGetValue(output, out items) || items.Count == 0)
-                return;
-            XElement item = items.FirstOrDefault(i => (string)i.Attribute("id") == id) ?? items[0];
-            string reply = "UI|playback:response" + output;
+            if (projects.TryGetValue(output, out items) && items.Count > 0)
+                OnAir(reply, items.FirstOrDefault(i => (string)i.Attribute("id") == id) ?? items[0]);
+        }
+
+        /// <summary>Reports the item on air, and its out point at the media's end when the out point lies past it.</summary>
+        private static void OnAir(string reply, XElement item)
+        {
             new Xml(new XElement("current_item", item.Attribute("id"), new XAttribute("camera", (string)item.Attribute("camera") ?? "-1")).ToString()).Send(reply);
             double length = Length((string)item.Attribute("path")), outPoint;
             // An open out point (double.MaxValue, written rounded) does not parse back: it lies past any end.
@@ -61,55 +77,14 @@ namespace FrameWork.Communication3.CLR
             double seconds;
             try
             {
-                if (!string.IsNullOrEmpty(path) && File.Exists(path))
-                    using (var reader = new BinaryReader(File.OpenRead(path)))
-                    {
-                        seconds = MovieLength(reader, reader.BaseStream.Length);
-                        if (seconds > 0)
-                            return seconds;
-                    }
+                if (!string.IsNullOrEmpty(path) && File.Exists(path) && (seconds = new MovieHeader(path).Duration) > 0)
+                    return seconds;
             }
             catch (IOException)
             {
             }
             double.TryParse(Access.Setting("/playback/clip_length"), NumberStyles.Float, CultureInfo.InvariantCulture, out seconds);
             return seconds;
-        }
-
-        /// <summary>Walks the boxes up to end for the movie header (moov/mvhd): its duration over its time scale.</summary>
-        private static double MovieLength(BinaryReader reader, long end)
-        {
-            while (reader.BaseStream.Position + 8 <= end)
-            {
-                long start = reader.BaseStream.Position;
-                long size = BigEndian(reader, 4);
-                string type = Encoding.ASCII.GetString(reader.ReadBytes(4));
-                if (size == 1)
-                    size = BigEndian(reader, 8);
-                else if (size == 0)
-                    size = end - start;
-                if (size < 8)
-                    return 0;
-                if (type == "moov")
-                    return MovieLength(reader, start + size);
-                if (type == "mvhd")
-                {
-                    bool wide = reader.ReadByte() == 1;
-                    reader.ReadBytes(wide ? 19 : 11);
-                    double scale = BigEndian(reader, 4);
-                    return scale > 0 ? BigEndian(reader, wide ? 8 : 4) / scale : 0;
-                }
-                reader.BaseStream.Position = start + size;
-            }
-            return 0;
-        }
-
-        private static long BigEndian(BinaryReader reader, int bytes)
-        {
-            long value = 0;
-            foreach (byte b in reader.ReadBytes(bytes))
-                value = value << 8 | b;
-            return value;
         }
     }
 }

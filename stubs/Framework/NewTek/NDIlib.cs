@@ -1,6 +1,6 @@
 // Stand-in for the NDI library's managed wrapper (outside code): a finder reports the IP sources the NDI runtime
 // offers from HKCU\SOFTWARE\NDI\URLs (one subkey a source, as the NDI source manager stores them: its Name and
-// URL, unless Enabled is 0); nothing is discovered on the network.
+// URL, unless Enabled is 0 or it has no URL); nothing is discovered on the network.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,14 +30,14 @@ namespace NewTek
         private static readonly Dictionary<IntPtr, List<IntPtr>> s_Finders = new Dictionary<IntPtr, List<IntPtr>>();
         private static int s_NextFinder;
 
-        /// <summary>The enabled IP sources stored under HKCU\SOFTWARE\NDI\URLs, in the order of their keys: (name, URL).</summary>
+        /// <summary>The enabled IP sources with a URL stored under HKCU\SOFTWARE\NDI\URLs, in the order of their keys: (name, URL).</summary>
         private static List<KeyValuePair<string, string>> IpSources()
         {
             var sources = new List<KeyValuePair<string, string>>();
             using (var urls = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"SOFTWARE\NDI\URLs"))
                 foreach (var name in (urls?.GetSubKeyNames() ?? new string[0]).OrderBy(n => n, StringComparer.OrdinalIgnoreCase))
                     using (var source = urls.OpenSubKey(name))
-                        if (source != null && Convert.ToInt32(source.GetValue("Enabled", 1)) != 0)
+                        if (source != null && Convert.ToInt32(source.GetValue("Enabled", 1)) != 0 && !string.IsNullOrEmpty(source.GetValue("URL") as string))
                             sources.Add(new KeyValuePair<string, string>((string)source.GetValue("Name", ""), (string)source.GetValue("URL", "")));
             return sources;
         }
