@@ -82,8 +82,8 @@ namespace Components.UI.Shortcuts
             if (args != null)
                 foreach (var parameter in args.Values)
                     shortcut.SetAttributeValue(parameter.Key, parameter.Value);
-            if (CommandServer != null)
-                new FrameWork.Communication3.CLR.Xml(shortcut.ToString()).Send(CommandServer);
+            if (m_CommandServer != null)
+                new FrameWork.Communication3.CLR.Xml(shortcut.ToString()).Send(m_CommandServer);
         }
 
         private readonly Dictionary<string, object> m_States = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
@@ -165,7 +165,7 @@ namespace Components.UI.Shortcuts
         private readonly HashSet<string> m_KeysDown = new HashSet<string>();
 
         /// <summary>The engine's shortcut command server, which SendShortcutToMacro sends to; null before InitShortcuts.</summary>
-        public string CommandServer { get; private set; }
+        private string m_CommandServer;
 
         /// <summary>
         /// Reads the shortcut configuration file: each &lt;key key=".." modifiers=".." shortcut=".."/&gt; maps a
@@ -173,7 +173,7 @@ namespace Components.UI.Shortcuts
         /// </summary>
         public void InitShortcuts(string responseServer, string commandServer, string configFile)
         {
-            CommandServer = commandServer;
+            m_CommandServer = commandServer;
             foreach (var key in System.Xml.Linq.XElement.Load(configFile).Descendants("key"))
             {
                 string name = (string)key.Attribute("key");
