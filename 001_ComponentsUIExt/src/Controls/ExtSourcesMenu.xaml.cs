@@ -562,6 +562,11 @@ namespace Components.UI.Ext.Controls
 
         protected void MenuItem_Click(object sender, RoutedEventArgs e)
         {
+            // Clicks that bubble up from entries inside the group are not group clicks.
+            if (e.Source != sender)
+            {
+                return;
+            }
             var model = (CollectionViewGroup)((MenuItem)sender).Header;
             // A group click selects its first item. Empty groups are ignored.
             if (model != null && model.Items != null && model.Items.Count > 0)
