@@ -34,8 +34,9 @@ namespace Components.UI.Ext
         public static FileStream CreateFileStream(string path, FileAccess access, FileMode mode, FileShare share)
         {
             // CreateFile has no append disposition, so Append becomes OpenOrCreate. The stream
-            // then starts at offset 0, not at the end of the file.
-            if (mode == FileMode.Append)
+            // is then moved to the end of the file.
+            bool append = mode == FileMode.Append;
+            if (append)
                 mode = FileMode.OpenOrCreate;
 
             SafeFileHandle fileHandle = CreateFile(path, access, share, IntPtr.Zero, mode, 0, IntPtr.Zero);
@@ -45,7 +46,10 @@ namespace Components.UI.Ext
             if (fileHandle.IsInvalid)
                 throw new IOException("Could not open file stream.", new Win32Exception());
 
-            return new FileStream(fileHandle, access);
+            FileStream stream = new FileStream(fileHandle, access);
+            if (append)
+                stream.Seek(0, SeekOrigin.End);
+            return stream;
         }
     }
 }
