@@ -537,6 +537,11 @@ namespace Components.UI.Ext
                         m_PageDictionary = null;
                     }
                 }
+                if (_NdiFind != IntPtr.Zero)
+                {
+                    find_destroy(_NdiFind);
+                    _NdiFind = IntPtr.Zero;
+                }
             }
             // Marked disposed even on a finalizer path, so a later Dispose does nothing.
             _Disposed = true;
