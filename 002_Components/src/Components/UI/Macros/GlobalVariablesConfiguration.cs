@@ -320,8 +320,8 @@ namespace Components.UI.Macros
                     {
                         // Braces and spaces around a name are removed, so {x} and x refer to the
                         // same key.
-                        var originalKeyText = rowView.Row.ItemArray[0].ToString().Trim(' ', '{', '}').Trim();
-                        var originalValText = rowView.Row.ItemArray[1].ToString();
+                        var originalKeyText = (rowView.Row.HasVersion(DataRowVersion.Original) ? rowView.Row[0, DataRowVersion.Original] : rowView.Row.ItemArray[0]).ToString().Trim(' ', '{', '}').Trim();
+                        var originalValText = (rowView.Row.HasVersion(DataRowVersion.Original) ? rowView.Row[1, DataRowVersion.Original] : rowView.Row.ItemArray[1]).ToString();
                         originalValText = string.IsNullOrWhiteSpace(originalValText) ? originalValText : originalValText.Trim();
 
                         // Need to do to push back to data before parsing
