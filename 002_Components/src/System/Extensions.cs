@@ -97,6 +97,11 @@ namespace System
                             }
 
                             parent = (DependencyObject)pInfo1.GetValue(parent, null);
+                            if (parent == null)
+                            {
+                                break;
+                            }
+
                             tempParent = LogicalTreeHelper.GetParent(parent);
                             if (tempParent != null)
                             {
