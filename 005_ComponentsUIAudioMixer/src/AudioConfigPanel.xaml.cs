@@ -508,7 +508,7 @@ namespace Components.UI.AudioMixer
 		{
 			// The trim macro is sent only when the current source is an ExternalSourceModel with
 			// an AudioInput. The level sent is the input's left gain in dB.
-			if ( this.InputSourceController.CurrentExternalSource is ExternalSourceModel )
+			if ( this.InputSourceController?.CurrentExternalSource is ExternalSourceModel )
 			{
 				var          esm   = this.InputSourceController.CurrentExternalSource as ExternalSourceModel;
 				var          input = esm.CurrentAudioInput;
@@ -525,7 +525,7 @@ namespace Components.UI.AudioMixer
 
 		private void OnGainRightDeltaChanged( object sender, EventArgs e )
 		{
-			if ( this.InputSourceController.CurrentExternalSource is ExternalSourceModel )
+			if ( this.InputSourceController?.CurrentExternalSource is ExternalSourceModel )
 			{
 				var          esm   = this.InputSourceController.CurrentExternalSource as ExternalSourceModel;
 
