@@ -147,7 +147,10 @@ namespace PrisaDex.Updater
             }
             catch (IOException e)
             {
-                DialogResult = false;
+                if (IsLoaded)
+                {
+                    DialogResult = false;
+                }
                 DisplayWarningDialog(e.Message);
                 return false;
             }
