@@ -73,6 +73,7 @@ namespace Framework.UI.Admin
         }
 
         proc.Start();
+        proc.StandardInput.Close();
         proc.OutputDataReceived += (sender, e) => ExceptionLogger.PerformActionAndLogExceptions((outputData) =>
         {
           if (!string.IsNullOrEmpty(outputData))
@@ -309,6 +310,7 @@ namespace Framework.UI.Admin
         }
 
         proc.Start();
+        proc.StandardInput.Close();
         proc.OutputDataReceived += (sender, e) => ExceptionLogger.PerformActionAndLogExceptions((outputData) =>
         {
           if (! string.IsNullOrEmpty(outputData))
