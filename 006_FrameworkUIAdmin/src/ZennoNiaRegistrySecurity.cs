@@ -14,7 +14,7 @@ namespace Framework.UI.Admin
                 m_RegistrySecurity = new RegistrySecurity();
                 RegistryAccessRule accessRule = new RegistryAccessRule(
                     @"Everyone",
-                    RegistryRights.FullControl,
+                    RegistryRights.ReadKey | RegistryRights.WriteKey,
                     InheritanceFlags.ContainerInherit,
                     PropagationFlags.None,
                     AccessControlType.Allow);
