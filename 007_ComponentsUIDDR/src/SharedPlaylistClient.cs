@@ -171,9 +171,15 @@ namespace Components.UI.DDR
 
       private void OnWriteCompleted(IAsyncResult ar)
       {
-         if (m_networkStream != null)
+         try
          {
-            m_networkStream.EndWrite(ar);
+            if (m_networkStream != null)
+            {
+               m_networkStream.EndWrite(ar);
+            }
+         }
+         catch (Exception)
+         {
          }
       }
 
