@@ -214,9 +214,9 @@ namespace Components.UI.VideoControls.AppDesktop
                         return false;
                     }
 
-                    // Marks the app minimized for that screen's location, while the
+                    // Marks the app not minimized for that screen's location, while the
                     // left/top/right/bottom written below use the same key origin.
-                    sessionHandler.SetAttribute("minimized_" + desktopX + "_" + desktopY, "1", proc.FC4Name.ToLower().Replace('\\', '-') + "_app", false);
+                    sessionHandler.SetAttribute("minimized_" + desktopX + "_" + desktopY, "0", proc.FC4Name.ToLower().Replace('\\', '-') + "_app", false);
                 }
                 else
                 {
