@@ -797,21 +797,23 @@ namespace Components.UI.VideoControls.AppDesktop
 
         private void WaitForPipeConnectionCallBack(IAsyncResult iar)
         {
-            // KillPipeServer nulls the field when the server is closed, and this check stops the
-            // callback from touching it afterwards.
-            if(_pipeServer == null)
+            // The callback works on the server it was started for, which is passed as the state.
+            // A server that KillPipeServer has closed makes EndWaitForConnection throw, and the
+            // catch below ends the callback.
+            var pipeServer = iar.AsyncState as NamedPipeServerStream;
+            if(pipeServer == null)
             {
                 return;
             }
 
             // The callback reads messages until the client disconnects or the stream ends. Each
             // message is expected to be an XML element.
-            _pipeServer.EndWaitForConnection(iar);
             try
             {
-                using (var sr = new StreamReader(_pipeServer))
+                pipeServer.EndWaitForConnection(iar);
+                using (var sr = new StreamReader(pipeServer))
                 {
-                    while (this._pipeServer.IsConnected)
+                    while (pipeServer.IsConnected)
                     {
                         var str = sr.ReadLine();
                         if (str == null)
@@ -1568,15 +1570,15 @@ namespace Components.UI.VideoControls.AppDesktop
                     ExePath = ExePath.Replace("%AppData%", Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData));
                 }
 
-                // The test ignores case, but Replace matches only the exact lowercase token.
+                // Both the test and the replacement ignore case.
                 if (ExePath.ToLower().Contains("%programfiles%"))
                 {
-                    ExePath = ExePath.Replace("%programfiles%", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles));
+                    ExePath = Regex.Replace(ExePath, Regex.Escape("%programfiles%"), m => Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), RegexOptions.IgnoreCase);
                 }
 
                 if (ExePath.ToLower().Contains("%programfiles(x86)%"))
                 {
-                    ExePath = ExePath.Replace("%programfiles(x86)%", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86));
+                    ExePath = Regex.Replace(ExePath, Regex.Escape("%programfiles(x86)%"), m => Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), RegexOptions.IgnoreCase);
                 }
 
                 if (ExePath.Contains("[MAX_NUM]"))
@@ -1840,12 +1842,15 @@ namespace Components.UI.VideoControls.AppDesktop
                         NATIVE_UTIL.GetWindowRect(runningProc.TargetWindow, out var rect);
                         // The pre-maximize rectangle is kept per handle so Restore can put the
                         // window back. A repeated maximize replaces the saved rectangle.
-                        if (this.positions.ContainsKey(runningProc.TargetWindow))
+                        lock (this.positions)
                         {
-                            this.positions.Remove(runningProc.TargetWindow);
-                        }
+                            if (this.positions.ContainsKey(runningProc.TargetWindow))
+                            {
+                                this.positions.Remove(runningProc.TargetWindow);
+                            }
 
-                        this.positions.Add(runningProc.TargetWindow, rect);
+                            this.positions.Add(runningProc.TargetWindow, rect);
+                        }
 
                         NATIVE_UTIL.ShowWindow(runningProc.TargetWindow, ShowWindowCommands.Maximized);
                         NATIVE_UTIL.SetWindowPos(runningProc.TargetWindow, NATIVE_UTIL.HWND_NOTOPMOST, 0, 0, 0, 0, (uint)(NATIVE_UTIL.SetWindowPosFlags.SWP_NOMOVE | NATIVE_UTIL.SetWindowPosFlags.SWP_NOSIZE));
@@ -1879,12 +1884,15 @@ namespace Components.UI.VideoControls.AppDesktop
                         var height = (display.GetCurrentBoundsIgnoreDiscrepancy.Height * dpi) - (35 * dpi);
 
                         NATIVE_UTIL.GetWindowRect(runningProc.TargetWindow, out var rect);
-                        if (this.positions.ContainsKey(runningProc.TargetWindow))
+                        lock (this.positions)
                         {
-                            this.positions.Remove(runningProc.TargetWindow);
-                        }
+                            if (this.positions.ContainsKey(runningProc.TargetWindow))
+                            {
+                                this.positions.Remove(runningProc.TargetWindow);
+                            }
 
-                        this.positions.Add(runningProc.TargetWindow, rect);
+                            this.positions.Add(runningProc.TargetWindow, rect);
+                        }
 
                         NATIVE_UTIL.SetWindowPos(runningProc.TargetWindow, IntPtr.Zero, (int)left, top, (int)width, (int)height, 0);
                     }
@@ -1902,22 +1910,25 @@ namespace Components.UI.VideoControls.AppDesktop
                     var runningProc = this.GetRunningProcess();
                     if (runningProc != null && runningProc.TargetWindow != IntPtr.Zero)
                     {
-                        if (this.positions.ContainsKey(runningProc.TargetWindow))
+                        lock (this.positions)
                         {
-                            var lStyle = NATIVE_UTIL.GetWindowLong(runningProc.TargetWindow, NATIVE_UTIL.GWL_STYLE);
-                            // A window that is truly maximized is just restored to normal, and its
-                            // saved rectangle is kept for later.
-                            if ((lStyle & NATIVE_UTIL.WS_MAXIMIZE) == NATIVE_UTIL.WS_MAXIMIZE)
+                            if (this.positions.ContainsKey(runningProc.TargetWindow))
                             {
-                                NATIVE_UTIL.ShowWindow(runningProc.TargetWindow, ShowWindowCommands.Normal);
-                                return;
-                            }
+                                var lStyle = NATIVE_UTIL.GetWindowLong(runningProc.TargetWindow, NATIVE_UTIL.GWL_STYLE);
+                                // A window that is truly maximized is just restored to normal, and its
+                                // saved rectangle is kept for later.
+                                if ((lStyle & NATIVE_UTIL.WS_MAXIMIZE) == NATIVE_UTIL.WS_MAXIMIZE)
+                                {
+                                    NATIVE_UTIL.ShowWindow(runningProc.TargetWindow, ShowWindowCommands.Normal);
+                                    return;
+                                }
 
-                            var rect = this.positions[runningProc.TargetWindow];
-                            var width = Math.Abs(rect.RIGHT - rect.LEFT);
-                            var height = Math.Abs(rect.BOTTOM - rect.TOP);
-                            NATIVE_UTIL.SetWindowPos(runningProc.TargetWindow, IntPtr.Zero, rect.LEFT, rect.TOP, width, height, 0);
-                            this.positions.Remove(runningProc.TargetWindow);
+                                var rect = this.positions[runningProc.TargetWindow];
+                                var width = Math.Abs(rect.RIGHT - rect.LEFT);
+                                var height = Math.Abs(rect.BOTTOM - rect.TOP);
+                                NATIVE_UTIL.SetWindowPos(runningProc.TargetWindow, IntPtr.Zero, rect.LEFT, rect.TOP, width, height, 0);
+                                this.positions.Remove(runningProc.TargetWindow);
+                            }
                         }
                     }
                 });
@@ -3459,12 +3470,18 @@ namespace Components.UI.VideoControls.AppDesktop
                 var proc = nameArray[i];
 
                 // With no title configured, the first process whose name matches wins and its main
-                // window becomes the target. Later names in the list are never tried because this
-                // returns inside the loop.
+                // window becomes the target. Later names in the list are tried only when no
+                // earlier name matches.
                 if (string.IsNullOrEmpty(winName))
                 {
-                    return this.m_Procs.Where(clsProcess => clsProcess.ProcessName.Equals(proc)).Select(clsProcess => new RunningProcess(clsProcess, clsProcess.MainWindowHandle))
+                    var found = this.m_Procs.Where(clsProcess => clsProcess.ProcessName.Equals(proc)).Select(clsProcess => new RunningProcess(clsProcess, clsProcess.MainWindowHandle))
                         .FirstOrDefault();
+                    if (found != null)
+                    {
+                        return found;
+                    }
+
+                    continue;
                 }
 
                 var winNameArray = winName.Split('\\');
