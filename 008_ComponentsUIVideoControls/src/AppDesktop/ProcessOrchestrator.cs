@@ -207,6 +207,7 @@ namespace Components.UI.VideoControls.AppDesktop
                     }
 
                     List<AppModel> tempModels = new List<AppModel>();
+                    List<AppModel> serializedModels = new List<AppModel>();
                     IEnumerable<AppGroup> appCollection = appcol.AppGroups //Only process appcol where category is enabled
                         .Where(x => string.IsNullOrEmpty(x.Category) ? defaultIsEnabled : featureSet?.Contains(x.Category) == true);
 
@@ -263,13 +264,16 @@ namespace Components.UI.VideoControls.AppDesktop
 
                         foreach (var tp in tempModels)
                         {
-                            m_appDesktopAppModels.Add(new KeyValuePair<string, AppModel>(tp.Name, tp));
+                            if (onlySerialize)
+                                serializedModels.Add(tp);
+                            else
+                                m_appDesktopAppModels.Add(new KeyValuePair<string, AppModel>(tp.Name, tp));
                         }
                     }
 
                     if (onlySerialize)
                     {
-                        return m_appDesktopAppModels.Select(x => x.Value).ToList();
+                        return serializedModels;
                     }
 
                     bool isWebView2Installed = false;
@@ -485,7 +489,7 @@ namespace Components.UI.VideoControls.AppDesktop
             string ip = "127.0.0.1";
             try
             {
-                using (var zennoNiaKey = Registry.LocalMachine.OpenSubKey(VERSION_REGISTRY_PATH, RegistryKeyPermissionCheck.ReadWriteSubTree))
+                using (var zennoNiaKey = Registry.LocalMachine.OpenSubKey(VERSION_REGISTRY_PATH, RegistryKeyPermissionCheck.ReadSubTree))
                 {
                     if (zennoNiaKey == null)
                     {
