@@ -46,10 +46,15 @@ namespace Components.UI.VideoControls.AppDesktop
                 {
                     WindowManager._CheckCurrentAppFocus();
                 }
-
-                _watcher.Start();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                Debug.WriteLine(ex);
+            }
+            finally
+            {
+                try { _watcher.Start(); } catch (ObjectDisposedException) { }
+            }
         }
 
         public static void RegisterAppModel(AppModel appModel)
