@@ -77,9 +77,10 @@ namespace Components.UI.VideoControls.AppDesktop
             {
                 for (uint i = 0; i <= FLASH_COUNT; i++)
                 {
+                    uint step = i;
                     NetUtilities.BeginInvokeIfNecessary(() =>
                     {
-                        if (i % 2 == 0)
+                        if (step % 2 == 0)
                         {
                             _window.Show();
                         }
