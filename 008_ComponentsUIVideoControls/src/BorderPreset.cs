@@ -258,12 +258,16 @@ namespace Components.UI.VideoControls
 
                 // The callback runs on a thread-pool thread, so flag changes are marshalled
                 // through InvokeIfNecessary.
+                Timer timer = null;
                 System.Threading.TimerCallback timerCallback = delegate (object data)
                 {
                     if (this.FindStream(value))
                     {
-                        this._isLoadingTimer.Dispose();
-                        this._isLoadingTimer = null;
+                        if (Interlocked.CompareExchange(ref this._isLoadingTimer, null, timer) != timer)
+                        {
+                            return;
+                        }
+                        timer.Dispose();
                         NetUtilities.InvokeIfNecessary(() => this.IsLoading = false);
                         return;
                     }
@@ -272,8 +276,11 @@ namespace Components.UI.VideoControls
                     // the preset is marked as an error.
                     if (++loadTry > 15)
                     {
-                        this._isLoadingTimer.Dispose();
-                        this._isLoadingTimer = null;
+                        if (Interlocked.CompareExchange(ref this._isLoadingTimer, null, timer) != timer)
+                        {
+                            return;
+                        }
+                        timer.Dispose();
                         NetUtilities.InvokeIfNecessary(() =>
                         {
                             this.IsLoading = false;
@@ -283,11 +290,19 @@ namespace Components.UI.VideoControls
                     }
 
                     // poll again until the stream is found or the tries run out.
-                    this._isLoadingTimer.Change(1000, Timeout.Infinite);
+                    try
+                    {
+                        timer.Change(1000, Timeout.Infinite);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
                 };
 
                 // A one-shot timer is re-armed by each callback, so polls never overlap.
-                this._isLoadingTimer = new Timer(timerCallback, null, 1000, Timeout.Infinite);
+                timer = new Timer(timerCallback, null, Timeout.Infinite, Timeout.Infinite);
+                this._isLoadingTimer = timer;
+                timer.Change(1000, Timeout.Infinite);
             }
         }
 
