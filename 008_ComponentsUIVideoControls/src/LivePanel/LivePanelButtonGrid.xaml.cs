@@ -394,6 +394,12 @@ namespace Components.UI.VideoControls.LivePanel
                         }
                     }
                 }
+                else
+                {
+                    _ltb = _listOfLivePanelToggleButton.ElementAt(ii);
+                    Grid.SetColumnSpan(_ltb, 1);
+                    Grid.SetRowSpan(_ltb, 1);
+                }
             }
         }
 
@@ -617,6 +623,10 @@ namespace Components.UI.VideoControls.LivePanel
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            if (!s_ActiveCollection.Contains(this))
+            {
+                s_ActiveCollection.Add(this);
+            }
         }
 
 
