@@ -25,7 +25,7 @@ namespace Tests
 
                 macros.SelectedOnEvent = "[none]";
                 Assert.False(macros.TriggerOnEvent());
-                Assert.Equal(on.ToString(), macros.SelectedOnEvent);
+                Assert.Equal("[none]", macros.SelectedOnEvent);
                 macros.RestoreDefaults();
                 Assert.False(macros.TriggerOffEvent());
                 Assert.Equal(2, run.Count);

@@ -22,8 +22,8 @@ namespace Components.UI.VideoControls.LivePanel
             get => _selectedOnEvent;
             set
             {
-                // "[none]" or an empty value clears the trigger ID to Guid.Empty but leaves the
-                // stored string unchanged, so the getter can still return the earlier selection.
+                // "[none]" or an empty value clears the trigger ID to Guid.Empty and stores that
+                // value, so the getter no longer returns the earlier selection.
                 string _noneOption = "[none]";
                 if(!string.IsNullOrEmpty(value) && value != _noneOption)
                 {
@@ -36,6 +36,8 @@ namespace Components.UI.VideoControls.LivePanel
                 else
                 {
                     m_OnEventTrigger.ID = Guid.Empty;
+
+                    _selectedOnEvent = value;
                 }
             }
         }
@@ -57,6 +59,8 @@ namespace Components.UI.VideoControls.LivePanel
                 else
                 {
                     m_OffEventTrigger.ID = Guid.Empty;
+
+                    _selectedOffEvent = value;
                 }
             }
         }
