@@ -222,7 +222,7 @@ namespace Components.UI.VideoControls
         private void ResetUnapprovedListChecked(object sender, EventArgs e)
         {
             // Writes under HKEY_LOCAL_MACHINE, which needs write access to that hive. When the key
-            // is missing, it is created with a full-control rule for Everyone and then reopened
+            // is missing, it is created with a read and write rule for Everyone and then reopened
             // for writing.
             var key = Registry.LocalMachine;
             key = key.OpenSubKey(@"Software\ZennoNia\Version", true);
@@ -230,7 +230,7 @@ namespace Components.UI.VideoControls
             {
                 key = Registry.LocalMachine;
                 var registrySecurity = new RegistrySecurity();
-                var rule = new RegistryAccessRule("Everyone", RegistryRights.FullControl, InheritanceFlags.ContainerInherit, PropagationFlags.None, AccessControlType.Allow);
+                var rule = new RegistryAccessRule("Everyone", RegistryRights.ReadKey | RegistryRights.WriteKey, InheritanceFlags.ContainerInherit, PropagationFlags.None, AccessControlType.Allow);
                 registrySecurity.AddAccessRule(rule);
                 key.CreateSubKey(@"Software\ZennoNia\Version", RegistryKeyPermissionCheck.ReadWriteSubTree, registrySecurity);
                 key = key.OpenSubKey(@"Software\ZennoNia\Version", true);
