@@ -172,26 +172,25 @@ namespace Components.UI.VideoControls
                         width = content.ActualWidth;
                     }
 
-                    // The minimum checks use the declared Width and Height, not the ActualWidth
-                    // and ActualHeight fallback used above, so with NaN sizes these conditions are
-                    // false and those edges do not move.
-                    if (isBottom && content.Height + e.VerticalChange > minHeight)
+                    // The minimum checks use the sizes above, including the ActualWidth and
+                    // ActualHeight fallback when the declared sizes are NaN.
+                    if (isBottom && height + e.VerticalChange > minHeight)
                     {
                         height += e.VerticalChange;
                     }
 
-                    if (isRight && content.Width + e.HorizontalChange > minWidth)
+                    if (isRight && width + e.HorizontalChange > minWidth)
                     {
                         width += e.HorizontalChange;
                     }
 
-                    if (isTop && content.Height - e.VerticalChange > minHeight)
+                    if (isTop && height - e.VerticalChange > minHeight)
                     {
                         newTop += e.VerticalChange;
                         height -= e.VerticalChange;
                     }
 
-                    if (isLeft && content.Width - e.HorizontalChange > minWidth)
+                    if (isLeft && width - e.HorizontalChange > minWidth)
                     {
                         newLeft += e.HorizontalChange;
                         width -= e.HorizontalChange;
@@ -278,11 +277,10 @@ namespace Components.UI.VideoControls
                 // The popup is found by walking the logical tree and is cached after the first
                 // success. A failed search leaves the cache null, so it is tried again on the next
                 // call.
-                do
+                while (!(parent is Popup) && parent != null)
                 {
                     parent = LogicalTreeHelper.GetParent(parent);
                 }
-                while (!(parent is Popup) && parent != null);
                 this.m_Popup = parent as Popup;
             }
 
