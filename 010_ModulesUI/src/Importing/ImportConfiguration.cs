@@ -805,6 +805,7 @@ namespace Modules.UI.Importing
                     else if (indexOfMove != index)
                         _ImportItemCollection.Move(index, indexOfMove); // "Two,Three" above "One", have to move "Three" with "indexOfMove"( i.e. "One") first, then we can move "Two" "indexOfMove + 1" ("One")
                 }
+                indexOfMove = _ImportItemCollection.IndexOf(cItem) - 1;
             });
 
             SaveContent();
@@ -812,8 +813,8 @@ namespace Modules.UI.Importing
 
         public static void MoveCollectionBelowItem(IEnumerable<Importing.ViewModels.ImportItem> collection, Importing.ViewModels.ImportItem item)
         {
-            // The items are inserted in forward order just below the target, each one pushing the
-            // target's neighbours down.
+            // The items are inserted in forward order, the first just below the target and each
+            // later one just below the item placed before it.
             var indexOfMove = _ImportItemCollection.IndexOf(item);
 
             // We iterate in forward to ensure the move is in the same order as the collection, must move first item first
@@ -826,6 +827,7 @@ namespace Modules.UI.Importing
                     _ImportItemCollection.Move(index, indexOfMove); // "Two,Three" below "One", have to move "Two" "indexOfMove + 1" ("One") first, then we can move "Three" "indexOfMove" ("One" since "One" moved by "Two"
                 else
                     break;
+                indexOfMove = _ImportItemCollection.IndexOf(cItem);
             }
 
             SaveContent();
@@ -1219,7 +1221,7 @@ namespace Modules.UI.Importing
             {
                 // Queued items are skipped as well, so this loop does not pick up an item that a
                 // parallel task still owns.
-                processItem = _ImportItemCollection.Where((item) => item.State != Components.UI.Services.Interfaces.Entities.ImportProcessingState.Complete
+                processItem = g_Dispatcher.Invoke(() => _ImportItemCollection.ToList()).Where((item) => item.State != Components.UI.Services.Interfaces.Entities.ImportProcessingState.Complete
                 && item.State != Components.UI.Services.Interfaces.Entities.ImportProcessingState.Failed
                 && item.State != Components.UI.Services.Interfaces.Entities.ImportProcessingState.Queued).FirstOrDefault();
 
@@ -1247,6 +1249,7 @@ namespace Modules.UI.Importing
 
                             // Perform the file copy
                             int AdditionalItemCount = item.AdditionalFiles.Count;
+                            var mainExportName = Path.GetFileName(exportLocation);
                             PerformFileCopy(item.FileLocation, exportLocation, item, item.IsSHQ); // We want to track progress on copy
                             if (item.State != Components.UI.Services.Interfaces.Entities.ImportProcessingState.Failed)
                             {
@@ -1256,7 +1259,7 @@ namespace Modules.UI.Importing
                                     double FileProgress = 0;
                                     int CurrentIndex = item.AdditionalFiles.IndexOf(extFileLocation);
                                     // Obtain the correct import folder
-                                    exportLocation = Path.GetFullPath(String.Format("{0}{1}", GetImportDirectory(importType), Path.GetFileName(extFileLocation)));
+                                    exportLocation = Path.GetFullPath(String.Format("{0}{1}{2}", GetImportDirectory(importType), mainExportName, Path.GetFileName(extFileLocation).Substring(Path.GetFileName(item.FileLocation).Length)));
 
                                     PerformFileCopy(extFileLocation, exportLocation, progress =>
                                     {
@@ -1287,9 +1290,10 @@ namespace Modules.UI.Importing
                         {
                             // If our import fails at any copy operation, swallow the exception
                             // Important any failure to copy wont pop "Transcode failed!" messages to the user
+                            item.State = Components.UI.Services.Interfaces.Entities.ImportProcessingState.Failed;
                         }
                     }
-                    else if (item.ClipAsStill) // Clip as still
+                    else // Clip, or clip as still
                     {
                         // We need to force the extension to change to "mov", this should result
                         // in a transcode which defaults the file with an AlphaChannel, so
@@ -1321,7 +1325,7 @@ namespace Modules.UI.Importing
 
                     // Note - location could be different for BIN_HotStills, since we might want to insert completed
                     // stills into HotStills as well as the currently active bin
-                    if (isClip && AllowImportClipToLocations)
+                    if (item.State == Components.UI.Services.Interfaces.Entities.ImportProcessingState.Complete && isClip && AllowImportClipToLocations)
                     {
                         foreach (var bin in _AvailableClipBins)
                         {
@@ -1336,7 +1340,7 @@ namespace Modules.UI.Importing
                             }
                         }
                     }
-                    else if (AllowImportStillToLocations)
+                    else if (item.State == Components.UI.Services.Interfaces.Entities.ImportProcessingState.Complete && !isClip && AllowImportStillToLocations)
                     {
                         foreach (var bin in _AvailableStillBins)
                         {
@@ -1383,7 +1387,7 @@ namespace Modules.UI.Importing
                 var count = itemList.Count;
                 // This scan runs on the processing thread while the UI thread may change the
                 // collection. Items in Complete, Failed or Queued state are never picked up again.
-                foreach (var item in _ImportItemCollection)
+                foreach (var item in g_Dispatcher.Invoke(() => _ImportItemCollection.ToList()))
                 {
                     if (item.State == Components.UI.Services.Interfaces.Entities.ImportProcessingState.Complete ||
                      item.State == Components.UI.Services.Interfaces.Entities.ImportProcessingState.Failed ||
@@ -1443,6 +1447,7 @@ namespace Modules.UI.Importing
 
                                 // Perform the file copy
                                 int AdditionalItemCount = item.AdditionalFiles.Count;
+                                var mainExportName = Path.GetFileName(exportLocation);
                                 PerformFileCopy(item.FileLocation, exportLocation, item, item.IsSHQ); // We want to track progress on copy
                                 if (item.State != Components.UI.Services.Interfaces.Entities.ImportProcessingState.Failed)
                                     {
@@ -1452,7 +1457,7 @@ namespace Modules.UI.Importing
                                         double FileProgress = 0;
                                             int CurrentIndex = item.AdditionalFiles.IndexOf(extFileLocation);
                                         // Obtain the correct import folder
-                                        exportLocation = Path.GetFullPath(String.Format("{0}{1}", GetImportDirectory(importType), Path.GetFileName(extFileLocation)));
+                                        exportLocation = Path.GetFullPath(String.Format("{0}{1}{2}", GetImportDirectory(importType), mainExportName, Path.GetFileName(extFileLocation).Substring(Path.GetFileName(item.FileLocation).Length)));
 
                                             PerformFileCopy(extFileLocation, exportLocation, progress =>
                                             {
@@ -1477,6 +1482,7 @@ namespace Modules.UI.Importing
                                 {
                                 // If our import fails at any copy operation, swallow the exception
                                 // Important any failure to copy wont pop "Transcode failed!" messages to the user
+                                item.State = Components.UI.Services.Interfaces.Entities.ImportProcessingState.Failed;
                                 }
 
                                 // Check transcode/copy against auto import locations
