@@ -691,12 +691,15 @@ namespace Modules.UI.OutputConfig
                                    new XAttribute("enabled", IsEnabled)
                                    );
 
-            // A streaming row that is also a return-options row would add "gain" twice, and
+            // A streaming row that is also a return-options row writes "gain" only once, since
             // XElement throws on duplicate attribute names.
             if (StreamingIndex is int)
                 xml.Add(new XAttribute("gain", Gain), new XAttribute("agc", AGC));
             if (IsReturnOptions)
-                xml.Add(new XAttribute("gain", Gain));
+            {
+                if (!(StreamingIndex is int))
+                    xml.Add(new XAttribute("gain", Gain));
+            }
             else if (OutputConfigPanel.SupportsOutputAlpha)
                 xml.Add(new XAttribute("include_alpha", IncludeAlpha));
 
