@@ -28,7 +28,7 @@ namespace Modules.UI.OutputConfig
             else if (row.IsReturnOptions)
                 templateKey = "ReturnOptionsTemplate";
             // A null key, or a key with no resource, falls back to the standard row template.
-            var dataTemplate = element.TryFindResource(templateKey) as DataTemplate;
+            var dataTemplate = templateKey == null ? null : element.TryFindResource(templateKey) as DataTemplate;
             if (dataTemplate == null)
                 dataTemplate = element.TryFindResource("OutputConfigRowTemplate") as DataTemplate;
             return dataTemplate;
