@@ -54,6 +54,9 @@ namespace Modules.UI
                             // Only the first sorted delegate decides whether the strip is handled
                             // as a mix/out strip.
                             var IsMixOut = _stripe_mix_out_middle.Contains(FirstStripeDelegate);
+                            // Declared once per strip, so it is not reset between entries of
+                            // _source_middle.
+                            var skip_dsk = false;
                             if (IsMixOut)
                             {
                                 SetMixOutGeminiState(strip, StripeDelegates);
@@ -64,9 +67,6 @@ namespace Modules.UI
                                 // Row entries take the layer flag path. All other entries are
                                 // treated as DSK rows.
                                 var isRow = row_middle.EndsWith(_row);
-                                // Declared inside the loop, so it is reset for every entry of
-                                // _source_middle.
-                                var skip_dsk = false;
                                 if (isRow)
                                 {
                                     // This builder is cleared only at the end of each row pass, so
@@ -86,7 +86,10 @@ namespace Modules.UI
                                         else if (layerFlag is Int32)
                                             activeFlag = Convert.ToInt64(layerFlag);
                                         else
+                                        {
+                                            _sbLayerFlagShortCut.Clear();
                                             continue;
+                                        }
                                         // A zero flag means no layer is active. It is stored as 1
                                         // and this row is skipped, so the lights follow on a later
                                         // call that reads the new flag.
@@ -94,6 +97,7 @@ namespace Modules.UI
                                         {
                                             activeFlag = 1;
                                             m_shortKuts.SetState(layerFlagShortcut, activeFlag);
+                                            _sbLayerFlagShortCut.Clear();
                                             continue;
                                         }
                                         // This is a bitmask test: every bit of the row's index
@@ -149,7 +153,10 @@ namespace Modules.UI
                                         else if (stripeDesk is Int32)
                                             dskSelectedFlag = Convert.ToInt64(stripeDesk);
                                         else
+                                        {
+                                            _sbDskDelegateSelectShortCUt.Clear();
                                             continue;
+                                        }
 
                                         // Each DSK entry has its own bit. skip_dsk lets only the
                                         // first matching DSK entry set the bank lights in one pass
@@ -332,6 +339,7 @@ namespace Modules.UI
                                 List<String> Names = BankPerStripeKV.Value;
                                 if (Names.Count() == 0) continue;
                                 // keyIndex is used directly as a position in the bank's name list.
+                                if (keyIndex >= Names.Count) continue;
                                 var idx_source = Names.ElementAt(keyIndex);
                                 if (!string.IsNullOrEmpty(idx_source))
                                 {
@@ -502,7 +510,7 @@ namespace Modules.UI
                     };
                 var inputName = sourceIndex.ToString();
                 var col = ColumnList.GetColumnList().GetColumnByColumnIndex(sourceIndex);
-                var rowType = "main";
+                var rowType = args.ShortcutName == minicsKey + "_toprow" ? "virtualinputs_dskrow" : "main";
 
                 var surface = minicsKey;
                 // Nothing is lit when the index matches no column or the surface is not connected.

@@ -1,6 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using Components.UI.Services.Interfaces.Entities;
 using Components.UI.Shortcuts;
+using Components.UI.Switcher;
+using Components.UI.Switcher.Interfaces.Constants;
 using Modules.UI;
 using Xunit;
 
@@ -51,6 +55,32 @@ namespace Tests
             Assert.True(translator.FilterShortcut(new ShortcutEventArgs("strip2_delegate_flags", mix | output)).Handled);
             Assert.False(translator.FilterShortcut(new ShortcutEventArgs("strip2_delegate_flags", main)).Handled);
             Assert.False(translator.FilterShortcut(new ShortcutEventArgs("strip3_delegate_flags", mix)).Handled);
+        }
+
+        [Fact]
+        public void MiniSurfaceTopRowLightsTheSourcesKeyInItsOwnRow()
+        {
+            string lookup = Path.GetTempFileName();
+            File.WriteAllText(lookup, "<surface_lookup product=\"p\"><surface name=\"minics\"><row type=\"main\">cam1,cam2</row>"
+                + "<row type=\"virtualinputs_dskrow\">cam2,cam1</row></surface></surface_lookup>");
+            var columns = ColumnList.GetColumnList().Columns;
+            var cam1 = new Column("Cam1", 901, ColumnType.Input, new SourceCategory("inputs"));
+            columns.Add(cam1);
+            try
+            {
+                new ProductSurfaceDelegate(null).InitLookupDictionary(lookup);
+                var shortcuts = Shortcuts.GetShortcuts();
+                shortcuts.TriggerShortcut("surface_connected", "minics");
+                shortcuts.SetState("minics_toprow", 901);
+                Assert.Equal(1, shortcuts.GetState("minics_bank1_toprow"));
+                shortcuts.SetState("minics_a_row", 901);
+                Assert.Equal(0, shortcuts.GetState("minics_bank1_a_row"));
+            }
+            finally
+            {
+                columns.Remove(cam1);
+                File.Delete(lookup);
+            }
         }
 
         [Fact]
