@@ -217,7 +217,8 @@ namespace Modules.UI
                                 if ("hardware_input".Equals((string)netoutElem.Attribute("type"),
                                                                 StringComparison.OrdinalIgnoreCase))
                                 {
-                                    m_par.NetoutHwInputs.Add(output);
+                                    if (!m_par.NetoutHwInputs.Contains(output))
+                                        m_par.NetoutHwInputs.Add(output);
                                     output.IsEnabled = false;
                                 }
                                 else
@@ -228,18 +229,21 @@ namespace Modules.UI
                                 if ("output_clone".Equals((string)netoutElem.Attribute("type"),
                                                                 StringComparison.OrdinalIgnoreCase))
                                 {
-                                    m_par.NetoutOutputClones.Add(output);
+                                    if (!m_par.NetoutOutputClones.Contains(output))
+                                        m_par.NetoutOutputClones.Add(output);
                                 }
                                 //else if desktop app does contain ddr and buffer inputs "ddr" and "buffer"
                                 if ("ddr".Equals((string)netoutElem.Attribute("type"),
                                                     StringComparison.OrdinalIgnoreCase))
                                 {
-                                    m_par.NetoutDdrInputs.Add(output);
+                                    if (!m_par.NetoutDdrInputs.Contains(output))
+                                        m_par.NetoutDdrInputs.Add(output);
                                 }
                                 if ("buffer".Equals((string)netoutElem.Attribute("type"),
                                                     StringComparison.OrdinalIgnoreCase))
                                 {
-                                    m_par.NetoutBfrInputs.Add(output);
+                                    if (!m_par.NetoutBfrInputs.Contains(output))
+                                        m_par.NetoutBfrInputs.Add(output);
                                 }
 
                                 ++netoutIdx;
@@ -266,12 +270,14 @@ namespace Modules.UI
                                 if ("hardware_input".Equals((string)netoutElem.Attribute("type"),
                                                                 StringComparison.OrdinalIgnoreCase))
                                 {
-                                    m_par.RecorderHwInputs.Add(recorder);
+                                    if (!m_par.RecorderHwInputs.Contains(recorder))
+                                        m_par.RecorderHwInputs.Add(recorder);
                                 }
                                 if ("output_clone".Equals((string)netoutElem.Attribute("type"),
                                                                 StringComparison.OrdinalIgnoreCase))
                                 {
-                                    m_par.RecorderOutputClones.Add(recorder);
+                                    if (!m_par.RecorderOutputClones.Contains(recorder))
+                                        m_par.RecorderOutputClones.Add(recorder);
                                 }
                                 ++netoutIdx;
                             }
