@@ -834,7 +834,7 @@ namespace Modules.UI
                   continue;
                }
 
-               Viewbox icon = GetIcon(obj as ControlTemplate);
+               Viewbox icon = GetIcon(obj as ControlTemplate) ?? new Viewbox();
                var presetName = Framework.UI.Localization.LocalizedString.DoesStringResourceExist(key) ? Framework.UI.Localization.LocalizedString.GetStringResource(key) : key;
                presetItem.Header = AppendStringToIcon(presetName, icon, icon.Width < MaxWorkspaceIconWidth ? Orientation.Horizontal : Orientation.Vertical, icon.Width < MaxWorkspaceIconWidth);
                presetItem.Tag = key;
@@ -896,7 +896,7 @@ namespace Modules.UI
       void OnAppDesktopMenuItemChecked(object sender, RoutedEventArgs e)
       {
          MenuItem mi = sender as MenuItem;
-         if (mi == null || m_AppDesktopResourceDictionary == null)
+         if (mi == null || m_AppDesktopResourceDictionary == null || !(mi.Tag is string))
             return;
          // A check triggered by a user sends the selection out to macros. Checks triggered by
          // shortcuts clear the flag first so they are not echoed back.
@@ -992,11 +992,11 @@ namespace Modules.UI
          }
 
          // Saved indexes beyond the current slot count fall back to slot 0.
-         if (savedMenuItemIndex >= InterfaceSlots.Count)
+         if (savedMenuItemIndex >= m_slots.Count)
             savedMenuItemIndex = 0;
 
          m_slots[savedMenuItemIndex].IsChecked = true;
-         if (isDesktop && ShowAppDesktop && m_winVersionCheckForAppDesk)
+         if (isDesktop && ShowAppDesktop && m_winVersionCheckForAppDesk && m_AppDesktopMenuItem != null)
          {
             m_AppDesktopMenuItem.IsChecked = true;
          }
