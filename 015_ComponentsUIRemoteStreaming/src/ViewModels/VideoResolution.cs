@@ -82,7 +82,7 @@ namespace Components.UI.RemoteStreaming.ViewModels
 
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      unchecked { return (this.Width * 397) ^ this.Height; }
     }
 
     /// <summary>
