@@ -154,7 +154,7 @@ namespace Modules.UI
         public static bool AllowAll4KOutputs = Versions.CLR.Access.Setting("/features/allow_all_4k_outputs").Equals("true", StringComparison.OrdinalIgnoreCase);
 
         public static bool IsSwitcherHD = SwitcherProperties.YRes > 576;
-        public static string NewtworkAddress = string.Concat("http://", Framework.UI.NetworkUtilities.GetComputerName(), ":49480/TCXD.mpg");
+        public static string NetworkAddress = string.Concat("http://", Framework.UI.NetworkUtilities.GetComputerName(), ":49480/TCXD.mpg");
         
         public static readonly string INPUT_MENU_HEADER = Strings.Inputs;
         public static readonly string MEDIA_MENU_HEADER = Strings.OutputConfigPanel_MediaPlayers;
@@ -210,14 +210,14 @@ namespace Modules.UI
 
         private IEnumerable<ConnectionFormat> _formats;
         private IEnumerable<string> _signalTypes;
-        private int[] _followSourceIndecies;
+        private int[] _followSourceIndices;
 
         private DispatcherTimer _vutimer;
 
         private IConfiguresAudioOutputs _audioOutputMgr = null;
 
         private bool _switcherLoaded;
-        private static Dictionary<int, XElement> _bachConfigRows;
+        private static Dictionary<int, XElement> _batchConfigRows;
 
         private IsoMonitorLayout _caseDisplayIso = null;
         public IsoMonitorLayout CaseDisplayIso
@@ -771,13 +771,13 @@ namespace Modules.UI
             // Each independent output gets a "Follow N" source. Its list position is kept so rows
             // can recognize follow selections. The display name is bound to the output's current
             // name.
-            _followSourceIndecies = new int[NumberOfNetworkOutputs];
+            _followSourceIndices = new int[NumberOfNetworkOutputs];
             var defaultNames = new[] { Strings.OutputConfigPanel_Follow1, Strings.OutputConfigPanel_Follow2, Strings.OutputConfigPanel_Follow3, Strings.OutputConfigPanel_Follow4 };
-            for (var i = 0; i < _followSourceIndecies.Length; ++i)
+            for (var i = 0; i < _followSourceIndices.Length; ++i)
             {
                 if (Constants.IsOutputIndependent(i))
                 {
-                    _followSourceIndecies[i] = m_sourceList.Count;
+                    _followSourceIndices[i] = m_sourceList.Count;
                     OutputList.Instance.GrowToIndex(i);
                     var source = new Source((Bus)null, defaultNames.Length > i ? defaultNames[i] : "Follow " + (1 + i));
                     source.OutputIndex = i;
@@ -822,7 +822,7 @@ namespace Modules.UI
                 return m_sourceList.FirstOrDefault(x => x.Column != null && String.Compare(x.Column.Id, colorSource.AvailableNamedInput, true) == 0);
             }
 
-            var followSources = row.FollowSourceIndecies.Select(i => row.SourcesList[i]).ToList();
+            var followSources = row.FollowSourceIndices.Select(i => row.SourcesList[i]).ToList();
 
             // A row whose selected source is one of the "Follow N" entries takes its source from
             // the N-th switcher output row. followOutput is set to N even when referToFollowing is
@@ -865,9 +865,9 @@ namespace Modules.UI
         private static bool BeginConfigOutputBatch()
         {
             lock (_batchConfigLock)
-                if (_bachConfigRows == null)
+                if (_batchConfigRows == null)
                 {
-                    _bachConfigRows = new Dictionary<int, XElement>();
+                    _batchConfigRows = new Dictionary<int, XElement>();
                     return false;
                 }
                 else
@@ -881,11 +881,11 @@ namespace Modules.UI
         {
             XElement[] items = null;
             lock (_batchConfigLock)
-                if (_bachConfigRows != null)
+                if (_batchConfigRows != null)
                 {
-                    if (_bachConfigRows.Count > 0) items = _bachConfigRows.Values.ToArray();
-                    _bachConfigRows.Clear();
-                    _bachConfigRows = null;
+                    if (_batchConfigRows.Count > 0) items = _batchConfigRows.Values.ToArray();
+                    _batchConfigRows.Clear();
+                    _batchConfigRows = null;
                 }
             if (items == null) return;
             SendXML(items);
@@ -1035,7 +1035,7 @@ namespace Modules.UI
                         // early for disabled rows. Add throws if the same output number is already
                         // queued in this batch.
                         lock (_batchConfigLock)
-                            _bachConfigRows.Add(hideRow.OutputIndex.Value, new XElement(
+                            _batchConfigRows.Add(hideRow.OutputIndex.Value, new XElement(
                                 "output",
                                     new XAttribute("output_number", hideRow.OutputIndex.Value),
                                     new XAttribute("source", "disabled")));
@@ -1113,7 +1113,7 @@ namespace Modules.UI
             {
                 if (set_xelement != null) set_xelement.Invoke(profileNode);
                 // Inside a batch, only the last element queued per output number is kept and sent.
-                if (_bachConfigRows != null) _bachConfigRows[index] = profileNode;
+                if (_batchConfigRows != null) _batchConfigRows[index] = profileNode;
                 else
                 {
                     SendXML(profileNode);
@@ -1634,10 +1634,10 @@ namespace Modules.UI
                     x => x.First());
             _signalTypes = groupByResolution.GroupBy(x => x.m_signal_type).Select(x => x.Key).ToArray();
 
-            var rowIndicies = Enumerable.Range(0, NumberOfNetworkOutputs);
+            var rowIndices = Enumerable.Range(0, NumberOfNetworkOutputs);
             int rowIndex = 0;
             var rowsToStuff = new List<Modules.UI.OutputConfig.OutputConfigRow>(
-                rowIndicies.Select(
+                rowIndices.Select(
                 index =>
                 {
                     // The last NumberOfHdmiOutputs network outputs are HDMI. For example, with 6
@@ -1653,7 +1653,7 @@ namespace Modules.UI
                     return new Modules.UI.OutputConfig.OutputConfigRow(
                         rowIndex++,
                         m_sourceList,
-                        _followSourceIndecies,
+                        _followSourceIndices,
                         _formats,
                         _signalTypes,
                         AudioOutputMgr,
@@ -1678,7 +1678,7 @@ namespace Modules.UI
                 // Rows, so Rows indices skip separators.
                 rowsToStuff.Add(Modules.UI.OutputConfig.OutputConfigRow.Empty);
                 var recordRow = new Modules.UI.OutputConfig.OutputConfigRow(
-                    rowIndex++, m_sourceList, _followSourceIndecies, _formats, _signalTypes,
+                    rowIndex++, m_sourceList, _followSourceIndices, _formats, _signalTypes,
                     AudioOutputMgr, null, false,
                     null, null, null, null, false, false)
                 {
@@ -1716,7 +1716,7 @@ namespace Modules.UI
             {
                 rowsToStuff.Add(Modules.UI.OutputConfig.OutputConfigRow.Empty);
                 rowsToStuff.AddRange(Enumerable.Range(0, NumberOfCaseDisplays).Select(
-                    index => new Modules.UI.OutputConfig.OutputConfigRow(rowIndex++, m_sourceList, _followSourceIndecies, _formats, _signalTypes,
+                    index => new Modules.UI.OutputConfig.OutputConfigRow(rowIndex++, m_sourceList, _followSourceIndices, _formats, _signalTypes,
                         AudioOutputMgr, null, false,
                         null, null, null, null, false, false)
                     {
@@ -1732,7 +1732,7 @@ namespace Modules.UI
             {
                 rowsToStuff.Add(Modules.UI.OutputConfig.OutputConfigRow.Empty);
                 var recordRow = new Modules.UI.OutputConfig.OutputConfigRow(
-                    rowIndex++, m_sourceList, _followSourceIndecies, _formats, _signalTypes,
+                    rowIndex++, m_sourceList, _followSourceIndices, _formats, _signalTypes,
                     AudioOutputMgr, null, false,
                     null, null, null, null, true, true)
                 {

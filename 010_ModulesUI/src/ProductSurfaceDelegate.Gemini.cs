@@ -48,13 +48,11 @@ namespace Modules.UI
             //GEMINI CONSOLE          
             if (e.ShortcutName.StartsWith(_gemini))
             {
-                bool idBanksShourtcutExecuted = false;
+                bool idBanksShortcutExecuted = false;
 
                 //new rule: SET MAX of 3, since Gemini no longer supports 4 preset bank per strip.
 
                 StringBuilder _sb = new StringBuilder().Append(split.ElementAt(2));
-
-                string[] iAmStupid_s = _sb.ToString().Split('_');
 
                 GeminiSurfaceBankPerStripe gs_ = new GeminiSurfaceBankPerStripe();
                 
@@ -76,20 +74,20 @@ namespace Modules.UI
                         {
                             string vName = idlist[val.Value];
                             if (replayDur) { 
-                                m_shortKuts.TriggerShortcut(shortCut, "name:" + vName + "|replay:false|dur_factor:2");
+                                m_shortcuts.TriggerShortcut(shortCut, "name:" + vName + "|replay:false|dur_factor:2");
                             }
                             else {
-                                m_shortKuts.TriggerShortcut(shortCut, "name:" + vName + "|replay:false");
+                                m_shortcuts.TriggerShortcut(shortCut, "name:" + vName + "|replay:false");
                             }
 
-                            idBanksShourtcutExecuted = true;
+                            idBanksShortcutExecuted = true;
                             // Leaves only the surface loop, so the flag below is needed to stop
                             // the bank loop too.
                             break;
                         }
                     }
 
-                    if (idBanksShourtcutExecuted)
+                    if (idBanksShortcutExecuted)
                     {
                         break;
                     }
@@ -131,11 +129,11 @@ namespace Modules.UI
                             {
                                 if (replayDur)
                                 {
-                                    m_shortKuts.TriggerShortcut(shortCut, "name:" + vName.ToUpper() + "|replay:false|dur_factor:2");
+                                    m_shortcuts.TriggerShortcut(shortCut, "name:" + vName.ToUpper() + "|replay:false|dur_factor:2");
                                 }
                                 else
                                 {
-                                    m_shortKuts.TriggerShortcut(shortCut, "name:" + vName.ToUpper() + "|replay:false");
+                                    m_shortcuts.TriggerShortcut(shortCut, "name:" + vName.ToUpper() + "|replay:false");
                                 }
                             }
                         }
@@ -152,8 +150,8 @@ namespace Modules.UI
         {
             if (e.Value is int iGroup) {                                   
                    string newShortcut = e.ShortcutName.Replace("tcs_", "");
-                   m_shortKuts.TriggerShortcut(newShortcut, e.Value);
-                   m_shortKuts.TriggerShortcut("tcs_joystick_delegate_popup", true);            
+                   m_shortcuts.TriggerShortcut(newShortcut, e.Value);
+                   m_shortcuts.TriggerShortcut("tcs_joystick_delegate_popup", true);            
             }
         }
 
@@ -173,27 +171,27 @@ namespace Modules.UI
                 long VI_ROW_B = Convert.ToInt64(Math.Pow(2, JoystickDelegate.JoystickOptions.ToList().IndexOf(JoystickDelegate.VI_ROW_B_PREFIX)));
 
                 //safety check
-                if (m_shortKuts.GetState(@"virtualinputs_delegate") is string _s_tmp)
+                if (m_shortcuts.GetState(@"virtualinputs_delegate") is string _s_tmp)
                 { 
                         if(iJFlags == Virtual_ZOOM)
                         {               
-                            m_shortKuts.SetState(@"tcs_joystick_delegate_flags", Virtual_ZOOM);
+                            m_shortcuts.SetState(@"tcs_joystick_delegate_flags", Virtual_ZOOM);
                         }
                         else if (iJFlags == MAIN_DSK1 || iJFlags == VI_DSK1)
                         {
-                            m_shortKuts.SetState(@"tcs_joystick_delegate_flags", VI_DSK1);
+                            m_shortcuts.SetState(@"tcs_joystick_delegate_flags", VI_DSK1);
                         }
                         else if (iJFlags == MAIN_DSK2 || iJFlags == VI_DSK2)
                         {
-                            m_shortKuts.SetState(@"tcs_joystick_delegate_flags", VI_DSK2);
+                            m_shortcuts.SetState(@"tcs_joystick_delegate_flags", VI_DSK2);
                         }
                         else if (iJFlags == VI_ROW_A)
                         {
-                            m_shortKuts.SetState(@"tcs_joystick_delegate_flags", VI_ROW_A);
+                            m_shortcuts.SetState(@"tcs_joystick_delegate_flags", VI_ROW_A);
                         }
                         else if (iJFlags == VI_ROW_B)
                         {
-                            m_shortKuts.SetState(@"tcs_joystick_delegate_flags", VI_ROW_B);
+                            m_shortcuts.SetState(@"tcs_joystick_delegate_flags", VI_ROW_B);
                         }
                 }
                 
@@ -219,14 +217,14 @@ namespace Modules.UI
 
             Dictionary<string, List<string>> idListDictionary = new Dictionary<string, List<string>>();            
 
-            string[] iAmStupid_s = RowType.Split('_');
+            string[] rowTypeParts = RowType.Split('_');
 
             GeminiSurfaceBankPerStripe gs_ = new GeminiSurfaceBankPerStripe();
 
 
             // With no Bank given, the bank comes from the per-stripe setting of the first '_' part
             // of RowType. Bank must be set by then, or Bank.Value throws.
-            if(!Bank.HasValue && dictGeminiBankPerStripe.TryGetValue(iAmStupid_s.FirstOrDefault(), out gs_))
+            if(!Bank.HasValue && dictGeminiBankPerStripe.TryGetValue(rowTypeParts.FirstOrDefault(), out gs_))
             {
                 Bank = gs_.Bank;
             }
@@ -291,28 +289,28 @@ namespace Modules.UI
                             {
                                 if (_currentProduct == ProductType.THREED.ToString())
                                 {
-                                    var selectedDSK = m_shortKuts.GetState(@"tcs_dsk_src_delegate");
+                                    var selectedDSK = m_shortcuts.GetState(@"tcs_dsk_src_delegate");
 
                                     if (selectedDSK is string dsk)
                                     {
                                         if (ControlsHelper.FastEquals(dsk, @"dsk1"))
                                         {
-                                            var dsk1Src = m_shortKuts.GetState(@"tcs_dsk1_select_named_input");
+                                            var dsk1Src = m_shortcuts.GetState(@"tcs_dsk1_select_named_input");
                                             // When Shift is pressed on 3D, the chosen DSK's source
                                             // state is replayed so its row lights are redrawn.
                                             TranslateTCSStateChange(null, new FeedbackEventArgs() { ShortcutName = @"tcs_dsk1_select_named_input", Value = dsk1Src });
                                         }
                                         else if (ControlsHelper.FastEquals(dsk, @"dsk2"))
                                         {
-                                            var dsk2Src = m_shortKuts.GetState(@"tcs_dsk2_select_named_input");
+                                            var dsk2Src = m_shortcuts.GetState(@"tcs_dsk2_select_named_input");
                                             TranslateTCSStateChange(null, new FeedbackEventArgs() { ShortcutName = @"tcs_dsk2_select_named_input", Value = dsk2Src });
                                         }
                                         else
                                         {
                                             // If no DSK is chosen, -1 clears the DSK row lights in
                                             // both banks.
-                                            m_shortKuts.SetState(@"tcs_main_virtualinputs_dskrow_bank1", -1);
-                                            m_shortKuts.SetState(@"tcs_main_virtualinputs_dskrow_bank2", -1);
+                                            m_shortcuts.SetState(@"tcs_main_virtualinputs_dskrow_bank1", -1);
+                                            m_shortcuts.SetState(@"tcs_main_virtualinputs_dskrow_bank2", -1);
 
                                         }
                                     }
@@ -323,7 +321,7 @@ namespace Modules.UI
                         else if (ControlsHelper.FastEquals(e.ModifierKey, @"select_input") ||
                             ControlsHelper.FastEquals(e.ModifierKey, @"alt") && _cS.SelectInput)
                         {
-                            var follow = m_shortKuts.GetState(@"follow_preview");
+                            var follow = m_shortcuts.GetState(@"follow_preview");
 
                             // While preview-follow is on, the select-input lights are left as they
                             // are.
@@ -331,7 +329,7 @@ namespace Modules.UI
                             {
                                 return;
                             }
-                            var _selectedInput = m_shortKuts.GetState(@"select_input");
+                            var _selectedInput = m_shortcuts.GetState(@"select_input");
 
                             if (_selectedInput != null)
                             {
@@ -371,27 +369,27 @@ namespace Modules.UI
                                     {
                                         if (idx != -1)
                                         {
-                                            m_shortKuts.SetState(surface + @"_select_input", idx);
+                                            m_shortcuts.SetState(surface + @"_select_input", idx);
                                         }
                                         else if (idx2 != -1)
                                         {
                                             // 255 leaves the steady light off, and the blink state
                                             // points at the input's position in the bank not
                                             // shown.
-                                            m_shortKuts.SetState(surface + @"_select_input", 255);
-                                            m_shortKuts.SetState(surface + @"_select_input_blink", idx2);
+                                            m_shortcuts.SetState(surface + @"_select_input", 255);
+                                            m_shortcuts.SetState(surface + @"_select_input_blink", idx2);
                                         }
                                     }
                                     else if (bank == 2)
                                     {
                                         if (idx != -1)
                                         {
-                                            m_shortKuts.SetState(surface + @"_select_input", 255);
-                                            m_shortKuts.SetState(surface + @"_select_input_blink", idx);
+                                            m_shortcuts.SetState(surface + @"_select_input", 255);
+                                            m_shortcuts.SetState(surface + @"_select_input_blink", idx);
                                         }
                                         else if (idx2 != -1)
                                         {
-                                            m_shortKuts.SetState(surface + @"_select_input", idx2);
+                                            m_shortcuts.SetState(surface + @"_select_input", idx2);
                                         }
                                     }
                                 }

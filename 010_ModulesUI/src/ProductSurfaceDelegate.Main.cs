@@ -67,7 +67,7 @@ namespace Modules.UI
         public static bool GeminiConnected { get; private set; }
 
         private readonly object objGemini = new object();
-        private readonly Shortcuts m_shortKuts;
+        private readonly Shortcuts m_shortcuts;
         private readonly ControlSurface _cS;
         private readonly string _currentProduct;
         private string _surfaceProduct;
@@ -81,7 +81,7 @@ namespace Modules.UI
         private readonly List<KeyValuePair<string, SurfaceLcdPanels>> _cSLCDPanelsPerGeminiType = new List<KeyValuePair<string, SurfaceLcdPanels>>();
         private readonly List<string> _connectedSurfaces = new List<string>();
 
-        private readonly StringBuilder _sbDskDelegateSelectShortCUt = new StringBuilder();
+        private readonly StringBuilder _sbDskDelegateSelectShortcut = new StringBuilder();
         private readonly StringBuilder _sbLayerFlagShortCut = new StringBuilder();
         private readonly StringBuilder _sbShortCut = new StringBuilder();
         private readonly StringBuilder _sbState = new StringBuilder();
@@ -94,7 +94,7 @@ namespace Modules.UI
 
         public ProductSurfaceDelegate(ControlSurface controlSurface)
         {
-            m_shortKuts = Shortcuts.GetShortcuts();
+            m_shortcuts = Shortcuts.GetShortcuts();
             _cS = controlSurface;
             _currentProduct = FrameWork.Versions.CLR.Access.ProductType().ToString();
             _surfaceProduct = _currentProduct;
@@ -102,23 +102,23 @@ namespace Modules.UI
             if (_cS != null)
                 _cS.ModifierKeyChanged += pa;
 
-            m_shortKuts.AttachToShortcut("surface_connected", OnSurfaceConnectionChanged);
-            m_shortKuts.AttachToShortcut("surface_disconnected", OnSurfaceConnectionChanged);
+            m_shortcuts.AttachToShortcut("surface_connected", OnSurfaceConnectionChanged);
+            m_shortcuts.AttachToShortcut("surface_disconnected", OnSurfaceConnectionChanged);
             foreach (var prefix in new[] { "minics", "swit45" })
                 foreach (var row in new[] { "_a_row", "_b_row", "_toprow" })
                 {
-                    m_shortKuts.AttachToShortcut(prefix + "_bank1" + row, HandleMiniCSShortcut);
-                    m_shortKuts.AttachToShortcut(prefix + "_bank2" + row, HandleMiniCSShortcut);
-                    m_shortKuts.AttachToStateChange(prefix + row, HandleMiniCSState);
+                    m_shortcuts.AttachToShortcut(prefix + "_bank1" + row, HandleMiniCSShortcut);
+                    m_shortcuts.AttachToShortcut(prefix + "_bank2" + row, HandleMiniCSShortcut);
+                    m_shortcuts.AttachToStateChange(prefix + row, HandleMiniCSState);
                 }
             foreach (var name in new[] { "tcs_main_virtualinputs_a_row", "tcs_main_virtualinputs_b_row", "tcs_main_virtualinputs_dskrow_bank1", "tcs_main_virtualinputs_dskrow_bank2" })
-                m_shortKuts.AttachToShortcut(name, HandleTCSShortcut);
-            m_shortKuts.AttachToStateChange("tcs_dsk1_select_named_input", TranslateTCSStateChange);
-            m_shortKuts.AttachToStateChange("tcs_dsk2_select_named_input", TranslateTCSStateChange);
-            m_shortKuts.AttachToShortcut("tcs_joystick_delegate", OnTcsJoystickDelegateChanged);
-            m_shortKuts.AttachToStateChange("joystick_delegate_flags", TcsJoystickDelegateStateChanges);
+                m_shortcuts.AttachToShortcut(name, HandleTCSShortcut);
+            m_shortcuts.AttachToStateChange("tcs_dsk1_select_named_input", TranslateTCSStateChange);
+            m_shortcuts.AttachToStateChange("tcs_dsk2_select_named_input", TranslateTCSStateChange);
+            m_shortcuts.AttachToShortcut("tcs_joystick_delegate", OnTcsJoystickDelegateChanged);
+            m_shortcuts.AttachToStateChange("joystick_delegate_flags", TcsJoystickDelegateStateChanges);
             foreach (var strip in _stripes_prefix)
-                m_shortKuts.AttachToStateChange(strip + _delegate, (s, e) => GeminiDisplay());
+                m_shortcuts.AttachToStateChange(strip + _delegate, (s, e) => GeminiDisplay());
         }
 
         /// <summary>
@@ -145,8 +145,8 @@ namespace Modules.UI
                         _lookupDictionary[new SurfaceBank(_surfaceProduct, surfaceName, rowType, bank)] = ids;
 
                         string buttons = surfaceName + "_bank" + bank + "_" + rowType + _row;
-                        m_shortKuts.AttachToShortcut(buttons, HandleShortcut);
-                        m_shortKuts.AttachToShortcut(surfaceName + "_record_replay_add_select", OnRecordReplayAddSelectChanged);
+                        m_shortcuts.AttachToShortcut(buttons, HandleShortcut);
+                        m_shortcuts.AttachToShortcut(surfaceName + "_record_replay_add_select", OnRecordReplayAddSelectChanged);
                     }
                     if (surfaceName.StartsWith(_gemini))
                         foreach (var strip in _stripes_prefix)
@@ -186,7 +186,7 @@ namespace Modules.UI
         /// <summary>The mix/out delegates selected on a strip (row type "stripN"); false when there are none.</summary>
         private bool IsDelegateMixOut(string rowType, out List<string> mixOutDelegates)
         {
-            var state = m_shortKuts.GetState(rowType + _delegate) as string;
+            var state = m_shortcuts.GetState(rowType + _delegate) as string;
             mixOutDelegates = (state ?? string.Empty).Split('|').Where(d => _stripe_mix_out_middle.Contains(d)).ToList();
             return mixOutDelegates.Count > 0;
         }
@@ -263,7 +263,7 @@ namespace Modules.UI
             if (geminiSurface.SetStripeBitmap(strip, bitmap))
             {
                 geminiSurface.BitmapId = bitmap;
-                m_shortKuts.SetState(geminiSurface.SurfaceName + _underline + strip + "_oled_bitmap", bitmap);
+                m_shortcuts.SetState(geminiSurface.SurfaceName + _underline + strip + "_oled_bitmap", bitmap);
             }
         }
 
@@ -280,7 +280,7 @@ namespace Modules.UI
                 int idx = -1;
                 if (source != null && _lookupDictionary.TryGetValue(new SurfaceBank(_surfaceProduct, "tcs", "main_virtualinputs", bank), out names))
                     idx = names.IndexOf(source);
-                m_shortKuts.SetState("tcs_main_virtualinputs_dskrow_bank" + bank, idx);
+                m_shortcuts.SetState("tcs_main_virtualinputs_dskrow_bank" + bank, idx);
             }
         }
     }

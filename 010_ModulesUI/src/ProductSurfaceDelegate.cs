@@ -23,7 +23,7 @@ namespace Modules.UI
             {
                 // Clear every builder first so that text left over from an earlier call cannot
                 // become a prefix of the shortcut names built below.
-                _sbDskDelegateSelectShortCUt.Clear();
+                _sbDskDelegateSelectShortcut.Clear();
                 _sbLayerFlagShortCut.Clear();
                 _sbShortCut.Clear();
                 _sbState.Clear();
@@ -39,7 +39,7 @@ namespace Modules.UI
                     {
                         // The state of the strip's delegate shortcut is a '|' separated list of
                         // delegate names, read here as a string.
-                        _sbDelegateState.Append((string)m_shortKuts.GetState(_sbDelegateShortCut.Append(strip).Append(_delegate).ToString()));
+                        _sbDelegateState.Append((string)m_shortcuts.GetState(_sbDelegateShortCut.Append(strip).Append(_delegate).ToString()));
                         if (!string.IsNullOrEmpty(_sbDelegateState.ToString()))
                         {
                             // This compares the whole delegate state, so a list that holds "main"
@@ -72,7 +72,7 @@ namespace Modules.UI
                                     // This builder is cleared only at the end of each row pass, so
                                     // the name here starts from empty.
                                     var layerFlagShortcut = _sbLayerFlagShortCut.Append(strip).Append(rowLayerflag[row_middle]).ToString();
-                                    var layerFlag = m_shortKuts.GetState(layerFlagShortcut);
+                                    var layerFlag = m_shortcuts.GetState(layerFlagShortcut);
                                     if (layerFlag != null)
                                     {
                                         long activeFlag = 0;
@@ -96,7 +96,7 @@ namespace Modules.UI
                                         if (activeFlag == 0)
                                         {
                                             activeFlag = 1;
-                                            m_shortKuts.SetState(layerFlagShortcut, activeFlag);
+                                            m_shortcuts.SetState(layerFlagShortcut, activeFlag);
                                             _sbLayerFlagShortCut.Clear();
                                             continue;
                                         }
@@ -107,14 +107,14 @@ namespace Modules.UI
                                         if ((rowLayerIndex[row_middle] & activeFlag) == rowLayerIndex[row_middle])
                                         {
                                             _sbStripDelegateState.Append(strip).Append(_delegate);
-                                            var stripeDelegateState = (string)m_shortKuts.GetState(_sbStripDelegateState.ToString());
+                                            var stripeDelegateState = (string)m_shortcuts.GetState(_sbStripDelegateState.ToString());
                                             if (!string.IsNullOrEmpty(stripeDelegateState))
                                             {
                                                 // Only the first delegate in the stored list names
                                                 // the input shortcut. That is the first name as
                                                 // stored, not the sorted one.
                                                 _sbShortCut.Append(stripeDelegateState.Split('|').FirstOrDefault()).Append(row_middle).Append(_named_input_suffix);
-                                                _sbState.Append(m_shortKuts.GetState(_sbShortCut.ToString()));
+                                                _sbState.Append(m_shortcuts.GetState(_sbShortCut.ToString()));
                                                 if (!string.IsNullOrEmpty(_sbState.ToString()))
                                                 {
                                                     foreach (var BankPerStripeKV in GetGeminiLookupDictList(strip))
@@ -128,7 +128,7 @@ namespace Modules.UI
                                                         // that bank unlit.
                                                         int idx = Names.IndexOf(_sbState.ToString().ToLower());
                                                         _sbGeminiBankShortcut.Append(BankPerStripeKV.Key).Append(_gemini_bank_prefix).Append(strip).Append(rowToggle[row_middle]);
-                                                        m_shortKuts.SetState(_sbGeminiBankShortcut.ToString(), idx);
+                                                        m_shortcuts.SetState(_sbGeminiBankShortcut.ToString(), idx);
                                                         // Reset after each bank, because the next key builds
                                                         // a new shortcut name from scratch.
                                                         _sbGeminiBankShortcut.Length = 0;
@@ -142,8 +142,8 @@ namespace Modules.UI
                                 {
                                     // The DSK select flag is read once for each non-row entry,
                                     // from the same strip-level shortcut.
-                                    var stripDskState = _sbDskDelegateSelectShortCUt.Append(strip).Append(dskDelegateSelect).ToString();
-                                    var stripeDesk = m_shortKuts.GetState(stripDskState);
+                                    var stripDskState = _sbDskDelegateSelectShortcut.Append(strip).Append(dskDelegateSelect).ToString();
+                                    var stripeDesk = m_shortcuts.GetState(stripDskState);
                                     if (stripeDesk != null)
                                     {
                                         long dskSelectedFlag = 0;
@@ -154,7 +154,7 @@ namespace Modules.UI
                                             dskSelectedFlag = Convert.ToInt64(stripeDesk);
                                         else
                                         {
-                                            _sbDskDelegateSelectShortCUt.Clear();
+                                            _sbDskDelegateSelectShortcut.Clear();
                                             continue;
                                         }
 
@@ -164,11 +164,11 @@ namespace Modules.UI
                                         if ((dskSelectedflag[row_middle] & dskSelectedFlag) == dskSelectedflag[row_middle] && !skip_dsk)
                                         {
                                             _sbStripDelegateState.Append(strip).Append(_delegate);
-                                            var stripeDelegateState = (string)m_shortKuts.GetState(_sbStripDelegateState.ToString());
+                                            var stripeDelegateState = (string)m_shortcuts.GetState(_sbStripDelegateState.ToString());
                                             if (!string.IsNullOrEmpty(stripeDelegateState))
                                             {
                                                 _sbShortCut.Append(stripeDelegateState.Split('|').FirstOrDefault()).Append(row_middle).Append(_named_input_suffix);
-                                                _sbState.Append(m_shortKuts.GetState(_sbShortCut.ToString()));
+                                                _sbState.Append(m_shortcuts.GetState(_sbShortCut.ToString()));
                                                 if (!string.IsNullOrEmpty(_sbState.ToString()))
                                                 {
                                                     foreach (var BankPerStripeKV in GetGeminiLookupDictList(strip))
@@ -180,7 +180,7 @@ namespace Modules.UI
                                                         // row shortcut, which is why only one of them may
                                                         // win.
                                                         _sbGeminiBankShortcut.Append(BankPerStripeKV.Key).Append(_gemini_bank_prefix).Append(strip).Append(_dskrow_select_suffix);
-                                                        m_shortKuts.SetState(_sbGeminiBankShortcut.ToString(), idx);
+                                                        m_shortcuts.SetState(_sbGeminiBankShortcut.ToString(), idx);
                                                         _sbGeminiBankShortcut.Length = 0;
                                                     }
                                                 }
@@ -191,7 +191,7 @@ namespace Modules.UI
                                 }
                                 // Clear the builders after every row so the next row's Append
                                 // calls build fresh names.
-                                _sbDskDelegateSelectShortCUt.Clear();
+                                _sbDskDelegateSelectShortcut.Clear();
                                 _sbLayerFlagShortCut.Clear();
                                 _sbShortCut.Clear();
                                 _sbState.Clear();
@@ -227,7 +227,7 @@ namespace Modules.UI
                 var stripe_suffix = del.StartsWith(_mix) ? _stripe_output_crosspoint_suffix[0] : _stripe_output_crosspoint_suffix[1];
                 sbMixOutShortcut.Length = 0;
                 sbMixOutShortcut.Append(del).Append(stripe_suffix);
-                DelStateValues.Add((string)m_shortKuts.GetState(sbMixOutShortcut.ToString()));
+                DelStateValues.Add((string)m_shortcuts.GetState(sbMixOutShortcut.ToString()));
             });
             // The state is used only when every delegate reports the same non-null source. If they
             // differ, or the first is null, mixOutState stays empty and "-1" is sent below.
@@ -267,20 +267,20 @@ namespace Modules.UI
                 _sbGeminiBankShortcut.Length = 0;
                 // The A and C rows get the same index.
                 _sbGeminiBankShortcut.Append(BankPerStripeKV.Key).Append(_gemini_bank_prefix).Append(strip).Append(rowToggle[_a_row]);
-                m_shortKuts.SetState(_sbGeminiBankShortcut.ToString(), idx);
+                m_shortcuts.SetState(_sbGeminiBankShortcut.ToString(), idx);
 
                 _sbGeminiBankShortcut.Length = 0;
                 _sbGeminiBankShortcut.Append(BankPerStripeKV.Key).Append(_gemini_bank_prefix).Append(strip).Append(rowToggle[_b_row]);
                 // The B and D rows are always sent -1 on a mix/out strip.
-                m_shortKuts.SetState(_sbGeminiBankShortcut.ToString(), -1);
+                m_shortcuts.SetState(_sbGeminiBankShortcut.ToString(), -1);
 
                 _sbGeminiBankShortcut.Length = 0;
                 _sbGeminiBankShortcut.Append(BankPerStripeKV.Key).Append(_gemini_bank_prefix).Append(strip).Append(rowToggle[_c_row]);
-                m_shortKuts.SetState(_sbGeminiBankShortcut.ToString(), idx);
+                m_shortcuts.SetState(_sbGeminiBankShortcut.ToString(), idx);
 
                 _sbGeminiBankShortcut.Length = 0;
                 _sbGeminiBankShortcut.Append(BankPerStripeKV.Key).Append(_gemini_bank_prefix).Append(strip).Append(rowToggle[_d_row]);
-                m_shortKuts.SetState(_sbGeminiBankShortcut.ToString(), -1);
+                m_shortcuts.SetState(_sbGeminiBankShortcut.ToString(), -1);
             }
             sbMixOutName.Length = sbMixOutShortcut.Length;
         }
@@ -367,7 +367,7 @@ namespace Modules.UI
                                     // Marks the original event as handled by delegation. The clone
                                     // carries CreatedByDelegate.
                                     args.Delegated = true;
-                                    m_shortKuts.TriggerShortcut(a.ShortcutName, a, ShortcutProcessing.Async, args.IsLogged);
+                                    m_shortcuts.TriggerShortcut(a.ShortcutName, a, ShortcutProcessing.Async, args.IsLogged);
                                     strShortcut.Length = 0;
                                 }
                             }
@@ -433,7 +433,7 @@ namespace Modules.UI
                                     functionName = functionName.Replace("_row", "_select");
                                 // Check if Color group is already selected.
                                 // We do it here (at an end lookup based) for multiStripe
-                                Object state = m_shortKuts.GetState(String.Join("_", new String[] { functionName, shortcutSuffix }));
+                                Object state = m_shortcuts.GetState(String.Join("_", new String[] { functionName, shortcutSuffix }));
                                 // Pressing a colour group that is already selected sends -1, which
                                 // clears the selection.
                                 if (state is Int32 && value is Int32 && (Int32)state == (Int32)value)
@@ -444,7 +444,7 @@ namespace Modules.UI
                             a.CreatedByDelegate = true;
                             a.Value = value;
                             args.Delegated = true;
-                            m_shortKuts.TriggerShortcut(a.ShortcutName, a, ShortcutProcessing.Async, args.IsLogged);
+                            m_shortcuts.TriggerShortcut(a.ShortcutName, a, ShortcutProcessing.Async, args.IsLogged);
                         }
                     }
                 }
@@ -484,7 +484,7 @@ namespace Modules.UI
                         String value = sourceNames[keyIndex];
                         if (!String.IsNullOrEmpty(value))
                         {
-                            m_shortKuts.TriggerShortcut(outShortcut, value);
+                            m_shortcuts.TriggerShortcut(outShortcut, value);
                         }
                     }
                 }
@@ -527,7 +527,7 @@ namespace Modules.UI
                             var idx = keys.IndexOf(col.Id.ToLower());
                             // Only the a_row, b_row and toprow feedback names have entries here.
                             var shortCut = shortcut_state[args.ShortcutName][bank];
-                            m_shortKuts.SetState(shortCut, idx);
+                            m_shortcuts.SetState(shortCut, idx);
                         }
                     }
                 }
@@ -546,7 +546,7 @@ namespace Modules.UI
             Int32 bank = _cS.Alt ? 2 : 1;
             if (ControlsHelper.FastEquals(args.ShortcutName, "tcs_main_virtualinputs_a_row") || ControlsHelper.FastEquals(args.ShortcutName, "tcs_main_virtualinputs_b_row"))
             {
-                var del = m_shortKuts.GetState("tcs_delegate");
+                var del = m_shortcuts.GetState("tcs_delegate");
                 var dels = del as string;
                 // A/B row presses are ignored while the TCS delegate is "audio".
                 if (dels != null && ControlsHelper.FastEquals(dels, "audio"))
@@ -562,7 +562,7 @@ namespace Modules.UI
                         String value = sourceNames[keyIndex];
                         if (!String.IsNullOrEmpty(value))
                         {
-                            m_shortKuts.TriggerShortcut(outShortcut, value);
+                            m_shortcuts.TriggerShortcut(outShortcut, value);
                         }
                     }
                 }
@@ -586,7 +586,7 @@ namespace Modules.UI
                             String value = sourceNames[keyIndex];
                             if (!String.IsNullOrEmpty(value))
                             {
-                                m_shortKuts.TriggerShortcut(outShortcut, value);
+                                m_shortcuts.TriggerShortcut(outShortcut, value);
                             }
                         }
                     }
@@ -615,7 +615,7 @@ namespace Modules.UI
                             a.SetValue("preset", preset);
                         else
                             a.Value = preset;
-                        m_shortKuts.TriggerShortcut(a.ShortcutName, a);
+                        m_shortcuts.TriggerShortcut(a.ShortcutName, a);
                         break;
                     }
             }
@@ -633,7 +633,7 @@ namespace Modules.UI
 
             _stripes_prefix.ForEach(strip =>
             {
-                var del = m_shortKuts.GetState(strip + _delegate);
+                var del = m_shortcuts.GetState(strip + _delegate);
                 if (!string.IsNullOrEmpty((string)del))
                 {
                     List<String> StripeDelegates = ((string)del).Split('|').ToList();
@@ -675,8 +675,8 @@ namespace Modules.UI
                     {
                         SendSourcesToLcd(strip);
                         // Attached on every call to this method.
-                        m_shortKuts.AttachToStateChange(strip + "_select_dskrow_delegate_flags", DskRowDelegateFlags);
-                        m_shortKuts.AttachToStateChange(strip + "_dsk" + stripeIndex + "_select_named_input", DskSelectNamedInput);
+                        m_shortcuts.AttachToStateChange(strip + "_select_dskrow_delegate_flags", DskRowDelegateFlags);
+                        m_shortcuts.AttachToStateChange(strip + "_dsk" + stripeIndex + "_select_named_input", DskSelectNamedInput);
                     }
                 }
             });
@@ -701,7 +701,7 @@ namespace Modules.UI
                             SetGeminiBitmapForStripe(strip, geminiSurface, sessionAttrib);
                             continue;
                         }
-                        string strStripDelegate = m_shortKuts.GetState(strip_delegate) as string;
+                        string strStripDelegate = m_shortcuts.GetState(strip_delegate) as string;
                         if (strStripDelegate != null)
                         {
                             if (!string.IsNullOrEmpty(strStripDelegate))

@@ -97,9 +97,9 @@ namespace Modules.UI
                 {
                     // Each display keeps its width and height and only its frequency is changed. A
                     // failure is reported for that display and does not stop the others.
-                    foreach(var displayThatDonesntMatch in displaysThatDontMatch)
-                        if (displayThatDonesntMatch.SetResolutionAndFrequency(displayThatDonesntMatch.CurrentDisplayMode.Width, displayThatDonesntMatch.CurrentDisplayMode.Height, targetFreq) == false)
-                            NotificationSystem.Instance.AddMessage(string.Format("Unable to adjust the display's frequency ({0}Hz) to match the session's target frequency ({1}Hz).", displayThatDonesntMatch.CurrentDisplayMode.Frequency, targetFreq), PriorityLevel.High);
+                    foreach(var displayThatDoesntMatch in displaysThatDontMatch)
+                        if (displayThatDoesntMatch.SetResolutionAndFrequency(displayThatDoesntMatch.CurrentDisplayMode.Width, displayThatDoesntMatch.CurrentDisplayMode.Height, targetFreq) == false)
+                            NotificationSystem.Instance.AddMessage(string.Format("Unable to adjust the display's frequency ({0}Hz) to match the session's target frequency ({1}Hz).", displayThatDoesntMatch.CurrentDisplayMode.Frequency, targetFreq), PriorityLevel.High);
                 }
                 else
                 {

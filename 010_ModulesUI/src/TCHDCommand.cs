@@ -77,8 +77,8 @@ namespace Modules.UI
              filebrowser_filename =  null,
             product_surface_filename = null;
 
-            Components.UI.Config.DirectoryProperties.ShortcutType c_shorcutType = Components.UI.Config.DirectoryProperties.ShortcutType.NONE;
-            Components.UI.Config.DirectoryProperties.ShortcutType kybd_shorcutType = Components.UI.Config.DirectoryProperties.ShortcutType.NONE;
+            Components.UI.Config.DirectoryProperties.ShortcutType c_shortcutType = Components.UI.Config.DirectoryProperties.ShortcutType.NONE;
+            Components.UI.Config.DirectoryProperties.ShortcutType kybd_shortcutType = Components.UI.Config.DirectoryProperties.ShortcutType.NONE;
             Components.UI.Config.DirectoryProperties.ShortcutType ext_shortcutType = Components.UI.Config.DirectoryProperties.ShortcutType.NONE;
             Components.UI.Config.DirectoryProperties.ShortcutType filebrowser_shortcutType = Components.UI.Config.DirectoryProperties.ShortcutType.NONE;
             Components.UI.Config.DirectoryProperties.ShortcutType pb_surface_shortcutType = Components.UI.Config.DirectoryProperties.ShortcutType.NONE;
@@ -550,7 +550,7 @@ namespace Modules.UI
                     if (kybd_config.HasAttribute("filename"))
                         kybd_filename = (string)kybd_config.Attribute("filename");
                     if (kybd_config.HasAttribute("dir"))
-                        kybd_shorcutType =
+                        kybd_shortcutType =
                             Components.UI.Config.DirectoryProperties.GetShortcutType((string)kybd_config.Attribute("dir"));
                 }
 
@@ -590,7 +590,7 @@ namespace Modules.UI
                     if (shortcut_config.HasAttribute("filename"))
                         ShortcutsConfigFilename= (string)shortcut_config.Attribute("filename");
                     if (shortcut_config.HasAttribute("dir"))
-                        c_shorcutType = Components.UI.Config.DirectoryProperties.GetShortcutType((string)shortcut_config.Attribute("dir"));
+                        c_shortcutType = Components.UI.Config.DirectoryProperties.GetShortcutType((string)shortcut_config.Attribute("dir"));
                     // Only the last ui_input of type "response" and the last ui_output of type
                     // "command" are kept. The type comparison is case-sensitive.
                     foreach (XElement elem in shortcut_config.Elements())
@@ -642,7 +642,7 @@ namespace Modules.UI
                     if (!string.IsNullOrEmpty(ShortcutsConfigFilename) && !string.IsNullOrEmpty(respCmd) && !string.IsNullOrEmpty(cmdCmd))
                     {
                         //Get the directories for this CONFIG TYPE!!!
-                        var folders = Components.UI.Config.DirectoryProperties.GetDirectories(c_shorcutType)
+                        var folders = Components.UI.Config.DirectoryProperties.GetDirectories(c_shortcutType)
                                             .Select(dir => dir + ShortcutsConfigFilename);
 
                         //For Each directories that is for this CONFIG TYPE!!!

@@ -541,8 +541,8 @@ namespace Modules.UI
                         // The handler is created once and kept, so the remove-then-add below never
                         // stacks copies. It captures the player list from its first creation, so
                         // later openings reuse that list.
-                        if (textSliderValueChangedEventArgs == null)
-                            textSliderValueChangedEventArgs = (s, e) =>
+                        if (ddrDelaySliderHandler == null)
+                            ddrDelaySliderHandler = (s, e) =>
                             {
 
                                 ControlsHelper.FindSpecificParentIncludingSelfAndDoAction<ConfigPanel>((TextSlider)s, theConfigPanel =>
@@ -562,8 +562,8 @@ namespace Modules.UI
                                 });
 
                             };
-                        TheConfigPanel.DDRDelaySlider.ValueChanged -= textSliderValueChangedEventArgs;
-                        TheConfigPanel.DDRDelaySlider.ValueChanged += textSliderValueChangedEventArgs;
+                        TheConfigPanel.DDRDelaySlider.ValueChanged -= ddrDelaySliderHandler;
+                        TheConfigPanel.DDRDelaySlider.ValueChanged += ddrDelaySliderHandler;
                     }
                 }
 
@@ -571,9 +571,9 @@ namespace Modules.UI
                 // The saved delay is stored per column under "<id>VideoDelay". It is applied only
                 // when it parses as a number and differs from the current value.
                 string savedValue = SessionHandler.GetSessionHandler().GetAttribute("DdrVideoDelay", valueKey).ToLower();
-                if (double.TryParse(savedValue, out double valueAsDdouble) && TheConfigPanel.DDRVideoDelay != valueAsDdouble)
+                if (double.TryParse(savedValue, out double valueAsDouble) && TheConfigPanel.DDRVideoDelay != valueAsDouble)
                 {
-                    TheConfigPanel.DDRVideoDelay = valueAsDdouble;
+                    TheConfigPanel.DDRVideoDelay = valueAsDouble;
                 }
             }
             else if (col.Type != ColumnType.MaskLuminance)

@@ -82,7 +82,7 @@ namespace Modules.UI
         private readonly List<ExternalOutputSourceController> m_ExtOutputAudioSourceControllerList = new List<ExternalOutputSourceController>();
         private readonly TeeConfig m_TeeConfig = new TeeConfig();
         private readonly TeeSoundConfig m_TeeSoundConfig = new TeeSoundConfig();
-        private EventHandler<TextSliderValueChangedEventArgs> textSliderValueChangedEventArgs;
+        private EventHandler<TextSliderValueChangedEventArgs> ddrDelaySliderHandler;
 
         public TopBar TopBarControl { get; private set; }
         public XDDelegateManager DelegateManager { get; set; }

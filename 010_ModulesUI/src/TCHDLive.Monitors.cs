@@ -340,7 +340,7 @@ namespace Modules.UI
 		/// Runs on a timer thread. The parent handle is read through Dispatcher.Invoke because
 		/// window handles must be read on the UI thread.
 		/// </summary>
-		private void OnTimerOSwnerElapsed(System.Timers.Timer timer, object s, ElapsedEventArgs args)
+		private void OnTimerOwnerElapsed(System.Timers.Timer timer, object s, ElapsedEventArgs args)
 		{
             IntPtr currentParent = IntPtr.Zero;
 			Dispatcher.Invoke(delegate()

@@ -387,7 +387,7 @@ namespace Modules.UI
             // System.Timers.Timer raises Elapsed on a thread-pool thread every 2000 ms until it is
             // stopped.
             Timer timer = new Timer( 2000 );
-            timer.Elapsed += (s, args) => OnTimerOSwnerElapsed(timer, s, args);
+            timer.Elapsed += (s, args) => OnTimerOwnerElapsed(timer, s, args);
 
             timer.Start();
 

@@ -80,7 +80,7 @@ namespace Modules.UI
 		public Components.UI.AudioMixer.AudioMixer4 AudioMixer { get; set; } = null;
 		private TcsAudioBarViewModel _tcsAudioBarViewModel { get; set; } = null;
 		private TcsMAMEBarViewModel _tcsMAMEBarViewModel { get; set; } = null;
-		private TcsJoystickDelegateModel _tcsJoystockDelViewModel { get; set; } = null;
+		private TcsJoystickDelegateModel _tcsJoystickDelViewModel { get; set; } = null;
 
 		LEDControl m_LEDControl = null;
 		private void OnConfigureLEDDisplays(object sender, RoutedEventArgs e)
@@ -173,7 +173,7 @@ namespace Modules.UI
 		{
 			_tcsAudioBarViewModel = new TcsAudioBarViewModel(AudioMixer);
 			_tcsMAMEBarViewModel = new TcsMAMEBarViewModel();
-			_tcsJoystockDelViewModel = new TcsJoystickDelegateModel();
+			_tcsJoystickDelViewModel = new TcsJoystickDelegateModel();
 			Shortcuts.GetShortcuts().AttachToShortcut("cs_tcs_stripe_changed", delegate (object sender, ShortcutEventArgs args)
 			{
 				ShowTCSPopup(args.Value);
@@ -232,7 +232,7 @@ namespace Modules.UI
 				TheSelectorBar.SelectorBarLabel = "Surface Delegates";
 				_tcsMAMEBarViewModel.IsActive = true;
 				_tcsAudioBarViewModel.IsActive = false;
-				_tcsJoystockDelViewModel.IsActive = false;
+				_tcsJoystickDelViewModel.IsActive = false;
 				if (Shortcuts.GetShortcuts().GetState("tcs_delegate_flags") is long previousUIDelegate)
 					TheSelectorBar.CurrentItemIndex = (int)Math.Log((double)previousUIDelegate, 2D);
 				else
@@ -240,7 +240,7 @@ namespace Modules.UI
 				// The DataContext cannot equal both view models at once, so this condition always
 				// holds and the list is always rebound to the surface delegate model.
 				if (!(TheSelectorBar.SelectorBarListView.DataContext != null && TheSelectorBar.SelectorBarListView.DataContext == _tcsMAMEBarViewModel
-					&& TheSelectorBar.SelectorBarListView.DataContext == _tcsJoystockDelViewModel))
+					&& TheSelectorBar.SelectorBarListView.DataContext == _tcsJoystickDelViewModel))
 					TheSelectorBar.SelectorBarListView.DataContext = _tcsMAMEBarViewModel;
 				TheSelectorBarPopup.Placement = PlacementMode.Center;
 				TheSelectorBarPopup.IsOpen = true;
@@ -264,7 +264,7 @@ namespace Modules.UI
 					TheSelectorBarPopup = new PopupNonTopmost();
 				}
 				TheSelectorBar.SelectorBarLabel = "Surface Delegates";
-				_tcsJoystockDelViewModel.IsActive = true;
+				_tcsJoystickDelViewModel.IsActive = true;
 				_tcsMAMEBarViewModel.IsActive = false;
 				_tcsAudioBarViewModel.IsActive = false;
 				if (Shortcuts.GetShortcuts().GetState("joystickmode_delegate_flags") is long previousUIDelegate)
@@ -275,7 +275,7 @@ namespace Modules.UI
 				// rebinds the list to the joystick delegate model.
 				if (!(TheSelectorBar.SelectorBarListView.DataContext != null && TheSelectorBar.SelectorBarListView.DataContext == _tcsMAMEBarViewModel
 					&& TheSelectorBar.SelectorBarListView.DataContext == _tcsAudioBarViewModel))
-					TheSelectorBar.SelectorBarListView.DataContext = _tcsJoystockDelViewModel;
+					TheSelectorBar.SelectorBarListView.DataContext = _tcsJoystickDelViewModel;
 				TheSelectorBarPopup.Placement = PlacementMode.Center;
 				TheSelectorBarPopup.IsOpen = true;
 
@@ -285,7 +285,7 @@ namespace Modules.UI
 				// flag is then cleared.
 				JoystickDelPopupThrottle.Debounce(3333, o =>
 				{
-					if (_tcsJoystockDelViewModel.IsActive && !IgnoreAutoJoystickPopupClosing)
+					if (_tcsJoystickDelViewModel.IsActive && !IgnoreAutoJoystickPopupClosing)
 						ShowTCSJoystickDelPopup(false);
 					IgnoreAutoJoystickPopupClosing = false;
 				}, priority: DispatcherPriority.ApplicationIdle);
@@ -321,7 +321,7 @@ namespace Modules.UI
 				TheSelectorBar.SelectorBarLabel = "Audio Delegates";
 				_tcsAudioBarViewModel.IsActive = true;
 				_tcsMAMEBarViewModel.IsActive = false;
-				_tcsJoystockDelViewModel.IsActive = false;
+				_tcsJoystickDelViewModel.IsActive = false;
 				if (Shortcuts.GetShortcuts().GetState("tcs_audio_delegate_flags") is long previousUIDelegate)
 					TheSelectorBar.CurrentItemIndex = (int)Math.Log((double)previousUIDelegate, 2D);
 				else
@@ -330,7 +330,7 @@ namespace Modules.UI
 				// rebinds the list to the audio delegate model.
 				if (!(TheSelectorBar.SelectorBarListView.DataContext != null 
 					&& TheSelectorBar.SelectorBarListView.DataContext == _tcsAudioBarViewModel
-					&& TheSelectorBar.SelectorBarListView.DataContext == _tcsJoystockDelViewModel))
+					&& TheSelectorBar.SelectorBarListView.DataContext == _tcsJoystickDelViewModel))
 					TheSelectorBar.SelectorBarListView.DataContext = _tcsAudioBarViewModel;
 				TheSelectorBarPopup.Placement = PlacementMode.Center;
 				TheSelectorBarPopup.IsOpen = true;

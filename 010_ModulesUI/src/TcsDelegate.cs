@@ -10,7 +10,7 @@ namespace Modules.UI {
     public class TcsDelegate : Components.UI.Shortcuts.Delegate {
         private static readonly string Prefix = "tcs";
         private static readonly string delegateName = "tcs_delegate";
-        private static readonly string[] TCSptions = new[] {
+        private static readonly string[] TcsOptions = new[] {
             "main",
             "v1",
             "v2",
@@ -83,7 +83,7 @@ namespace Modules.UI {
             base(Prefix, delegateName) {
             // Listens to each option's "<option>_delegate" state so the panel's transition flags
             // follow whichever option is selected.
-            foreach (var option in TCSptions) {
+            foreach (var option in TcsOptions) {
                 ms_shortcuts.AttachToStateChange(option + "_delegate", OnShortcutSwitcherDelegateChanged);
             }
 
@@ -99,7 +99,7 @@ namespace Modules.UI {
         }
 
         #region Property
-        public override string[] Options { get { return TCSptions; } }
+        public override string[] Options { get { return TcsOptions; } }
 
         /// <summary>
         /// Built fresh on every read as "tcs" plus each suffix, followed by the two volume knobs.
@@ -470,12 +470,12 @@ namespace Modules.UI {
                 iState = (int)e.Value;
                 transIndex = (int)Math.Log(iState, 2);
             }
-            // The state is a one-hot mask whose bit number indexes TCSptions, so 1 selects "main",
+            // The state is a one-hot mask whose bit number indexes TcsOptions, so 1 selects "main",
             // 2 "v1" and 32 "audio". A log of 0 or a negative gives a value that is not in 0..5
             // once cast, so that state is ignored. A mask with several bits set uses only its
             // highest bit, for example 6 gives index 2 ("v2").
-            if (transIndex != -1 && transIndex >= 0 && transIndex < TCSptions.Count()) {
-                var transOption = TCSptions[transIndex];
+            if (transIndex != -1 && transIndex >= 0 && transIndex < TcsOptions.Count()) {
+                var transOption = TcsOptions[transIndex];
                 if (transOption.Equals("audio")) {
                     // Choosing audio starts level metering on the panel's A and B row lights. The
                     // metering is stopped again in the other branch, so only one of the two runs
@@ -490,7 +490,7 @@ namespace Modules.UI {
                     if (!Switcher.bLoadedAllSwitcherPreset) {
                         TcsMAMEBarViewModel.SetVirtualInputsDelFlag(transIndex);
                     }
-                    int? iMasterValue = TcsAudioDelegate.TCSptions?.IndexOf("master");
+                    int? iMasterValue = TcsAudioDelegate.TcsOptions?.IndexOf("master");
                     // The audio delegate is put back onto "master" as a one-hot mask of its
                     // position in the audio options, or -1 when that list is null.
                     ms_shortcuts.TriggerShortcut("tcs_audio_delegate_flags", iMasterValue != null ? (int)Math.Pow(2, (int)iMasterValue) : -1);

@@ -916,8 +916,8 @@ namespace Modules.UI
 
          if (tag.Equals("WorkspaceApplicationDesktopInterface"))
          {
-            AppDesktopWindow.InterfaceDekstopClosed -= VerdiDesktopWindow_InterfaceDekstopClosed;
-            AppDesktopWindow.InterfaceDekstopClosed += VerdiDesktopWindow_InterfaceDekstopClosed;
+            AppDesktopWindow.InterfaceDesktopClosed -= VerdiDesktopWindow_InterfaceDesktopClosed;
+            AppDesktopWindow.InterfaceDesktopClosed += VerdiDesktopWindow_InterfaceDesktopClosed;
          }
          // If the target display is not active yet, the load waits for TCHDLiveUpdated. The key is
          // kept for LoadAppDesktop until then.
@@ -954,7 +954,7 @@ namespace Modules.UI
 
       public EventHandler OnInterfaceApplicationDesktopSelected;
 
-      void VerdiDesktopWindow_InterfaceDekstopClosed(object sender, EventArgs e)
+      void VerdiDesktopWindow_InterfaceDesktopClosed(object sender, EventArgs e)
       {
          // When the interface desktop closes, the selected slot is checked again, or slot 0 if
          // none is selected.

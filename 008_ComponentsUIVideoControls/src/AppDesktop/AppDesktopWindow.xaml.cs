@@ -46,7 +46,7 @@ namespace Components.UI.VideoControls.AppDesktop
         public static ConcurrentDictionary<int, AppDesktopWindow> _AppDesktopWindows = new ConcurrentDictionary<int, AppDesktopWindow>();
         public static readonly DependencyProperty IsTriCasterProperty = DependencyProperty.Register("IsTriCaster", typeof(bool), typeof(AppDesktopWindow), new PropertyMetadata(false));
 
-        public static event EventHandler InterfaceDekstopClosed;
+        public static event EventHandler InterfaceDesktopClosed;
 
         public bool IsTriCaster
         {
@@ -294,7 +294,7 @@ namespace Components.UI.VideoControls.AppDesktop
 
         private void ExitToSwitcherHandler(object sender, RoutedEventArgs e)
         {
-            InterfaceDekstopClosed?.Invoke(this, e);
+            InterfaceDesktopClosed?.Invoke(this, e);
         }
 
         private void AppDesktopWindow_Closing(object sender, RoutedEventArgs e)

@@ -49,7 +49,7 @@ namespace Modules.UI.OutputConfig
         public OutputConfigRow(
             int index,
             IEnumerable<Source> sourcesList,
-            int[] followSourceIndecies,
+            int[] followSourceIndices,
             IEnumerable<ConnectionFormat> formats,
             IEnumerable<string> signalTypes,
             IConfiguresAudioOutputs audioOutputMgr,
@@ -65,7 +65,7 @@ namespace Modules.UI.OutputConfig
             IsLoading = true;
             RowIndex = index;
             SourcesList = sourcesList.ToArray();
-            FollowSourceIndecies = followSourceIndecies;
+            FollowSourceIndices = followSourceIndices;
             Formats = formats;
             SignalTypes = signalTypes;
             AudioOutputMgr = audioOutputMgr;
@@ -214,7 +214,7 @@ namespace Modules.UI.OutputConfig
 
         internal MenuItem MixMinusMenuItem { get; set; }
 
-        public int[] FollowSourceIndecies { get; private set; }
+        public int[] FollowSourceIndices { get; private set; }
 
         public IEnumerable<ConnectionFormat> Formats { get; private set; }
 

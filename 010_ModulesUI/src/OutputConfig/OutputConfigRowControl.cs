@@ -272,7 +272,7 @@ namespace Modules.UI.OutputConfig
         public static void InitSourceCombo(OutputConfigRow model, OutputConfigRowControl parent, HierarchicalCombo combo)
         {
 			var sources = model.SourcesList.ToList();
-			var follows = model.FollowSourceIndecies;
+			var follows = model.FollowSourceIndices;
 			var isFollower = model.IsFollower;
 			var isCaseFollow = model.CaseDisplayIndex.HasValue;
 			// Follower rows may offer non-camera inputs only when this setting is exactly "true";

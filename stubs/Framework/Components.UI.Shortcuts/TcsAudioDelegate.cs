@@ -8,7 +8,7 @@ namespace Components.UI.Shortcuts
     {
         /// <summary>Whether the compact surface knobs drive the audio mixer.</summary>
         public static bool IsAudioDelegated { get; set; }
-        public static readonly List<string> TCSptions = new List<string> { "master", "phones", "input1", "input2", "input3", "input4" };
+        public static readonly List<string> TcsOptions = new List<string> { "master", "phones", "input1", "input2", "input3", "input4" };
 
         public TcsAudioDelegate() : base("tcs_audio", "tcs_audio_delegate")
         {
@@ -18,7 +18,7 @@ namespace Components.UI.Shortcuts
         public object AudioMixer { get; set; }
         public VUMeterToCS VUMeterToCntrlSurf { get; set; }
 
-        public override string[] Options => TCSptions.ToArray();
+        public override string[] Options => TcsOptions.ToArray();
         public override string[] ClientShortcuts => new string[0];
 
     }
