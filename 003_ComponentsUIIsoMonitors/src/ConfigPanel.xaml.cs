@@ -623,7 +623,7 @@ namespace Components.UI.IsoMonitors
                 || e.PropertyName == nameof(Positioning.IsCropEnabled))
             {
                 // The guard stops the write-back below from starting this handler again, and stops
-                // OnPositioEnablednChanged from echoing the value.
+                // OnPositionEnabledChanged from echoing the value.
                 if (!m_PositionEnabledChanging)
                 {
                     m_PositionEnabledChanging = true;
@@ -640,16 +640,16 @@ namespace Components.UI.IsoMonitors
         /// The checkbox value is pushed into the model. The flag keeps the model's change
         /// notification from coming back through DskModel_PropertyChanged.
         /// </summary>
-        private static void OnPositioEnablednChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        private static void OnPositionEnabledChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             var instance = sender as ConfigPanel;
             if (instance == null || instance.Positioning == null)
             {
                 return;
             }
-            var isposemable = instance.IsCropOrPositionEnabled;
+            var isEnabled = instance.IsCropOrPositionEnabled;
             instance.m_PositionEnabledChanging = true;
-            instance.Positioning.IsPositionAndCropEnabled = isposemable;
+            instance.Positioning.IsPositionAndCropEnabled = isEnabled;
             instance.m_PositionEnabledChanging = false;
         }
 
@@ -1197,7 +1197,7 @@ namespace Components.UI.IsoMonitors
             get => (bool)GetValue(IsCropOrPositionEnabledProperty);
             set => SetValue(IsCropOrPositionEnabledProperty, value);
         }
-        public static readonly DependencyProperty IsCropOrPositionEnabledProperty = DependencyProperty.Register(nameof(IsCropOrPositionEnabled), typeof(bool), typeof(ConfigPanel), new PropertyMetadata(false, OnPositioEnablednChanged));
+        public static readonly DependencyProperty IsCropOrPositionEnabledProperty = DependencyProperty.Register(nameof(IsCropOrPositionEnabled), typeof(bool), typeof(ConfigPanel), new PropertyMetadata(false, OnPositionEnabledChanged));
 
         /// <summary>
         /// Gets or sets the position model to update when control values change.

@@ -118,7 +118,7 @@ namespace Components.UI.IsoMonitors
         private List<MenuItem> ImageMenuItems;
         private List<MenuItem> ScopesMenuItems;
         private List<MenuItem> _VuMenuItems;
-        private List<MenuItem> MotherOfAllMotherMenuItems;
+        private List<MenuItem> allMenuItems;
         private bool _ignoreMe;
         #endregion
         public IsoContextMenu()
@@ -135,7 +135,7 @@ namespace Components.UI.IsoMonitors
 
             // Collected once after InitializeComponent and recursively, so nested items such as
             // the VU and preset entries are included. Items added later are not hooked.
-            this.MotherOfAllMotherMenuItems = WpfUtilities.FindLogicalChildren<MenuItem>(this).ToList();
+            this.allMenuItems = WpfUtilities.FindLogicalChildren<MenuItem>(this).ToList();
 
             this.ImageMenuItems = WpfUtilities.FindLogicalChildren<MenuItem>(ImagesMenu).ToList();
             this.MonitorMenuItems = WpfUtilities.FindLogicalChildren<SourceMenuItem>(this).ToList();
@@ -157,7 +157,7 @@ namespace Components.UI.IsoMonitors
 
             if (Access.Setting("/features/isomonitor_livepanel").Equals("true"))
             {
-                foreach(var childmi in MotherOfAllMotherMenuItems)
+                foreach(var childmi in allMenuItems)
 {
                     if (childmi.IsCheckable)
                     {
@@ -169,13 +169,13 @@ namespace Components.UI.IsoMonitors
                         {
                             // The loop variable is captured here so the reference comparison
                             // against the preset items is made against this handler's own item.
-                            var theechild = childmi;
+                            var thisChild = childmi;
                             if (!_ignoreMe)
                             {
                                 var vmi = LivePanelPresetsMenu.Items.Cast<MenuItem>().ToList();
                                 // Preset items are excluded by reference, so checking a preset
                                 // keeps macro-buttons mode on.
-                                if (IsoMonitorData.IsIsoMonitorMacroButtons && !vmi.Any(mi => ReferenceEquals(mi, theechild)))
+                                if (IsoMonitorData.IsIsoMonitorMacroButtons && !vmi.Any(mi => ReferenceEquals(mi, thisChild)))
                                 {
                                     IsoMonitorData.IsIsoMonitorMacroButtons = false;
                                 }

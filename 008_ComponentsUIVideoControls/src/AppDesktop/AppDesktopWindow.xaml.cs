@@ -29,7 +29,7 @@ namespace Components.UI.VideoControls.AppDesktop
         /// Set once coordinates have been written on exit so the unload path does not save them a
         /// second time after SaveForExit already did.
         /// </summary>
-        private bool m_cordsSavedBeforeExit;
+        private bool m_coordsSavedBeforeExit;
         private HwndSourceHook m_delegateHookRef;
         private HwndSource m_HwndSource;
         /// <summary>
@@ -84,7 +84,7 @@ namespace Components.UI.VideoControls.AppDesktop
             Loaded += AppDesktopWindow_Loaded;
             // Cleanup is tied to Unloaded rather than Closing, so it runs whenever the window
             // leaves the visual tree.
-            Unloaded += AppDesktopWindow_Closing;
+            Unloaded += AppDesktopWindow_Unloaded;
             sessionHandler.SaveForExit += SessionHandler_SaveForExit;
             AppModel.AppLocationChanged += AppMoved;
 
@@ -164,27 +164,27 @@ namespace Components.UI.VideoControls.AppDesktop
         {
             if (proc == null) return false;
 
-            IDictionary<string, int> cords = null;
+            IDictionary<string, int> coords = null;
             // Coordinates captured on exit win over live ones; an app that is not running and has
             // none saved is skipped.
             if (CoordsSavedOnExit.ContainsKey(proc.FC4Name))
-                cords = CoordsSavedOnExit[proc.FC4Name];
+                coords = CoordsSavedOnExit[proc.FC4Name];
             else if (proc.IsRunning)
-                cords = proc.GetWindowCoords();
+                coords = proc.GetWindowCoords();
 
-            if (cords == null || cords.Count == 0) return false;
+            if (coords == null || coords.Count == 0) return false;
 
             /* only save if the app doesn't have a rectangle that would minimize the app, (-32000) #LAS-2315, #LAS-2314 */
-            sessionHandler.SetAttribute("minimized_" + appDesktopWindow.Left + "_" + appDesktopWindow.Top, cords["minimized"].ToString(), proc.FC4Name.ToLower().Replace('\\', '-') + "_app");
+            sessionHandler.SetAttribute("minimized_" + appDesktopWindow.Left + "_" + appDesktopWindow.Top, coords["minimized"].ToString(), proc.FC4Name.ToLower().Replace('\\', '-') + "_app");
 
             // A minimized app's rectangle holds no usable position, so it is not saved.
-            if (cords["minimized"] > 0)
+            if (coords["minimized"] > 0)
                 return false;
 
             var desktopX = appDesktopWindow.Left;
             var desktopY = appDesktopWindow.Top;
 
-            if (!PartOfAppIsWithinWindow(cords, appDesktopWindow))
+            if (!PartOfAppIsWithinWindow(coords, appDesktopWindow))
             {
                 /* found that we were moving the app bc the input screen was different so, only move the screens if we're forcing the app to launch on a certain screen,
                  * note we're not sending the screen's bounds to PartOfAppIsWithinWindow as there would be no point, we're forcing app to behave like this to follow SOP, check out LAS-2314 + 2313*/
@@ -199,7 +199,7 @@ namespace Components.UI.VideoControls.AppDesktop
                     // _1920_0.
                     foreach (var screen in screensinuse)
                     {
-                        if (PartOfAppIsWithinWindow(screen.Screen.Bounds, cords))
+                        if (PartOfAppIsWithinWindow(screen.Screen.Bounds, coords))
                         {
                             desktopX = screen.Screen.Bounds.Left;
                             desktopY = screen.Screen.Bounds.Top;
@@ -232,7 +232,7 @@ namespace Components.UI.VideoControls.AppDesktop
 
             // A maximized app stores only the maximized flag for this location; its earlier
             // rectangle attributes are left as they were.
-            if (cords["maximized"] == 1)
+            if (coords["maximized"] == 1)
                 sessionHandler.SetAttribute("maximized_" + desktopX + "_" + desktopY, "1", proc.FC4Name.ToLower().Replace('\\', '-') + "_app", false);
             else
             {
@@ -242,10 +242,10 @@ namespace Components.UI.VideoControls.AppDesktop
                 // only the session attributes are skipped.
                 if (!proc.DisableSerialization)
                 {
-                    sessionHandler.SetAttribute("left_" + desktopX + "_" + desktopY, cords["left"].ToString(), proc.FC4Name.ToLower().Replace('\\', '-') + "_app", false);
-                    sessionHandler.SetAttribute("top_" + desktopX + "_" + desktopY, cords["top"].ToString(), proc.FC4Name.ToLower().Replace('\\', '-') + "_app", false);
-                    sessionHandler.SetAttribute("right_" + desktopX + "_" + desktopY, cords["right"].ToString(), proc.FC4Name.ToLower().Replace('\\', '-') + "_app", false);
-                    sessionHandler.SetAttribute("bottom_" + desktopX + "_" + desktopY, cords["bottom"].ToString(), proc.FC4Name.ToLower().Replace('\\', '-') + "_app", false);
+                    sessionHandler.SetAttribute("left_" + desktopX + "_" + desktopY, coords["left"].ToString(), proc.FC4Name.ToLower().Replace('\\', '-') + "_app", false);
+                    sessionHandler.SetAttribute("top_" + desktopX + "_" + desktopY, coords["top"].ToString(), proc.FC4Name.ToLower().Replace('\\', '-') + "_app", false);
+                    sessionHandler.SetAttribute("right_" + desktopX + "_" + desktopY, coords["right"].ToString(), proc.FC4Name.ToLower().Replace('\\', '-') + "_app", false);
+                    sessionHandler.SetAttribute("bottom_" + desktopX + "_" + desktopY, coords["bottom"].ToString(), proc.FC4Name.ToLower().Replace('\\', '-') + "_app", false);
                     sessionHandler.SetAttribute("maximized_" + desktopX + "_" + desktopY, "0", proc.FC4Name.ToLower().Replace('\\', '-') + "_app", false);
                 }
             }
@@ -297,18 +297,18 @@ namespace Components.UI.VideoControls.AppDesktop
             InterfaceDesktopClosed?.Invoke(this, e);
         }
 
-        private void AppDesktopWindow_Closing(object sender, RoutedEventArgs e)
+        private void AppDesktopWindow_Unloaded(object sender, RoutedEventArgs e)
         {
             // Unhooks WndProc so the HwndSource holds no reference to this window after unload.
             m_HwndSource.RemoveHook(m_delegateHookRef);
-            if (!m_cordsSavedBeforeExit)
+            if (!m_coordsSavedBeforeExit)
             {
                 // During an update close, positions are not saved, and the last instance clears
                 // the update flag.
                 if (!AppDesktopLauncher.ClosingDueToUpdate)
                 {
                     SaveCoordsForAppDesktop();
-                    m_cordsSavedBeforeExit = true;
+                    m_coordsSavedBeforeExit = true;
                 }
                 else if (InstanceCount == 1)
                 {
@@ -387,7 +387,7 @@ namespace Components.UI.VideoControls.AppDesktop
         private void SessionHandler_SaveForExit(object sender, EventArgs e)
         {
             SaveCoordsForAppDesktop();
-            m_cordsSavedBeforeExit = true;
+            m_coordsSavedBeforeExit = true;
         }
     }
 

@@ -80,7 +80,7 @@ namespace Components.UI.VideoControls.AppDesktop
 
         private NATIVE_UTIL.RECT m_previousRect;
 
-        private bool m_startWaitignForClose;
+        private bool m_startWaitingForClose;
 
         private bool m_waitForLoadingScreen;
 
@@ -1278,7 +1278,7 @@ namespace Components.UI.VideoControls.AppDesktop
                             return;
                         }
 
-                        this.OpenLayoutPoput();
+                        this.OpenLayoutPopup();
                     });
             }
             else
@@ -1299,7 +1299,7 @@ namespace Components.UI.VideoControls.AppDesktop
             }
         }
 
-        private void OpenLayoutPoput()
+        private void OpenLayoutPopup()
         {
             this.m_layoutPopup.IsOpen = true;
         }
@@ -2393,11 +2393,11 @@ namespace Components.UI.VideoControls.AppDesktop
                 return false;
             }
 
-            var proccess = this.GetRunningProcess();
-            if (proccess != null && proccess.TargetWindow != IntPtr.Zero)
+            var process = this.GetRunningProcess();
+            if (process != null && process.TargetWindow != IntPtr.Zero)
             {
                 var currentDisplay = DisplayManager.GetDisplayFromHwnd(hwnd);
-                var appDisplay = DisplayManager.GetDisplayFromHwnd(proccess.TargetWindow);
+                var appDisplay = DisplayManager.GetDisplayFromHwnd(process.TargetWindow);
                 // No move happens when the app's display is inactive or either display is unknown.
                 // The same display counts as success.
                 if (currentDisplay == null || appDisplay == null || !appDisplay.Active)
@@ -2410,14 +2410,14 @@ namespace Components.UI.VideoControls.AppDesktop
                     return true;
                 }
 
-                if (!NATIVE_UTIL.GetWindowRect(proccess.TargetWindow, out var appRect))
+                if (!NATIVE_UTIL.GetWindowRect(process.TargetWindow, out var appRect))
                 {
                     return false;
                 }
 
                 // The child is placed one sixth of the way into the app window. For example, an
                 // app 600 by 300 at 0,0 gives 100,50.
-                var result = NATIVE_UTIL.SetWindowPos(hwnd, proccess.TargetWindow, appRect.LEFT + (int)((float)Math.Abs(appRect.RIGHT - appRect.LEFT) / 6), appRect.TOP + (int)((float)(appRect.BOTTOM - appRect.TOP) / 6), 0, 0, (uint)(NATIVE_UTIL.SetWindowPosFlags.SWP_NOSIZE));
+                var result = NATIVE_UTIL.SetWindowPos(hwnd, process.TargetWindow, appRect.LEFT + (int)((float)Math.Abs(appRect.RIGHT - appRect.LEFT) / 6), appRect.TOP + (int)((float)(appRect.BOTTOM - appRect.TOP) / 6), 0, 0, (uint)(NATIVE_UTIL.SetWindowPosFlags.SWP_NOSIZE));
 
                 return result;
             }
@@ -2625,7 +2625,7 @@ namespace Components.UI.VideoControls.AppDesktop
                         Process.Start(new ProcessStartInfo(this.ExePath, this.Args) { WindowStyle = ProcessWindowStyle.Minimized });
                         this.LaunchedInThisSession = true;
 
-                        this.m_startWaitignForClose = true;
+                        this.m_startWaitingForClose = true;
                         if (this.LoadingWindow > 0)
                         {
                             this.m_waitForLoadingScreen = true;
@@ -2643,7 +2643,7 @@ namespace Components.UI.VideoControls.AppDesktop
                 }
                 else if (process != null)
                 {
-                    this.m_startWaitignForClose = true;
+                    this.m_startWaitingForClose = true;
                     if (this.LoadingWindow > 0)
                     {
                         this.m_waitForLoadingScreen = true;
@@ -2832,7 +2832,7 @@ namespace Components.UI.VideoControls.AppDesktop
 
                     // Pending launch work is handled here: minimize, wait for the loading window,
                     // start exit watching, and a delayed move.
-                    if (m_minimizeOnStartup || m_startWaitignForClose || this.RequesterForDelayedMove != null)
+                    if (m_minimizeOnStartup || m_startWaitingForClose || this.RequesterForDelayedMove != null)
                     {
                         if (m_minimizeOnStartup)
                         {
@@ -2854,16 +2854,16 @@ namespace Components.UI.VideoControls.AppDesktop
                             runningProcess = this.GetRunningProcess();
                         }
 
-                        if (m_startWaitignForClose || this.RequesterForDelayedMove != null)
+                        if (m_startWaitingForClose || this.RequesterForDelayedMove != null)
                         {
                             NetUtilities.BeginInvokeIfNecessary(
                                 () =>
                                 {
                                     if (this.IsRunning && (runningProcess != null) && runningProcess.TargetWindow != IntPtr.Zero)
                                     {
-                                        if (this.m_startWaitignForClose)
+                                        if (this.m_startWaitingForClose)
                                         {
-                                            m_startWaitignForClose = false;
+                                            m_startWaitingForClose = false;
                                             this.Run(runningProcess);
                                         }
 
@@ -2925,7 +2925,7 @@ namespace Components.UI.VideoControls.AppDesktop
                     {
                         if ((this.WindowState != WindowState.Minimized) && this.IsActiveApp && this.IsRunning)
                         {
-                            this.m_layoutPopup.Dispatcher.Invoke(this.OpenLayoutPoput);
+                            this.m_layoutPopup.Dispatcher.Invoke(this.OpenLayoutPopup);
                         }
                         else
                         {
@@ -3159,7 +3159,7 @@ namespace Components.UI.VideoControls.AppDesktop
                 {
                     Process.Start(new ProcessStartInfo(this.ExePath, this.Args) { WindowStyle = ProcessWindowStyle.Minimized });
                     this.LaunchedInThisSession = true;
-                    this.m_startWaitignForClose = true;
+                    this.m_startWaitingForClose = true;
                     if (this.LoadingWindow > 0)
                     {
                         this.m_waitForLoadingScreen = true;

@@ -50,14 +50,14 @@ namespace Components.UI.VideoControls.LivePanel
             m_swatches.Children.Add(m_imageButton);
             m_swatch.Click += (s, e) =>
             {
-                m_imageButton.Visibility = ImageSourcedPickedEvent != null ? Visibility.Visible : Visibility.Collapsed;
+                m_imageButton.Visibility = ImageSourcePickedEvent != null ? Visibility.Visible : Visibility.Collapsed;
                 ColorPickerSwatchesPopup.IsOpen = true;
             };
             Content = new Grid { Children = { m_swatch, ColorPickerSwatchesPopup } };
         }
 
         /// <summary>Raised when an image file was picked.</summary>
-        public event EventHandler<ProcessImageSourceEventArgs> ImageSourcedPickedEvent;
+        public event EventHandler<ProcessImageSourceEventArgs> ImageSourcePickedEvent;
 
         /// <summary>The popup of swatches; picking closes it.</summary>
         public Popup ColorPickerSwatchesPopup { get; }
@@ -108,7 +108,7 @@ namespace Components.UI.VideoControls.LivePanel
 
             var image = new BitmapImage(new Uri(dialog.FileName));
             BackgroundImageSource = image;
-            ImageSourcedPickedEvent?.Invoke(this, new ProcessImageSourceEventArgs(image, dialog.FileName));
+            ImageSourcePickedEvent?.Invoke(this, new ProcessImageSourceEventArgs(image, dialog.FileName));
         }
     }
 }

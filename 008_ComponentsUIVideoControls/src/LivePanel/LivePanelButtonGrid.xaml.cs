@@ -186,7 +186,7 @@ namespace Components.UI.VideoControls.LivePanel
 
                     // Every other cell covered by this button's span is collapsed so the spanning
                     // button is not drawn over by its neighbours.
-                    var indexesToCollapse = _livePanelData.TheMatrix.GetIndexexForSpanningColRow(ii, targetColumnSpan, targetRowSpan);
+                    var indexesToCollapse = _livePanelData.TheMatrix.GetIndexesForSpanningColRow(ii, targetColumnSpan, targetRowSpan);
                     foreach (var index in indexesToCollapse)
                     {
                         if (index != ii)
@@ -207,7 +207,7 @@ namespace Components.UI.VideoControls.LivePanel
                 .ForEach(data => data.PropertyChanged += TheLivePanelData_PropertyChanged);
             HookToggleButtons();
         }
-        public int TheeSelectedPreset { get; set; }
+        public int SelectedPreset { get; set; }
 
         public enum Mode { SingleState, DoubleState }
 
@@ -363,7 +363,7 @@ namespace Components.UI.VideoControls.LivePanel
             {
                 // The list holds the initiator index and every index its span covers; it is empty
                 // when the cell takes part in no span.
-                List<int> _indexes2ColSpan = _livePanelData.TheMatrix.GetIndexexForSpanningColRow(ii);
+                List<int> _indexes2ColSpan = _livePanelData.TheMatrix.GetIndexesForSpanningColRow(ii);
                 if (_indexes2ColSpan.Count > 0)
                 {
                     foreach (int jj in _indexes2ColSpan)

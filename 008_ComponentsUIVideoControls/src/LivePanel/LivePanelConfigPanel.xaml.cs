@@ -167,7 +167,7 @@ namespace Components.UI.VideoControls.LivePanel
                 return _currentSlotSelectionIndex;
             }
             // Only stores the slot and mirrors it to the grid. It does not rebind; callers such as
-            // Tbtn_PreviewMouseDown call SetupBindingsPlease themselves.
+            // Tbtn_PreviewMouseDown call SetupBindings themselves.
             set
             {
                 _currentSlotSelectionIndex = value;
@@ -180,7 +180,7 @@ namespace Components.UI.VideoControls.LivePanel
         {
             get { return _livePanelData; }
             // Order matters here. The grid gets the preset index first, then the data, and only
-            // then InitPresetChange. InitPresetChange calls SetupBindingsPlease, which
+            // then InitPresetChange. InitPresetChange calls SetupBindings, which
             // dereferences _livePanelData with no null check, so assigning null here throws.
             set { LivePanelButtonGridUserControl.CurrentPresetSelectionIndex = CurrentPresetSelectionIndex; _livePanelData = LivePanelButtonGridUserControl.TheLivePanelData = value; InitPresetChange(); }
         }
@@ -238,8 +238,8 @@ namespace Components.UI.VideoControls.LivePanel
 
             // Only the button-colour pickers can supply images; the text-colour pickers have no
             // image handler.
-            NormalStateButtonColorPicker.ImageSourcedPickedEvent += NormalStateButtonColorPicker_ImageSourcedPickedEvent;
-            AlternateStateButtonColorPicker.ImageSourcedPickedEvent += AlternateStateButtonColorPicker_ImageSourcedPickedEvent;
+            NormalStateButtonColorPicker.ImageSourcePickedEvent += NormalStateButtonColorPicker_ImageSourcePickedEvent;
+            AlternateStateButtonColorPicker.ImageSourcePickedEvent += AlternateStateButtonColorPicker_ImageSourcePickedEvent;
         }
 
         #region "Initialization"
@@ -258,7 +258,7 @@ namespace Components.UI.VideoControls.LivePanel
                 tbtn.IsChecked = false;
             });
 
-            SetupBindingsPlease();     
+            SetupBindings();     
         }
 
         /// <summary>
@@ -286,7 +286,7 @@ namespace Components.UI.VideoControls.LivePanel
             tbtn.IsSelected = true;
             var theIndex = LivePanelButtonGridUserControl.ListOfLivePanelToggleButton.IndexOf(tbtn);
             CurrentSlotSelectionIndex = theIndex;
-            SetupBindingsPlease();
+            SetupBindings();
             UpdateMacroSelection();
 
             // Images are not bound like colours are, so they are pushed into the pickers here by
@@ -300,7 +300,7 @@ namespace Components.UI.VideoControls.LivePanel
 
             // Index 1 is the Alternate tab and index 0 is Normal.
             ButtonStateTabControl.SelectedIndex = tbtn.IsChecked == true ? 1 : 0;
-            // Called after SetupBindingsPlease so the swatch highlight matches the colours just
+            // Called after SetupBindings so the swatch highlight matches the colours just
             // bound.
             InitColorPickerSelection();
             e.Handled = true;
@@ -346,7 +346,7 @@ namespace Components.UI.VideoControls.LivePanel
         /// the swatch selection is cleared so the next popup close finds ColourPicked null and
         /// leaves the image in place.
         /// </summary>
-        private void AlternateStateButtonColorPicker_ImageSourcedPickedEvent(object sender, ProcessImageSourceEventArgs e)
+        private void AlternateStateButtonColorPicker_ImageSourcePickedEvent(object sender, ProcessImageSourceEventArgs e)
         {
             var liveBtnData = TheLivePanelData.GetActivePresetSlot(CurrentPresetSelectionIndex, CurrentSlotSelectionIndex);
             if (liveBtnData == null) return;
@@ -379,7 +379,7 @@ namespace Components.UI.VideoControls.LivePanel
         /// Same image-replaces-colour rule as the Alternate handler, for the Normal state's OFF
         /// fields.
         /// </summary>
-        private void NormalStateButtonColorPicker_ImageSourcedPickedEvent(object sender, ProcessImageSourceEventArgs e)
+        private void NormalStateButtonColorPicker_ImageSourcePickedEvent(object sender, ProcessImageSourceEventArgs e)
         {           
                 var liveBtnData = TheLivePanelData.GetActivePresetSlot(CurrentPresetSelectionIndex, CurrentSlotSelectionIndex);
                 if (liveBtnData == null) return;
@@ -751,7 +751,7 @@ namespace Components.UI.VideoControls.LivePanel
         /// <summary>
         /// Subscribes to all the new preset data of the new preset slot selected
         /// </summary>
-        void SetupBindingsPlease()
+        void SetupBindings()
         {            
             var liveBtnData = _livePanelData.GetActivePresetSlot(CurrentPresetSelectionIndex, CurrentSlotSelectionIndex);
 
@@ -1000,7 +1000,7 @@ namespace Components.UI.VideoControls.LivePanel
                 // The count of indexes returned for the current slot sets how many width choices
                 // are shown: 0 shows width 1 only, and 3 or more shows all four. A span already
                 // stored beyond the visible range stays selected.
-                var index_This = _livePanelData.TheMatrix.GetIndexexForSpanningCol(CurrentSlotSelectionIndex);
+                var index_This = _livePanelData.TheMatrix.GetIndexesForSpanningCol(CurrentSlotSelectionIndex);
 
                 switch (index_This.Count)
                 {
@@ -1039,7 +1039,7 @@ namespace Components.UI.VideoControls.LivePanel
 
                 // Same rule as for widths: the count of row indexes sets how many height choices
                 // are visible.
-                var index_This2 = _livePanelData.TheMatrix.GetIndexexForSpanningRow(CurrentSlotSelectionIndex);
+                var index_This2 = _livePanelData.TheMatrix.GetIndexesForSpanningRow(CurrentSlotSelectionIndex);
 
                 switch (index_This2.Count)
                 {
@@ -1248,7 +1248,7 @@ namespace Components.UI.VideoControls.LivePanel
 
 
         /// <summary>
-        /// No null check on the slot. These handlers also fire when SetupBindingsPlease checks a
+        /// No null check on the slot. These handlers also fire when SetupBindings checks a
         /// size radio button during rebinding, which rewrites the same value. That is why the value
         /// is compared before it is written.
         /// </summary>
@@ -1327,7 +1327,7 @@ namespace Components.UI.VideoControls.LivePanel
 
 
         /// <summary>
-        /// The value is compared before it is written, so the rebind in SetupBindingsPlease, which
+        /// The value is compared before it is written, so the rebind in SetupBindings, which
         /// checks these radio buttons, does not raise a change notification for an unchanged value.
         /// The empty Unchecked handlers need no action, because the Checked handler in the same
         /// group does the write.

@@ -40,7 +40,7 @@ namespace Components.UI.VideoControls.LivePanel
         }
 
         /// <summary>The slots (the slot itself first) that a button at the slot with these spans covers, within the grid.</summary>
-        public List<int> GetIndexexForSpanningColRow(int slot, int columnSpan, int rowSpan)
+        public List<int> GetIndexesForSpanningColRow(int slot, int columnSpan, int rowSpan)
         {
             var result = new List<int>();
             int row = slot / m_size, column = slot % m_size;
@@ -56,18 +56,18 @@ namespace Components.UI.VideoControls.LivePanel
         }
 
         /// <summary>The slots the slot's stored span covers; empty when it spans one cell only.</summary>
-        public List<int> GetIndexexForSpanningColRow(int slot)
+        public List<int> GetIndexesForSpanningColRow(int slot)
         {
             if (m_columnSpans[slot] == 1 && m_rowSpans[slot] == 1)
             {
                 return new List<int>();
             }
 
-            return GetIndexexForSpanningColRow(slot, m_columnSpans[slot], m_rowSpans[slot]);
+            return GetIndexesForSpanningColRow(slot, m_columnSpans[slot], m_rowSpans[slot]);
         }
 
         /// <summary>The slots to the right of the slot in its row (what a wider span could take).</summary>
-        public List<int> GetIndexexForSpanningCol(int slot)
+        public List<int> GetIndexesForSpanningCol(int slot)
         {
             var result = new List<int>();
             for (int c = slot % m_size + 1; c < m_size; c++)
@@ -79,7 +79,7 @@ namespace Components.UI.VideoControls.LivePanel
         }
 
         /// <summary>The slots below the slot in its column (what a taller span could take).</summary>
-        public List<int> GetIndexexForSpanningRow(int slot)
+        public List<int> GetIndexesForSpanningRow(int slot)
         {
             var result = new List<int>();
             for (int r = slot / m_size + 1; r < m_size; r++)
