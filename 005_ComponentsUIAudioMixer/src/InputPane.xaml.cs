@@ -44,8 +44,8 @@ namespace Components.UI.AudioMixer
             {
                 // Unsubscribing first keeps a second Loaded event, for example after the pane is
                 // re-parented, from adding a duplicate handler.
-                Input.DisplayNameGreyedChanged -= OnDisplayNameGredChanged;
-                Input.DisplayNameGreyedChanged += OnDisplayNameGredChanged;
+                Input.DisplayNameGreyedChanged -= OnDisplayNameGreyedChanged;
+                Input.DisplayNameGreyedChanged += OnDisplayNameGreyedChanged;
                 ProcessInputStreamDisplayName();
             }
         }
@@ -131,7 +131,7 @@ namespace Components.UI.AudioMixer
         }
 
 
-        private void OnDisplayNameGredChanged(object o, System.EventArgs e)
+        private void OnDisplayNameGreyedChanged(object o, System.EventArgs e)
         {
             ProcessInputStreamDisplayName();
         }

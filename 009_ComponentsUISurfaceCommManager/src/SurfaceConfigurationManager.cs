@@ -886,20 +886,20 @@ namespace Components.UI.SurfaceCommManager
 
         static List<(string _RESOURCE_NAME, string _EXECUTING_DIRECTORY, byte[] _BYTEARRAY, Assembly _ASSEMBLY, IntPtr _LIB_HANDLE)> _cachedAssemblies = new List<(string _RESOURCE_NAME, string _EXECUTING_DIRECTORY, byte[] _BYTEARRAY, Assembly _ASSEMBLY, IntPtr _LIB_HANDLE)>();
 
-        private GCHandle FuctionPinHandle;
+        private GCHandle FunctionPinHandle;
         void StartPinning(SurfaceInterop.SurfaceConnStatusCallback fPtr)
         {
             if (fPtr != null)
-                FuctionPinHandle = GCHandle.Alloc(fPtr);
+                FunctionPinHandle = GCHandle.Alloc(fPtr);
         }
 
         void EndPinning()
         {
-            if (FuctionPinHandle != null)
+            if (FunctionPinHandle != null)
             {
-                if (FuctionPinHandle.IsAllocated)
+                if (FunctionPinHandle.IsAllocated)
                 {
-                    FuctionPinHandle.Free();
+                    FunctionPinHandle.Free();
                 }
             }
         }

@@ -1382,12 +1382,12 @@ namespace NDIViewer
                     break;
                 case WM_PREVIEW_LBUTTONUP:
                     {
-                        DateTime currentMouseDowm = DateTime.Now;
+                        DateTime currentMouseUpTime = DateTime.Now;
                         // A second left button up within the system double-click time becomes a
                         // double-click. That pair is raised directly on the preview window rather
                         // than through the input manager, because it is a control event and not
                         // raw mouse input.
-                        if (currentMouseDowm.Subtract(window.m_LastWin32MouseDown) < TimeSpan.FromMilliseconds(NativeMethods.GetDoubleClickTime()))
+                        if (currentMouseUpTime.Subtract(window.m_LastWin32MouseDown) < TimeSpan.FromMilliseconds(NativeMethods.GetDoubleClickTime()))
                         {
                             if (window.IsActive == false || window.IsFocused == false)
                             {
@@ -1422,7 +1422,7 @@ namespace NDIViewer
 
                         // The time is stored on every up event, so three quick clicks give two
                         // double-clicks.
-                        window.m_LastWin32MouseDown = currentMouseDowm;
+                        window.m_LastWin32MouseDown = currentMouseUpTime;
                     }
                     break;
 

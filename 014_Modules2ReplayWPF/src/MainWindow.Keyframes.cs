@@ -31,7 +31,7 @@ namespace Modules2.Replay.WPF
 		public static RoutedCommand KeyframeUpdateCommand = new RoutedCommand();
 		private static float _DefaultOutputGaindB = 20f;
 		private static readonly int DEVMODE_WINDOWBORDER_WIDTH = System.Windows.Forms.SystemInformation.Border3DSize.Width * 8;
-		private static readonly int DEVMOVE_WINDOWBORDER_HEIGHT = (System.Windows.Forms.SystemInformation.Border3DSize.Height * 8) + System.Windows.Forms.SystemInformation.CaptionHeight;
+		private static readonly int DEVMODE_WINDOWBORDER_HEIGHT = (System.Windows.Forms.SystemInformation.Border3DSize.Height * 8) + System.Windows.Forms.SystemInformation.CaptionHeight;
 		private static readonly bool _supportsExcelTags = FrameWork.Versions.CLR.Access.Setting("/features/tags_excel").Equals("true", StringComparison.OrdinalIgnoreCase);
 		public static readonly DependencyProperty HasTagsExportProperty = DependencyProperty.Register(
 			nameof(HasTagsExport),
@@ -64,7 +64,7 @@ namespace Modules2.Replay.WPF
 			{
 				// The selected files are joined into one delimited string because the import
 				// shortcut carries a single value.
-				string multipleFiles = m_controller_main.Ops.JoinStringWithDelimeter(m_MediaBrowser.SelectedClips);
+				string multipleFiles = m_controller_main.Ops.JoinStringWithDelimiter(m_MediaBrowser.SelectedClips);
 
 				ShortcutEventArgs importArgs = new ShortcutEventArgs();
 				importArgs.Value = multipleFiles;
@@ -280,7 +280,7 @@ namespace Modules2.Replay.WPF
 			KeyframeToggleButton.IsChecked = value;
 		}
 
-		public void SavekeyFrames()
+		public void SaveKeyframes()
 		{
 			IKeyframeCollection kcollection = GetActiveCollection();
 			// Saving needs both an active collection and pan and scan enabled; the cache is
@@ -299,8 +299,8 @@ namespace Modules2.Replay.WPF
 			if (kcollection == null)
 				return;
 
-			// ESC goes through here; the -2 is passed to RetoreCache unchanged.
-			KeyframeController.RetoreCache(kcollection, -2);
+			// ESC goes through here; the -2 is passed to RestoreCache unchanged.
+			KeyframeController.RestoreCache(kcollection, -2);
 			SetSaveKeyframeBtnState(false);
 			KeyframeUpdateCommand.Execute(null, this);
 		}
@@ -369,7 +369,7 @@ namespace Modules2.Replay.WPF
 			if (!EnablePanAndScan)
 				return;
 
-			SavekeyFrames();
+			SaveKeyframes();
 			ShortcutEventArgs args = new ShortcutEventArgs();
 			args.ShortcutName = "keyframe_save";
 			Shortcuts.GetShortcuts().SendShortcutToMacro(args.ShortcutName, args);

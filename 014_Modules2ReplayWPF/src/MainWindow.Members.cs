@@ -47,7 +47,7 @@ namespace Modules2.Replay.WPF
 
 		private readonly MainModel m_main_model;
 		private readonly MainController m_controller_main;
-		private readonly TimecodeSettings m_Cereal;
+		private readonly TimecodeSettings m_TimecodeSettings;
 		private readonly ProductionClockModel m_ProductionClockModel = new ProductionClockModel();
 		private readonly PreviewWindowHandler m_PreviewHandler = new PreviewWindowHandler();
 		private readonly ReplayDataGrid[] m_clip_spreadsheets;
@@ -86,7 +86,7 @@ namespace Modules2.Replay.WPF
 		{
 			m_main_model = model;
 			m_controller_main = controller;
-			m_Cereal = new TimecodeSettings(this);
+			m_TimecodeSettings = new TimecodeSettings(this);
 			EnablePanAndScan = "true" == FrameWork.Versions.CLR.Access.Setting("/features/pan_and_scan");
 
 			InitializeComponent();
@@ -171,7 +171,7 @@ namespace Modules2.Replay.WPF
 			sc.AttachToShortcut("keyframe_toggle", (s, e) => Dispatcher.Invoke(ToggleKeyframe));
 			sc.AttachToShortcut("keyframe_next", (s, e) => Dispatcher.Invoke(NextKeyframe));
 			sc.AttachToShortcut("keyframe_previous", (s, e) => Dispatcher.Invoke(PrevKeyframe));
-			sc.AttachToShortcut("keyframe_save", (s, e) => Dispatcher.Invoke(SavekeyFrames));
+			sc.AttachToShortcut("keyframe_save", (s, e) => Dispatcher.Invoke(SaveKeyframes));
 			sc.AttachToShortcut("keyframe_delete_all", (s, e) => Dispatcher.Invoke(() => DeleteAllKeyframes()));
 			sc.AttachToShortcut("keyframe_reset", (s, e) => Dispatcher.Invoke(ResetPtz));
 			sc.AttachToShortcut("play", (s, e) => Dispatcher.Invoke(() => m_controller_main.GetActivePlaya().Play(false)));
@@ -276,7 +276,7 @@ namespace Modules2.Replay.WPF
 			if (dialog.ShowDialog(this) != true)
 				return;
 			ShortcutEventArgs args = new ShortcutEventArgs();
-			args.Value = m_controller_main.Ops.JoinStringWithDelimeter(dialog.FileNames);
+			args.Value = m_controller_main.Ops.JoinStringWithDelimiter(dialog.FileNames);
 			Shortcuts.GetShortcuts().TriggerShortcut(playlist ? "import_file_playlist" : "import_file_clipslist", args);
 		}
 

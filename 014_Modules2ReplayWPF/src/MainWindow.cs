@@ -255,7 +255,7 @@ namespace Modules2.Replay.WPF
 			// in seconds. For example, with subtracting on and an offset of 5 the result is
 			// 12:00:05; with it off, 00:00:05.
 			if ( m_controller_main.TimecodeController != null )
-				m_controller_main.TimecodeController.TimeCodeOffset = (subtractMe ?  TimeSpan.FromHours( 12 ) : TimeSpan.Zero ) + TimeSpan.FromSeconds( m_Cereal.TimecodeConfig_LTCOffset );
+				m_controller_main.TimecodeController.TimeCodeOffset = (subtractMe ?  TimeSpan.FromHours( 12 ) : TimeSpan.Zero ) + TimeSpan.FromSeconds( m_TimecodeSettings.TimecodeConfig_LTCOffset );
 		}
 		
 		/// <summary>
@@ -275,7 +275,7 @@ namespace Modules2.Replay.WPF
 			// seconds and the stored IsOffset flag decides whether the 12 hours are added, so both
 			// handlers produce the same sum.
 			if ( m_controller_main.TimecodeController != null )
-				m_controller_main.TimecodeController.TimeCodeOffset = TimeSpan.FromSeconds( ltcOffset ) + ( m_Cereal.TimecodeConfig_IsOffset ? TimeSpan.FromHours( 12 ) : TimeSpan.Zero );
+				m_controller_main.TimecodeController.TimeCodeOffset = TimeSpan.FromSeconds( ltcOffset ) + ( m_TimecodeSettings.TimecodeConfig_IsOffset ? TimeSpan.FromHours( 12 ) : TimeSpan.Zero );
 		}
 		
 		/// <summary>

@@ -733,7 +733,7 @@ namespace Modules2.Replay.WPF
             {
                 // The selected clip paths are joined into one delimited string carried as the
                 // shortcut value.
-                string fullFilePath = m_controller_main.Ops.JoinStringWithDelimeter(m_MediaBrowser.SelectedClips);
+                string fullFilePath = m_controller_main.Ops.JoinStringWithDelimiter(m_MediaBrowser.SelectedClips);
                 ShortcutEventArgs shortcutEvent = new ShortcutEventArgs();
                 shortcutEvent.Value = fullFilePath;
                 Shortcuts.GetShortcuts().TriggerShortcut("import_file_playlist", shortcutEvent);

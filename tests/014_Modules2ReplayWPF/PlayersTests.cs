@@ -112,13 +112,13 @@ namespace Tests
             KeyframeController.Cache(clip);
             clip.AddKeyframe(new PtzKeyframe { Timecode = 2, Angle = 0 });
             clip.AddKeyframe(new PtzKeyframe { Timecode = 3, Angle = 1 });
-            KeyframeController.RetoreCache(clip, KeyframeController.AllAngles);
+            KeyframeController.RestoreCache(clip, KeyframeController.AllAngles);
             Assert.Equal(new double[] { 1 }, clip.GetKeyframes().Select(k => k.Timecode));
 
             KeyframeController.Cache(clip);
             clip.AddOrUpdateKeyframe(new PtzKeyframe { Timecode = 1, Angle = 0, Zoom = 0.5 }, true);
             KeyframeController.DumpCache(clip);
-            KeyframeController.RetoreCache(clip, KeyframeController.AllAngles);
+            KeyframeController.RestoreCache(clip, KeyframeController.AllAngles);
             Assert.Equal(0.5, clip.GetKeyframes().Single().Zoom);
 
             clip.AddKeyframe(new PtzKeyframe { Timecode = 4, Angle = 2 });

@@ -27,7 +27,7 @@ namespace Modules2.Replay.WPF.Controls
 
       private object lockObj = new object();
 
-      private readonly ToiletQueue<KfViewDelta> changes = new ToiletQueue<KfViewDelta>();
+      private readonly FlushQueue<KfViewDelta> changes = new FlushQueue<KfViewDelta>();
 
       public KeyframeRenderer()
       {

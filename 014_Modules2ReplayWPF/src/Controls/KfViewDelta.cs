@@ -23,7 +23,7 @@ namespace Modules2.Replay.WPF.Controls
 	/// <summary>
 	/// A thread-safe queue emptied all at once: Flush hands back everything queued, in order.
 	/// </summary>
-	public sealed class ToiletQueue<T>
+	public sealed class FlushQueue<T>
 	{
 		private readonly object m_lock = new object();
 		private List<T> m_items = new List<T>();

@@ -5,12 +5,12 @@ namespace Modules2.Replay.WPF
 {
 	/// <summary>
 	/// Keeps the keyframes an item had before its unsaved edits: Cache takes the copy before the
-	/// first edit, DumpCache keeps the edits (save), RetoreCache puts the copy back (discard).
+	/// first edit, DumpCache keeps the edits (save), RestoreCache puts the copy back (discard).
 	/// </summary>
 	public static class KeyframeController
 	{
 		/// <summary>
-		/// Passed to RetoreCache to put back the keyframes of every angle.
+		/// Passed to RestoreCache to put back the keyframes of every angle.
 		/// </summary>
 		public const int AllAngles = -2;
 
@@ -38,7 +38,7 @@ namespace Modules2.Replay.WPF
 		/// <summary>
 		/// Puts back the copied keyframes of angle (AllAngles: all of them) and drops the copy.
 		/// </summary>
-		public static void RetoreCache(IKeyframeCollection collection, int angle)
+		public static void RestoreCache(IKeyframeCollection collection, int angle)
 		{
 			List<PtzKeyframe> saved;
 			lock (ms_cache)

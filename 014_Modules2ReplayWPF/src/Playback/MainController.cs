@@ -174,7 +174,7 @@ namespace Modules2.Replay.WPF
 				m_owner = owner;
 			}
 
-			public string JoinStringWithDelimeter(IEnumerable items)
+			public string JoinStringWithDelimiter(IEnumerable items)
 			{
 				return items == null ? "" : string.Join(PathDelimiter.ToString(), items.Cast<object>());
 			}

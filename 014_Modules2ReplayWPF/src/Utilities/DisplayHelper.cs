@@ -69,7 +69,7 @@ namespace Modules2.Replay.WPF.Utilities
       // Retrives indecies in DisplayManager.AttachedDisplays collection
       // of displays of outputs 1 and 2 (for Intel-based adapters)
       // First element will hold index of output 1, second - output 2
-      public int?[] GetResolutionDisplaysIndecies()
+      public int?[] GetResolutionDisplaysIndices()
       {
          // Slots stay null when no matching display is found; a later display with the same
          // IndexOnDevice overwrites an earlier one.
