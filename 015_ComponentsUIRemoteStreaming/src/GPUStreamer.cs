@@ -519,7 +519,7 @@ namespace Components.UI.RemoteStreaming
                                 muxer.Status.PropertyChanged += H264_File_Status_PropertyChanged;
 
                                 // Record files are always written as MP4.
-                                muxer.MuxerSettings.Format = FrameWork.Data.HardwareCodecs.muxer.Types.settings.Types.e_container_format.eCF_MP4; //55335 QuickTime Compatibility
+                                muxer.MuxerSettings.Format = FrameWork.Data.HardwareCodecs.muxer.Types.settings.Types.e_container_format.eCF_MP4; // QuickTime Compatibility
 
                                 muxer.Filename = resolvedFileName;
                             }
@@ -992,7 +992,7 @@ namespace Components.UI.RemoteStreaming
                                     _RecordMuxers.Add(new Tuple<Muxer, StreamConnectionPreset>(muxer, preset));
                                     muxer.Status.PropertyChanged += H264_File_Status_PropertyChanged;
 
-                                    muxer.MuxerSettings.Format = FrameWork.Data.HardwareCodecs.muxer.Types.settings.Types.e_container_format.eCF_MP4; //55335 QuickTime Compatibility
+                                    muxer.MuxerSettings.Format = FrameWork.Data.HardwareCodecs.muxer.Types.settings.Types.e_container_format.eCF_MP4; // QuickTime Compatibility
 
                                     muxer.Filename = resolvedFileName;
                                 }

@@ -119,7 +119,6 @@ namespace Components.UI.VideoControls.AppDesktop
         /// <summary>
         /// update the app desktop coordinates with the new location in the cordsSaved dict
         /// to allow normalization without having to change its actual session save file
-        /// #LAS-2314
         /// </summary>
         public void SaveCoordsForAppDesktop(AppDesktopWindow appDesktopWindow = null, string movingToAnotherScreen = null, AppModel appDesktopApp = null)
         {
@@ -174,7 +173,7 @@ namespace Components.UI.VideoControls.AppDesktop
 
             if (coords == null || coords.Count == 0) return false;
 
-            /* only save if the app doesn't have a rectangle that would minimize the app, (-32000) #LAS-2315, #LAS-2314 */
+            /* only save if the app doesn't have a rectangle that would minimize the app, (-32000) */
             sessionHandler.SetAttribute("minimized_" + appDesktopWindow.Left + "_" + appDesktopWindow.Top, coords["minimized"].ToString(), proc.FC4Name.ToLower().Replace('\\', '-') + "_app");
 
             // A minimized app's rectangle holds no usable position, so it is not saved.
@@ -187,7 +186,7 @@ namespace Components.UI.VideoControls.AppDesktop
             if (!PartOfAppIsWithinWindow(coords, appDesktopWindow))
             {
                 /* found that we were moving the app bc the input screen was different so, only move the screens if we're forcing the app to launch on a certain screen,
-                 * note we're not sending the screen's bounds to PartOfAppIsWithinWindow as there would be no point, we're forcing app to behave like this to follow SOP, check out LAS-2314 + 2313*/
+                 * note we're not sending the screen's bounds to PartOfAppIsWithinWindow as there would be no point, we're forcing app to behave like this to follow SOP*/
                 if (!string.IsNullOrEmpty(movingToAnotherScreen) && proc.FC4Name.ToLower().Equals(movingToAnotherScreen.ToLower()))
                 {
                     var bConvertToScreenPlacement = false;

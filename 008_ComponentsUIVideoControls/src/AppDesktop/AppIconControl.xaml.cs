@@ -184,7 +184,6 @@ namespace Components.UI.VideoControls.AppDesktop
             if (!ParentModel.IsRunning)
                 launchActions.ForEach(x => x.DoAction());
 
-            /* #+1871, #+1877, #+1901 */
             ParentModel.ResetLaunchTryCount();
 
             ParentModel.LaunchNormalizeOrMinimize(Window.GetWindow(this), false);

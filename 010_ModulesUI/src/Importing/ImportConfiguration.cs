@@ -473,12 +473,12 @@ namespace Modules.UI.Importing
 
             // Make a copy of the selections incase we need to clear
             var selections = new List<Importing.ViewModels.ImportItem>();
-            selections.AddRange(_ImportItemCollection); // Fix for DE9014, we need to include every item in collection
+            selections.AddRange(_ImportItemCollection); // We need to include every item in collection
 
             // Ensure all selections removed
             _SelectedItems.Clear();
             selections.ForEach((item) => item.IsSelected = false);
-            LastSelectedItem = null; // Fix for DE9027, makes sense to remove "previous item" setting, when clearing selection
+            LastSelectedItem = null; // Makes sense to remove "previous item" setting, when clearing selection
         }
 
         public static void SelectItem(Importing.ViewModels.ImportItem item)
