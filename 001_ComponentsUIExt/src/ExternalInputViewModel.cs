@@ -58,7 +58,7 @@ namespace Components.UI.Ext
 			{
                 _NdiFind = find_create_v2(ref findData);
                 // Publishes an empty list so the page exists before the first refresh.
-                Task.Run(() => m_PageDictionary.UpdatePage("ndi_sources", new XElement("ndi_list").ToString().ToString()));
+                Task.Run(() => m_PageDictionary.UpdatePage("ndi_sources", new XElement("ndi_list").ToString()));
             }
         }
 

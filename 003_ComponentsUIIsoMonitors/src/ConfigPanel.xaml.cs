@@ -441,7 +441,7 @@ namespace Components.UI.IsoMonitors
                 // request. Only absolute http or https addresses are opened; anything else only
                 // adds a notification.
                 Framework.UI.NetUtilities.BeginInvokeIfNecessary( () => {
-                    string url = ( ( ( fe?.DataContext ) as ExternalSourceModel ) as ExternalSourceModel )?.WebControlUrl;
+                    string url = ( ( fe?.DataContext ) as ExternalSourceModel )?.WebControlUrl;
                     Uri uri;
                     if ( Uri.TryCreate( url, UriKind.Absolute, out uri ) && ( uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps ) ) {
                         try {

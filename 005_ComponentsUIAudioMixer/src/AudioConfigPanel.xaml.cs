@@ -695,7 +695,7 @@ namespace Components.UI.AudioMixer
 			var eim           = combo.SelectedItem as ExternalInputModel;
 			if ( eim != null )
 			{
-				name = ( (ExternalSourceModel)eim ).Name;
+				name = eim.Name;
 			}
 
 			string              id             = this.AudioStream.Id.ToLower();

@@ -369,7 +369,6 @@ namespace Modules.UI
                 if (DesignerProperties.GetIsInDesignMode(this)) return;
 
                 var shortcuts = Shortcuts.GetShortcuts();
-                shortcuts = Shortcuts.GetShortcuts();
                 shortcuts.AttachToShortcut("set_output_config_video_source", SetVideoSourceShortcutHandler);
                 shortcuts.AttachToShortcut("set_output_config_audio_source", SetAudioSourceShortcutHandler);
                 shortcuts.AttachToShortcut("set_output_config_signal_type", SetSignalTypeShortcutHandler);
@@ -1562,7 +1561,7 @@ namespace Modules.UI
 
             foreach (var outputSettings in outputNames)
             {
-                if (String.Equals((String)text.Text, outputSettings.Id, StringComparison.OrdinalIgnoreCase))
+                if (String.Equals(text.Text, outputSettings.Id, StringComparison.OrdinalIgnoreCase))
                 {
                     return false;
                 }

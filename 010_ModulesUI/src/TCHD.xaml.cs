@@ -349,8 +349,6 @@ namespace Modules.UI
                 m_TitleEditor.Close();
             }
 
-            // The local copy is never used. The event is signalled on the line after it.
-            IntPtr evilLittleVariableToJustifyThePInvokeCall = m_HideEvent;
             NativeMethods.SetEvent(m_HideEvent);
 
             // The switcher exit runs before the cut to black, and the log is closed last so that

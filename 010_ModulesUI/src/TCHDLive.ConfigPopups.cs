@@ -489,7 +489,7 @@ namespace Modules.UI
                     // so the first column, at index 0, gets no label.
                     if (index > 0 && index < this.m_ColumnList.Count)
                     {
-                        string value = (string)this.m_ColumnList[index - 1].CustomLongName;
+                        string value = this.m_ColumnList[index - 1].CustomLongName;
                         string format = LocalizedString.GetStringResource("InputConfigPanel_Alpha_FormatString");
                         TheConfigPanel.SwitcherAlphaMatteText = string.Format(format, value);
                     }

@@ -537,7 +537,7 @@ namespace Components.UI.RemoteStreaming
 
             // NumStreams counts every muxer requested, even one that AddDefaultItemToList did not
             // return.
-            controller.NumStreams = (int)(psRecords.Count + psStreams.Count);
+            controller.NumStreams = psRecords.Count + psStreams.Count;
             controller.IsStreaming = true;
 
             InStart = false;

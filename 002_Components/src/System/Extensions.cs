@@ -146,9 +146,7 @@ namespace System
 
             foreach (T j in collection)
             {
-                object boxedJ = j;
-
-                action((T)boxedJ);
+                action(j);
             }
         }
 
@@ -157,9 +155,7 @@ namespace System
         {
             foreach (T j in collection)
             {
-                object boxedJ = j;
-
-                action((T)boxedJ);
+                action(j);
             }
         }
 
@@ -178,9 +174,7 @@ namespace System
         {
             foreach (T j in collection)
             {
-                object boxedJ = j;
-
-                action((T)boxedJ);
+                action(j);
             }
         }
 

@@ -1959,7 +1959,7 @@ namespace Components.UI.VideoControls.AppDesktop
 
                 // A popup that is still open is checked only once. The flag is set on the UI
                 // thread before moving it.
-                if (procWnds.Any(x => (IntPtr)x.Hwnd == m_thirdPartyPopup.Hwnd))
+                if (procWnds.Any(x => x.Hwnd == m_thirdPartyPopup.Hwnd))
                 {
                     if (m_thirdPartyPopup.LocationChecked)
                     {
@@ -2798,7 +2798,7 @@ namespace Components.UI.VideoControls.AppDesktop
                         return;
                     }
 
-                    int style = (int)NATIVE_UTIL.GetWindowLong(runningProc.TargetWindow, NATIVE_UTIL.GWL_STYLE);
+                    int style = NATIVE_UTIL.GetWindowLong(runningProc.TargetWindow, NATIVE_UTIL.GWL_STYLE);
                     if ((style & NATIVE_UTIL.WS_MINIMIZE) != NATIVE_UTIL.WS_MINIMIZE)
                     {
                         NATIVE_UTIL.ShowWindow(runningProc.TargetWindow, ShowWindowCommands.Minimized);
@@ -2910,7 +2910,7 @@ namespace Components.UI.VideoControls.AppDesktop
 
                 // Popup placement is updated only while the app or its main window is in the
                 // foreground.
-                if ((runningProcess == null) || ((IntPtr)runningProcess.TargetWindow != WindowManager.GetForegroundWindow() && runningProcess.Process.MainWindowHandle != WindowManager.GetForegroundWindow()))
+                if ((runningProcess == null) || (runningProcess.TargetWindow != WindowManager.GetForegroundWindow() && runningProcess.Process.MainWindowHandle != WindowManager.GetForegroundWindow()))
                 {
                     return;
                 }

@@ -62,9 +62,9 @@ namespace Modules.UI.Importing
 
         #region Public Properties
 
-        public bool IsProcessing { get { var result = false; result = _IsImporting; return result; } }
-        public bool IsLoadingComplete { get { var result = true; result = _IsLoadingCompleted; return result; } }
-        public bool IsFastProcessing { get { var result = false; result = _IsFastProcessing; return result; } }
+        public bool IsProcessing { get { return _IsImporting; } }
+        public bool IsLoadingComplete { get { return _IsLoadingCompleted; } }
+        public bool IsFastProcessing { get { return _IsFastProcessing; } }
         public static bool AllowImportClipToLocations { get; set; } = false;
         public static bool AllowImportStillToLocations { get; set; } = false;
 

@@ -75,7 +75,7 @@ namespace Modules.UI.OutputConfig
             IEnumerable<HierarchicalCombo> combos = this.FindAllChildren<HierarchicalCombo>();
             foreach (var combo in combos)
             {
-                ComboType comboType = (ComboType)GetComboType(combo);
+                ComboType comboType = GetComboType(combo);
                 if (comboType == ComboType.None)
                 {
                     continue;
@@ -114,7 +114,7 @@ namespace Modules.UI.OutputConfig
                 && combo != null
                 && combo.SelectedItem != null)
             {
-                ComboType comboType = (ComboType)GetComboType(combo);
+                ComboType comboType = GetComboType(combo);
 
                 String shortcutName = "";
                 string sourceId = null;

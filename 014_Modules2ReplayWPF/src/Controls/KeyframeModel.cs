@@ -71,9 +71,9 @@ namespace Modules2.Replay.WPF.Controls
 
 			// Display normalization
 			if (loc == 0) { loc = 1; }
-			else if (loc == view.Width) { loc = (int)(loc - 2); }
-			else if (loc == view.Width - 1) { loc = (int)(loc - 2); }
-			else loc = (int)(loc - 1);
+			else if (loc == view.Width) { loc = loc - 2; }
+			else if (loc == view.Width - 1) { loc = loc - 2; }
+			else loc = loc - 1;
 
 			// Hidden keyframes are also disabled on the keyframe itself and the preview is
 			// refreshed.
@@ -89,7 +89,7 @@ namespace Modules2.Replay.WPF.Controls
 				Keyframe.IsEnabled = true;
 				if (double.IsNaN(curLoc) || double.IsNegativeInfinity(curLoc))
 					loc = 0;
-				view.SetKf((int)loc, ENABLED_COLOR, 8);
+				view.SetKf(loc, ENABLED_COLOR, 8);
 			}
 		}
 
@@ -106,7 +106,7 @@ namespace Modules2.Replay.WPF.Controls
 		{
 			if (!Visible) return;
 
-			view.SetKf((int)loc, SELECTED_COLOR, 12);
+			view.SetKf(loc, SELECTED_COLOR, 12);
 		}
 
 		public void PseudoUnselect()
@@ -115,7 +115,7 @@ namespace Modules2.Replay.WPF.Controls
 
 			if (!Selected)
 			{
-				view.SetKf((int)loc, ENABLED_COLOR, 8);
+				view.SetKf(loc, ENABLED_COLOR, 8);
 			}
 		}
 
@@ -124,7 +124,7 @@ namespace Modules2.Replay.WPF.Controls
 			if (!Visible) return;
 
 			Selected = true;
-			view.SetKf((int)loc, SELECTED_COLOR, 12);
+			view.SetKf(loc, SELECTED_COLOR, 12);
 		}
 
 		public void Unselect()
@@ -132,7 +132,7 @@ namespace Modules2.Replay.WPF.Controls
 			if (!Visible) return;
 
 			Selected = false;
-			view.SetKf((int)loc, ENABLED_COLOR, 8);
+			view.SetKf(loc, ENABLED_COLOR, 8);
 		}
 	}
 }

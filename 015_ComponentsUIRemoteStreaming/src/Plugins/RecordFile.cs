@@ -163,7 +163,7 @@ namespace Components.UI.RemoteStreaming.Plugins
       {
         newFilename = CleanupFilename(newFilename);
 
-        return @"file://" + Path.GetFullPath($"{destination}/{$"{newFilename}"}.{extension}");
+        return @"file://" + Path.GetFullPath($"{destination}/{newFilename}.{extension}");
       }
 
       return @"file://" + unformattedPath;
