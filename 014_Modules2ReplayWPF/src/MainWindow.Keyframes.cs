@@ -300,7 +300,7 @@ namespace Modules2.Replay.WPF
 				return;
 
 			// ESC goes through here; the -2 is passed to RestoreCache unchanged.
-			KeyframeController.RestoreCache(kcollection, -2);
+			KeyframeController.RestoreCache(kcollection, KeyframeController.AllAngles);
 			SetSaveKeyframeBtnState(false);
 			KeyframeUpdateCommand.Execute(null, this);
 		}

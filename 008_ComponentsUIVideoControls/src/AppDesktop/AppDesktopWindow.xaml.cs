@@ -375,7 +375,7 @@ namespace Components.UI.VideoControls.AppDesktop
             if (msg == NATIVE_UTIL.WM_WINDOWPOSCHANGING)
             {
                 var windowPos = (NATIVE_UTIL.WINDOWPOS)Marshal.PtrToStructure(lParam, typeof(NATIVE_UTIL.WINDOWPOS));
-                windowPos.hwndInsertAfter = new IntPtr(1);   //HWND_BOTTOM
+                windowPos.hwndInsertAfter = NATIVE_UTIL.HWND_BOTTOM;
                 windowPos.flags &= ~NATIVE_UTIL.SWP_NOZORDER;
                 Marshal.StructureToPtr(windowPos, lParam, true);
                 return IntPtr.Zero;

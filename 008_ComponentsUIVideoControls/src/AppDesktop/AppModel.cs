@@ -3357,7 +3357,7 @@ namespace Components.UI.VideoControls.AppDesktop
 
             NATIVE_UTIL.SetWindowPos(
                 Process.GetCurrentProcess().MainWindowHandle,
-                (IntPtr)1,
+                NATIVE_UTIL.HWND_BOTTOM,
                 0,
                 0,
                 0,

@@ -96,7 +96,7 @@ namespace Components.UI.VideoControls.LivePanel
             Binding lBinding = null;
             // Slots 0 to 15 map in row-major order onto the XAML buttons, so index 5 is row 1,
             // column 1; a null slot leaves that button with its previous bindings.
-            foreach (int ii in Enumerable.Range(0, 16))
+            foreach (int ii in Enumerable.Range(0, LivePanelData.Slots))
             {
                 StringData _current = _livePanelData.GetActivePresetSlot(CurrentPresetSelectionIndex, ii);
                 if (_current != null)
@@ -359,7 +359,7 @@ namespace Components.UI.VideoControls.LivePanel
             // reset state of LTB's
 
             _listOfLivePanelToggleButton.ForEach(tb => tb.Visibility = Visibility.Visible);
-            foreach (int ii in Enumerable.Range(0, 16))
+            foreach (int ii in Enumerable.Range(0, LivePanelData.Slots))
             {
                 // The list holds the initiator index and every index its span covers; it is empty
                 // when the cell takes part in no span.
