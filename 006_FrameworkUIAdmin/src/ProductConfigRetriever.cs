@@ -32,7 +32,7 @@ namespace Framework.UI.Admin
     /// </summary>
     static ProductConfigRetriever()
     {
-      using (RegistryKey verKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\ZennoNia\\Version\\", RegistryKeyPermissionCheck.ReadWriteSubTree))
+      using (RegistryKey verKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\ZennoNia\\Version\\"))
       {
         if (verKey != null)
           _is_sw_only = verKey.GetValue("is_software_only") as int?;
@@ -47,7 +47,7 @@ namespace Framework.UI.Admin
         if (!string.IsNullOrEmpty(m_ProductName)) return m_ProductName;
         try
         {
-          using (RegistryKey verKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\ZennoNia\\Version\\", RegistryKeyPermissionCheck.ReadWriteSubTree))
+          using (RegistryKey verKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\ZennoNia\\Version\\"))
           {
             m_ProductName = verKey?.GetValue("product", null) as string;
             if (!string.IsNullOrEmpty(m_ProductName))

@@ -338,9 +338,8 @@ namespace Components.UI.SurfaceCommManager
         }
 
 		/// <summary>
-		/// This needs surfaceKey, which RefreshSurfaceList sets. It also empties SurfaceList:
-		/// surfaces that already have keys are removed as they are written, and the rest are
-		/// written to new keys.
+		/// This needs surfaceKey, which RefreshSurfaceList sets. Surfaces that already have keys
+		/// are written to them, and the rest are written to new keys; SurfaceList keeps them all.
 		/// </summary>
 		public void SaveSurfacesToRegistry()
 		{
@@ -360,6 +359,7 @@ namespace Components.UI.SurfaceCommManager
 			// After this loop, index holds the highest numeric subkey name, so new keys are
 			// numbered after it. If there are no subkeys it stays -1 and the first new key is "0000".
 			Int32 index = -1;
+			var savedSurfaces = new List<SurfaceModel>();
 			foreach (var registryKeyName in registryKeyNames)
 			{
 				if (Int32.TryParse(registryKeyName, out Int32 parsed))
@@ -376,14 +376,14 @@ namespace Components.UI.SurfaceCommManager
 							{
 								surfSubKey = SurfaceList[surface].PopulateRegistryKey(surfSubKey);
                                 surfSubKey.Close();
-                                SurfaceList.RemoveAt(surface);
+                                savedSurfaces.Add(SurfaceList[surface]);
 							}
 						}
 					}
 				}
 			}
 
-			foreach (var surface in SurfaceList)
+			foreach (var surface in SurfaceList.Where(s => !savedSurfaces.Contains(s)))
 			{
 				// Pads the name to four digits, so an index of 6 becomes key "0007".
 				var keyName = (index + 1).ToString();
@@ -859,7 +859,8 @@ namespace Components.UI.SurfaceCommManager
         {
             if (surfaceKey != null)
             {
-                surfaceKey.SetValue("cs_switcher_ip", RemoteSurfAddr, Microsoft.Win32.RegistryValueKind.DWord);
+                if (RemoteSurfAddr.HasValue)
+                    surfaceKey.SetValue("cs_switcher_ip", RemoteSurfAddr, Microsoft.Win32.RegistryValueKind.DWord);
                 surfaceKey.SetValue("cs_switcher_port", RemoteSurfPort, Microsoft.Win32.RegistryValueKind.DWord);
             }
         }

@@ -665,7 +665,6 @@ namespace Modules2.Replay.WPF
 
             try
             {
-                // Unlike the spreadsheet export, a failure here produces no message.
                 using (CsvFileWriter writer = new CsvFileWriter(fileName))
                 {
                     foreach (Tags tag in m_main_model.TagsCollection)
@@ -676,6 +675,7 @@ namespace Modules2.Replay.WPF
             }
             catch
             {
+                NotificationSystem.Instance.AddMessage("Failed to export tags to CSV file");
             }
         }
 

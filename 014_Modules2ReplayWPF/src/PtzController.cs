@@ -455,14 +455,14 @@ namespace Modules2.Replay.WPF
 
                 Point mouseLocation = new Point(mousePos.X, mousePos.Y);
 
-                Rect previewRect = new Rect(topLeftPreview.X* dpiScalar, topLeftPreview.Y * dpiScalar, Instance.m_CurrentPreview.ActualWidth * dpiScalar, Instance.m_CurrentPreview.ActualHeight * dpiScalar - offset);
+                Rect previewRect = new Rect(topLeftPreview.X, topLeftPreview.Y, Instance.m_CurrentPreview.ActualWidth * dpiScalar, Instance.m_CurrentPreview.ActualHeight * dpiScalar - offset);
 
                 var outside = !previewRect.Contains(mouseLocation);
 
                 Point topLeftGrid = Instance.m_CurrentPreview.HudGrid.TransformToAncestor(Application.Current.MainWindow)
                                                              .Transform(new Point(0, 0));
                 topLeftGrid = Application.Current.MainWindow.PointToScreen(topLeftGrid);
-                Rect gridRect = new Rect(topLeftGrid.X * dpiScalar, topLeftGrid.Y * dpiScalar, Instance.m_CurrentPreview.HudGrid.ActualWidth * dpiScalar, Instance.m_CurrentPreview.HudGrid.ActualHeight * dpiScalar);
+                Rect gridRect = new Rect(topLeftGrid.X, topLeftGrid.Y, Instance.m_CurrentPreview.HudGrid.ActualWidth * dpiScalar, Instance.m_CurrentPreview.HudGrid.ActualHeight * dpiScalar);
 
                 if (outside && !gridRect.Contains(mouseLocation))
                 {

@@ -15,6 +15,10 @@ namespace Tests
             string path = @"SOFTWARE\SurfaceTests_" + Guid.NewGuid().ToString("N");
             try
             {
+                Registry.LocalMachine.CreateSubKey(path).Close();
+                var unset = new SurfaceConfigurationManager { RegistryPath = path };
+                unset.RefreshSurfaceList();
+                unset.SaveRemoteData();   // no remote address yet: only the port is written
                 using (var root = Registry.LocalMachine.CreateSubKey(path))
                 {
                     root.SetValue("cs_switcher_port", 6000, RegistryValueKind.DWord);
@@ -34,6 +38,7 @@ namespace Tests
                 surface.Memo = "stage";
                 manager.SurfaceList = new ObservableCollection<SurfaceModel> { surface };
                 manager.SaveSurfacesToRegistry();
+                Assert.Same(surface, Assert.Single(manager.SurfaceList));   // an updated surface stays listed
                 manager.RemoteSurfPortStr = "7000";
                 manager.SaveRemoteData();
 

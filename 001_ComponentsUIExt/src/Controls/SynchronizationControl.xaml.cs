@@ -569,10 +569,8 @@ namespace Components.UI.Ext.Controls
 			bool result = false;
 			try
 			{
-				// Opening with read-write permission can fail without admin rights; the catch then
-				// reports no third-party hardware.
 				using (RegistryKey versionKey =
-					Registry.LocalMachine.OpenSubKey(VERSION_REGISTRY_PATH, RegistryKeyPermissionCheck.ReadWriteSubTree))
+					Registry.LocalMachine.OpenSubKey(VERSION_REGISTRY_PATH))
 				{
 					if (versionKey != null)
 					{

@@ -324,7 +324,8 @@ namespace Components.UI.VideoControls.AppDesktop.Help
             m_sbIndex = 0;
 
             m_sbReset = TryFindResource("ResetAll") as Storyboard;
-            m_sbReset.FillBehavior = FillBehavior.HoldEnd;
+            if (m_sbReset != null)
+                m_sbReset.FillBehavior = FillBehavior.HoldEnd;
 
             m_sbDown = TryFindResource("Buttons_DOWN") as Storyboard;
             m_sbUp = TryFindResource("Buttons_UP") as Storyboard;
